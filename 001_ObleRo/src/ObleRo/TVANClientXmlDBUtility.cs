@@ -16,7 +16,7 @@ using TSD.Util;
 using Microsoft.Xml.XMLGen;
 namespace ObleRo
 {
-    public class TVANClientXmlDBUtility
+    public partial class TVANClientXmlDBUtility
     {
         /// <summary>
         /// Failures are raised again as a new Exception that carries only the message.

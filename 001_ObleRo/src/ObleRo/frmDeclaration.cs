@@ -15,7 +15,6 @@ using System.Security.Cryptography;
 using Microsoft.Win32;
 using ObveDex;
 using TSD.Util;
-using TSD.Util.ControlResize;
 using ESignLibrary;
 using FenroTix.TVAN;
 namespace ObleRo
@@ -1315,7 +1314,7 @@ namespace ObleRo
                             string fileType = xml.SelectSingleNode("Envelope/Database/Years/File[id='" + mangToKhaiChuaKy.GetKey(i).ToString() + "']").SelectSingleNode("fileType").InnerText;
                             if (fileType == "0")
                             {
-                                if (!TVANClientXmlDBUtility.CreateFile(xmlDatabasePath, Application.StartupPath, frmMain.MSTDoanhNghiep, mangToKhaiChuaKy.GetKey(i).ToString(), out filePath))
+                                if (!TVANClientXmlDBUtility.CreateFile(xmlDatabasePath, Application.StartupPath, frmMain.MSTDoanhNghiep, mangToKhaiChuaKy.GetKey(i).ToString(), ref filePath))
                                 {
                                     TVANClientXmlDBUtility.MsgBox("Tệp nội dung của tờ khai " + ((ArrayList)mangToKhaiChuaKy.GetByIndex(i))[2].ToString() + " không tồn tại.");
                                     continue;
@@ -1324,7 +1323,7 @@ namespace ObleRo
                             else
                             {
                                 filePath = String.Copy(xml.SelectSingleNode("Envelope/Database/Years/File[id='" + mangToKhaiChuaKy.GetKey(i).ToString() + "']").SelectSingleNode("filePath").InnerText);
-                                if (!TVANClientXmlDBUtility.CreateFileXlsx(xmlDatabasePath, Application.StartupPath, frmMain.MSTDoanhNghiep, mangToKhaiChuaKy.GetKey(i).ToString(), out filePath))
+                                if (!TVANClientXmlDBUtility.CreateFileXlsx(xmlDatabasePath, Application.StartupPath, frmMain.MSTDoanhNghiep, mangToKhaiChuaKy.GetKey(i).ToString(), ref filePath))
                                 {
                                     TVANClientXmlDBUtility.MsgBox("Tệp nội dung của tờ khai " + ((ArrayList)mangToKhaiChuaKy.GetByIndex(i))[2].ToString() + " không tồn tại.");
                                     continue;
@@ -2074,7 +2073,7 @@ namespace ObleRo
             int cWidth = grvWidth - 335 - 40 - 115 - sb;
 
             grv.Columns[0].Width = 40; grv.Columns[0].HeaderText = "";
-            grv.Columns["stt"].HeaderText = "STT"; grv.Columns["stt"].Width = 40;
+            grv.Columns["STT"].HeaderText = "STT"; grv.Columns["STT"].Width = 40;
             grv.Columns["name"].HeaderText = "Tờ khai"; grv.Columns["name"].Width = cWidth / 2 + 30;
             grv.Columns["period"].HeaderText = "Kỳ khai"; grv.Columns["period"].Width = 60;
             grv.Columns["year"].HeaderText = "Năm"; grv.Columns["year"].Width = 60;
@@ -2101,7 +2100,7 @@ namespace ObleRo
             grv.Columns["loaiToKhai"].HeaderText = "Loại";
             grv.Columns["ngayKeKhai"].HeaderText = "Ngày trình";
            
-            grv.Columns["ID"].Visible = false;
+            grv.Columns["id"].Visible = false;
             grv.Columns["xmlName"].Visible = false;
             grv.Columns["xmlPath"].Visible = false;
             grv.Columns["filePath"].Visible = false;
@@ -2144,7 +2143,7 @@ namespace ObleRo
             // toName get 246 each.
             int cWidth = grvWidth - 325 - 60 - sb;
             grv.Columns[0].Width = 40; grv.Columns[0].HeaderText = "";
-            grv.Columns["stt"].HeaderText = "STT"; grv.Columns["stt"].Width = 40;
+            grv.Columns["STT"].HeaderText = "STT"; grv.Columns["STT"].Width = 40;
             grv.Columns["name"].HeaderText = "Tờ khai"; grv.Columns["name"].Width = cWidth / 2;
             grv.Columns["period"].HeaderText = "Kỳ khai"; grv.Columns["period"].Width = 60;
             grv.Columns["year"].HeaderText = "Năm"; grv.Columns["year"].Width = 60;
@@ -2170,7 +2169,7 @@ namespace ObleRo
             grv.Columns["isSign"].HeaderText = "Đã ký";
             grv.Columns["REF"].HeaderText = "REF";
             grv.Columns["statusText"].DefaultCellStyle.WrapMode = DataGridViewTriState.True;
-            grv.Columns["ID"].Visible = false;
+            grv.Columns["id"].Visible = false;
             grv.Columns["xmlName"].Visible = false;
             grv.Columns["xmlPath"].Visible = false;
             grv.Columns["filePath"].Visible = false;
@@ -2221,10 +2220,10 @@ namespace ObleRo
             grv.Columns["loaiToKhai"].Width =50;
             grv.Columns["ngayKeKhai"].Width = 120;
 
-            grv.Columns["resultText"].Width = 280;
-            grv.Columns["resultText"].DefaultCellStyle.WrapMode = DataGridViewTriState.True;
+            grv.Columns["ResultText"].Width = 280;
+            grv.Columns["ResultText"].DefaultCellStyle.WrapMode = DataGridViewTriState.True;
             grv.Columns["toName"].Width = cWidth - grv.Columns["STT"].Width - grv.Columns["ngaynhan"].Width - grv.Columns["sendFunction"].Width - grv.Columns["name"].Width
-                - grv.Columns["year"].Width - grv.Columns["period"].Width - grv.Columns["resultText"].Width - grv.Columns["ngayKeKhai"].Width
+                - grv.Columns["year"].Width - grv.Columns["period"].Width - grv.Columns["ResultText"].Width - grv.Columns["ngayKeKhai"].Width
                 - grv.Columns["loaiToKhai"].Width - 5;
             if (grv.Columns["toName"].Width < 200)
             {
@@ -2242,10 +2241,10 @@ namespace ObleRo
             grv.Columns["REF"].HeaderText = "REF";
             grv.Columns["toName"].HeaderText = "Nơi nộp";
 
-            grv.Columns["resultText"].HeaderText = "Nội dung thông báo";
+            grv.Columns["ResultText"].HeaderText = "Nội dung thông báo";
             grv.Columns["loaiToKhai"].HeaderText = "Loại";
             grv.Columns["ngayKeKhai"].HeaderText = "Ngày nộp";
-            grv.Columns["errorText"].Visible = false;
+            grv.Columns["ErrorText"].Visible = false;
             grv.Columns["status"].Visible = false;
             grv.Columns["REF"].Visible = false;
             grv.Columns["path"].Visible = false;
@@ -2274,7 +2273,7 @@ namespace ObleRo
 
 
             grv.Columns[0].Width = 40; grv.Columns[0].HeaderText = "";
-            grv.Columns["stt"].HeaderText = "STT"; grv.Columns["stt"].Width = 40;
+            grv.Columns["STT"].HeaderText = "STT"; grv.Columns["STT"].Width = 40;
             grv.Columns["name"].HeaderText = "Tờ khai"; grv.Columns["name"].Width = cWidth / 3;
             grv.Columns["period"].HeaderText = "Kỳ khai"; grv.Columns["period"].Width = 60;
             grv.Columns["year"].HeaderText = "Năm"; grv.Columns["year"].Width = 60;
@@ -2300,7 +2299,7 @@ namespace ObleRo
             grv.Columns["loaiToKhai"].HeaderText = "Loại";
             grv.Columns["ngayKeKhai"].HeaderText = "Ngày nộp";
             grv.Columns["soPhanHoi"].Visible = false;
-            grv.Columns["ID"].Visible = false;
+            grv.Columns["id"].Visible = false;
             grv.Columns["xmlName"].Visible = false;
             grv.Columns["xmlPath"].Visible = false;
             grv.Columns["filePath"].Visible = false;
@@ -2448,7 +2447,7 @@ namespace ObleRo
 
         private void button2_Click(object sender, EventArgs e)
         {
-            frmUpdate f = new frmUpdate();
+            ETAXSIGNManualUpdate.frmSYS_UpdateOnline f = new ETAXSIGNManualUpdate.frmSYS_UpdateOnline();
             f.ShowDialog();
         }
 

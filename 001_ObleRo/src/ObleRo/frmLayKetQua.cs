@@ -136,8 +136,8 @@ namespace ObleRo
 
         private void MsgBox(string strMess)
         {
-            frmMess frmMsg = new frmMess();
-            frmMsg.strMessesege = strMess;
+            TSD.Util.frmMsgBox frmMsg = new TSD.Util.frmMsgBox();
+            frmMsg.Message = strMess;
             frmMsg.ShowDialog();
         }
 
@@ -149,7 +149,7 @@ namespace ObleRo
              if (grdKetQua.SelectedRows.Count > 0)
 
             {
-                TVANClientXmlDBUtility.TVANClientXmlDBUtility.ViewFile(grdKetQua.Rows[grdKetQua.SelectedRows[0].Index].Cells[3].Value.ToString(),"0");
+                TVANClientXmlDBUtility.ViewFile(grdKetQua.Rows[grdKetQua.SelectedRows[0].Index].Cells[3].Value.ToString(),"0");
             }
              this.Cursor = Cursors.Default;
         }

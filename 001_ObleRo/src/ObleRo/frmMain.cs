@@ -6,8 +6,6 @@ using FenroTix;
 using System.Diagnostics;
 using System.Xml;
 using System.IO;
-using TVANClientXmlDBUtility;
-using Compress;
 
 namespace ObleRo
 {
@@ -204,6 +202,7 @@ namespace ObleRo
             // open, that one is brought forward and the new instance is dropped.
             if (FormIsOpened(frm.Name)) return;
             frm.MdiParent = this;
+            frmDec = frm;
             frm.Show(this);
         }
 
@@ -263,7 +262,7 @@ namespace ObleRo
                 else
                 {
 
-                    TVANClientXmlDBUtility.TVANClientXmlDBUtility.MsgBox("Chương trình không thể chạy vì thiếu file liên quan!" + Environment.NewLine + Application.StartupPath + @"\Update\ETAXSIGNUpdater.exe");
+                    TVANClientXmlDBUtility.MsgBox("Chương trình không thể chạy vì thiếu file liên quan!" + Environment.NewLine + Application.StartupPath + @"\Update\ETAXSIGNUpdater.exe");
                     Application.Exit();
                 }
                 System.Configuration.Configuration config = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
@@ -284,7 +283,7 @@ namespace ObleRo
             }
             catch (Exception ex)
             {
-                TVANClientXmlDBUtility.TVANClientXmlDBUtility.ErrorBox(ex, "Lỗi khởi tạo chương trình");
+                TVANClientXmlDBUtility.ErrorBox(ex, "Lỗi khởi tạo chương trình");
                 Close();
             }
         }
@@ -345,13 +344,13 @@ namespace ObleRo
 
                     File.Copy(Application.StartupPath + @"\Data\ManageDatabase.xml", Application.StartupPath + @"\Data\" + mst + @"\ManageDatabase.xml", true);
                     if (Directory.Exists(Application.StartupPath + @"\Data\FilePDF"))
-                        TVANClientXmlDBUtility.TVANClientXmlDBUtility.copyDirectory(Application.StartupPath + @"\Data\FilePDF", Application.StartupPath + @"\Data\" + mst + @"\FilePDF");
+                        TVANClientXmlDBUtility.copyDirectory(Application.StartupPath + @"\Data\FilePDF", Application.StartupPath + @"\Data\" + mst + @"\FilePDF");
 
                 }
             }
             catch (Exception ex)
             {
-                TVANClientXmlDBUtility.TVANClientXmlDBUtility.ErrorBox(ex, "Không chuyển đổi được dữ liệu sang hệ thống mới.");
+                TVANClientXmlDBUtility.ErrorBox(ex, "Không chuyển đổi được dữ liệu sang hệ thống mới.");
             }
            
 

@@ -4,7 +4,6 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using System.Security.Principal;
 using System.Xml;
-using SydaVia;
 
 namespace CreateExcel
 {

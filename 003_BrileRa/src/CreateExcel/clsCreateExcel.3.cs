@@ -5,9 +5,6 @@ using System.Xml.Serialization;
 using System.Security.Cryptography.Xml;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using XadesNet;
-using XadesNet.XAdES;
-using XadesNet.Options;
 using System.Security.Cryptography.Pkcs;
 using System.Text.RegularExpressions;
 

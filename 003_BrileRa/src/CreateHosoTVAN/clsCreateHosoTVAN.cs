@@ -301,11 +301,12 @@ namespace CreateHosoTVAN
                                     arrTenToKhai[g] = strMang[1].Trim();
 
                                     // If the period has more than one "/", as a full dd/MM/yyyy
-                                    // date does, only the first two parts are kept.
+                                    // date does, only the first two parts are kept. A yearly row
+                                    // holds only the year, so its period is empty.
                                     string[] arrThang = strMang[2].Split('/');
 
-                                    arrPeriod[g] = arrThang[0].Trim();
-                                    arrNam[g] = arrThang[1].Trim();
+                                    arrPeriod[g] = arrThang.Length > 1 ? arrThang[0].Trim() : "";
+                                    arrNam[g] = arrThang[arrThang.Length > 1 ? 1 : 0].Trim();
                                 }
                             }
                         }
@@ -517,9 +518,7 @@ namespace CreateHosoTVAN
                 sPath = sPath + "\\" + tempFileName;
                 sPath = sPath.Replace("/", "_");
 
-                // This uses the taxpayer form builder, so the saved file carries the 01-DK header
-                // and taxpayer fields even though the record says type 210.
-                xmlString = createXML01_DK_T_VAN();
+                xmlString = createXML01_DK_T_VAN_DLT();
 
                 xmlServer.LoadXml(xmlString);
                 xmlServer.Save(sPath);
@@ -821,7 +820,7 @@ namespace CreateHosoTVAN
                     + "07/GCN-TCT|"
                     + Key_DiaChi + "|"
                     + "Ngày " + System.DateTime.Now.Day.ToString() + " tháng " + System.DateTime.Now.Month + " năm " + System.DateTime.Now.Year.ToString()
-                    + "|Key_TenDaiLy|Mẫu số: 01-ĐK/TVAN-ĐLT|Chữ ký số của đại lý thuế");
+                    + "|" + Key_TenDaiLy + "|Mẫu số: 01-ĐK/TVAN-ĐLT|Chữ ký số của đại lý thuế");
             sb.Append("</FieldValue>");
             sb.Append("</Row>");
             sb.Append("</Table>");
@@ -952,7 +951,7 @@ namespace CreateHosoTVAN
             xml_fileType.InnerText = dbf.fileType;
             xml_pdfName = xmlDoc.CreateElement("pdfName");
             xml_pdfName.InnerText = dbf.pdfName;
-            xml_pdfPath = xmlDoc.CreateElement("filePath");
+            xml_pdfPath = xmlDoc.CreateElement("pdfPath");
             xml_pdfPath.InnerText = dbf.pdfPath;
             xml_isSign = xmlDoc.CreateElement("isSign");
             xml_isSign.InnerText = dbf.isSign;
@@ -1062,9 +1061,8 @@ namespace CreateHosoTVAN
             return sb.ToString();
         }
         /// <summary>
-        /// Fills every Key_ field from the header file through ImportPDF and points oXmlDatabase at
-        /// the taxpayer's index. The index must already exist here. Load throws if it does not, so
-        /// the callers' later create-if-missing step is never reached on the first run.
+        /// Fills every Key_ field from the header file through ImportPDF and points sPathDatabase at
+        /// the taxpayer's index. The callers create the index if it is missing and load it.
         /// </summary>
         private void getThongTinDN(string sHeaderPath)
         {
@@ -1073,7 +1071,6 @@ namespace CreateHosoTVAN
             // This also sets sPathDatabase. GetNoiDungToDK05 relies on it when it runs before any
             // create call.
             sPathDatabase = StartupPath + DataFolderName + Key_MADN.Trim() + "\\ManageDatabase.xml";
-            oXmlDatabase.Load(sPathDatabase);
 
             clsImport.readImformationCompany(sHeaderPath);
             Key_TenDN = clsImport.Key_TenDN;

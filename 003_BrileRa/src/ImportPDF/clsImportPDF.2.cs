@@ -738,7 +738,7 @@ namespace ImportPDF
                 iTextSharp.text.Image image;
                 {
                     //get the barcode image
-                    iTextSharp.text.pdf.BarcodePDF417 pdf417 = new iTextSharp.text.pdf.BarcodePDF417();
+                    iTextSharp.text.pdf.BarcodePdf417 pdf417 = new iTextSharp.text.pdf.BarcodePdf417();
                     pdf417.SetText(barcode);
 
                     image = pdf417.GetImage();
@@ -779,7 +779,7 @@ namespace ImportPDF
                 iTextSharp.text.Image image;
                 {
                     //get the barcode image
-                    iTextSharp.text.pdf.BarcodePDF417 pdf417 = new iTextSharp.text.pdf.BarcodePDF417();
+                    iTextSharp.text.pdf.BarcodePdf417 pdf417 = new iTextSharp.text.pdf.BarcodePdf417();
                     pdf417.SetText(barcode);
 
                     image = pdf417.GetImage();

@@ -10,8 +10,6 @@ using Microsoft.Xml.XMLGen;
 using BrileRa;
 using iTextSharp;
 using CreatePDF;
-using XadesNetLib;
-using BrileRa.Draw;
 using BrileRa.XsdToXml;
 
 namespace ImportPDF

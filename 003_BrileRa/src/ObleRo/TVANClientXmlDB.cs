@@ -1,6 +1,4 @@
 using System;
-using SydaVia.TVANClient;
-using SydaVia;
 using System.Windows.Forms;
 
 namespace ObleRo
@@ -10,7 +8,7 @@ namespace ObleRo
     /// </summary>
     public class TVANClientXmlDB_File
     {
-        private string _isSign;
+        public string _isSign;
         /// <summary>
         /// Holds the raw status code, while the status property may return its display label
         /// instead. Read this field when the code itself is needed.
@@ -18,6 +16,9 @@ namespace ObleRo
         public string _status;
 
         public bool Check { get; set; }
+        public string lanKeKhai { get; set; }
+        public string ghiChu { get; set; }
+        public string version { get; set; }
         public int STT { get; set; }
         public string id { get; set; }
         public string idParent { get; set; }

@@ -1,0 +1,65 @@
+// Stand-in for the maker's update site (update.example) and the download site (downloads.example),
+// which are not on this machine. A small HTTP server on 127.0.0.1 that serves the files of a folder:
+// a request for http://<host>/<path> gets <folder>/<host>/<path>, or 404 when there is no such file.
+// The program reaches it through http_proxy=http://127.0.0.1:<port> (Mono's WebClient honours it),
+// so the request line carries the whole address: "GET http://update.example/etaxsign/... HTTP/1.1".
+// usage: mono UpdateSite.exe <port> <folder>
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace UpdateSite
+{
+    static class Program
+    {
+        static string root;
+
+        static void Main(string[] args)
+        {
+            root = Path.GetFullPath(args[1]);
+            var listener = new TcpListener(IPAddress.Loopback, int.Parse(args[0]));
+            listener.Start();
+            Console.WriteLine("UpdateSite: serving " + root + " on 127.0.0.1:" + args[0]);
+            while (true)
+            {
+                TcpClient client = listener.AcceptTcpClient();
+                new Thread(() => Serve(client)) { IsBackground = true }.Start();
+            }
+        }
+
+        static void Serve(TcpClient client)
+        {
+            using (client)
+            using (NetworkStream stream = client.GetStream())
+            {
+                var reader = new StreamReader(stream, Encoding.ASCII);
+                string[] request = (reader.ReadLine() ?? "").Split(' ');
+                string host = "";
+                string line;
+                while (!string.IsNullOrEmpty(line = reader.ReadLine()))
+                    if (line.StartsWith("Host:", StringComparison.OrdinalIgnoreCase))
+                        host = line.Substring(5).Trim().Split(':')[0];
+                if (request.Length < 2)
+                    return;
+                string path = request[1];
+                if (path.StartsWith("http://", StringComparison.OrdinalIgnoreCase))
+                {
+                    var uri = new Uri(path);
+                    host = uri.Host;
+                    path = uri.AbsolutePath;
+                }
+                string file = Path.Combine(root, host, Uri.UnescapeDataString(path.Split('?')[0]).TrimStart('/'));
+                byte[] body = File.Exists(file) ? File.ReadAllBytes(file) : Encoding.ASCII.GetBytes("Not found");
+                string status = File.Exists(file) ? "200 OK" : "404 Not Found";
+                Console.WriteLine(request[0] + " http://" + host + path + " -> " + status);
+                byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Type: application/octet-stream\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n");
+                stream.Write(head, 0, head.Length);
+                if (request[0] != "HEAD")
+                    stream.Write(body, 0, body.Length);
+            }
+        }
+    }
+}
