@@ -21,6 +21,6 @@ builder.Services.AddSingleton(new Store(inbox, outbox));
 builder.Services.AddSingleton<ITVANService, TVANServiceImpl>();
 
 var app = builder.Build();
-app.UseSoapEndpoint<ITVANService>("/TVANService.asmx", new SoapEncoderOptions(), SoapSerializer.XmlSerializer);
+((IApplicationBuilder)app).UseSoapEndpoint<ITVANService>("/TVANService.asmx", new SoapEncoderOptions(), SoapSerializer.XmlSerializer);
 Console.WriteLine("TVAN stand-in on http://127.0.0.1:" + port + "/TVANService.asmx inbox=" + inbox + " outbox=" + outbox);
 app.Run();

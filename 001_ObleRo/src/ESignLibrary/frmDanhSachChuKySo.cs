@@ -37,10 +37,10 @@ namespace ESignLibrary
             lvCert.HideSelection = false;
             lvCert.Location = new Point(10, 35);
             lvCert.Size = new Size(540, 180);
-            lvCert.Columns.Add("Cấp cho", 200);
-            lvCert.Columns.Add("Cấp bởi", 160);
-            lvCert.Columns.Add("Hiệu lực đến", 90);
-            lvCert.Columns.Add("Số serial", 200);
+            lvCert.Columns.Add("Cấp cho", 160);
+            lvCert.Columns.Add("Cấp bởi", 130);
+            lvCert.Columns.Add("Hiệu lực đến", 80);
+            lvCert.Columns.Add("Số serial", 165);
             foreach (X509Certificate2 c in certs)
             {
                 ListViewItem item = new ListViewItem(new string[] { c.GetNameInfo(X509NameType.SimpleName, false), c.GetNameInfo(X509NameType.SimpleName, true), c.NotAfter.ToString("dd/MM/yyyy"), c.SerialNumber });

@@ -58,7 +58,7 @@ namespace ObleRo
         /// The value CheckAll writes next. It flips after each click on a non-empty grid.
         /// </summary>
         private bool checkAllToSend = true;
-        public static string DataFolderName = "";
+        public static string DataFolderName = "\\Data\\";
         public static bool isFastView=true;
         public static bool isTest = false;
         /// <summary>

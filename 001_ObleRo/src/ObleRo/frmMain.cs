@@ -366,7 +366,12 @@ namespace ObleRo
 
         private void mnuHelp_Click(object sender, EventArgs e)
         {
-            Process.Start(Application.StartupPath + "//huongdan/huongdan.doc");
+            // Mono cannot hand a document to the desktop by Process.Start ("Access denied"):
+            // there the desktop's opener, xdg-open, opens it.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start("xdg-open", "\"" + Application.StartupPath + "/huongdan/huongdan.doc\"");
+            else
+                Process.Start(Application.StartupPath + "//huongdan/huongdan.doc");
         }
 
         private void mnuAbout_Click(object sender, EventArgs e)

@@ -227,9 +227,9 @@ namespace CreateExcel
             }
             catch (Exception ex)
             {
-                // Any exception ends the sheet without saving; the text is kept only in a local
-                // and not reported.
-                string sValex = ex.ToString();
+                // Any exception ends the sheet without saving; the text is kept in strError,
+                // which CreateExcelFile reports.
+                strError = ex.ToString();
             }
         }
         #endregion
@@ -407,7 +407,7 @@ namespace CreateExcel
             }
             catch (Exception ex)
             {
-                string sValex = ex.ToString();
+                strError = ex.ToString();
             }
 
         }
@@ -573,7 +573,7 @@ namespace CreateExcel
             }
             catch (Exception ex)
             {
-                string sValex = ex.ToString();
+                strError = ex.ToString();
             }
 
         }

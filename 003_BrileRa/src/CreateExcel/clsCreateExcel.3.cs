@@ -24,8 +24,8 @@ namespace CreateExcel
         /// <summary>
         /// Fills appendix 01-1: each section except the last becomes numbered data rows from row 17
         /// onward, and the last section becomes one totals row. Any exception is caught and kept
-        /// only in a local string, so a failure leaves the sheet partly filled and unsaved with no
-        /// signal to the caller.
+        /// in strError, so a failure leaves the sheet partly filled and unsaved and CreateExcelFile
+        /// reports it.
         /// </summary>
         private void CreateExcelPhuLuc01_1_TTDB(XmlDocument oXml, WorksheetPart worksheetPart, SharedStringTablePart shareStringPart)
         {
@@ -56,7 +56,6 @@ namespace CreateExcel
             bool isNumber = false;
 
             string colmNActiveStyle = colmN;
-            string strError;
             double total_Tong_Cong_HangMuaVaoBanRa = 0;
             double total_Tong_Cong_HangMuaVaoSuDungNoiBo = 0;
             double total_Tong_Cong_HangMuaVao = 0;
@@ -147,9 +146,8 @@ namespace CreateExcel
                                 }
                                 else
                                 {
-                                    // The number is written with ToString() in the current
-                                    // culture; on a machine using a comma decimal separator this
-                                    // produces text Excel cannot read as a number in the XML.
+                                    // ToString() runs under the invariant culture that
+                                    // CreateExcelFile sets, so the XML gets the file's number form.
                                     cell.CellValue = new CellValue(valueNumber.ToString());
                                     cell.DataType = new EnumValue<CellValues>(CellValues.Number);
                                 }
@@ -291,7 +289,6 @@ namespace CreateExcel
             System.Globalization.NumberStyles styleNumber = System.Globalization.NumberStyles.AllowDecimalPoint;
             System.Globalization.CultureInfo cultureNumber = System.Globalization.CultureInfo.CreateSpecificCulture("fr-FR");
             string colmNActiveStyle = colmN;
-            string strError;
             try
             {
                 foreach (XmlNode oSecttion in oNodeSection)

@@ -25,8 +25,8 @@ namespace CreateExcel
         private void CreateExcelPhuLuc01GTGT(XmlDocument oXml, WorksheetPart worksheetPart
             , SharedStringTablePart shareStringPart)
         {
-            // Any exception is caught and only stored in a local, so a malformed node stops
-            // filling part-way and the worksheet is then not saved.
+            // Any exception is caught and kept in strError for CreateExcelFile, so a malformed
+            // node stops filling part-way and the worksheet is then not saved.
             try
             {
                 int iaddRow = 0;
@@ -368,7 +368,7 @@ namespace CreateExcel
             }
             catch (Exception ex)
             { 
-                string strErr = ex.ToString();
+                strError = ex.ToString();
             }
       }
 

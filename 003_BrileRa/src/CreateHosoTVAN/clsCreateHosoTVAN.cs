@@ -194,8 +194,6 @@ namespace CreateHosoTVAN
                 tempFileName = tempFileName.Replace("/", "_");
 
                 sPath = sPath + "\\" + tempFileName;
-                // This replace runs over the whole path, so any "/" in StartupPath is changed too.
-                sPath = sPath.Replace("/", "_");
 
                 xmlString = createXML05_DK_T_VAN(arrPeriod, arrNam, arrMaToKhai, arrTenToKhai);
 
@@ -516,7 +514,6 @@ namespace CreateHosoTVAN
                 tempFileName = tempFileName.Replace("/", "_");
 
                 sPath = sPath + "\\" + tempFileName;
-                sPath = sPath.Replace("/", "_");
 
                 xmlString = createXML01_DK_T_VAN_DLT();
 
@@ -617,7 +614,6 @@ namespace CreateHosoTVAN
                 tempFileName = tempFileName.Replace("/", "_");
 
                 sPath = sPath + "\\" + tempFileName;
-                sPath = sPath.Replace("/", "_");
 
                 xmlString = createXML01_DK_T_VAN();
 

@@ -178,7 +178,7 @@ namespace ImportPDF
 						{
 							#region --Tạo file XML--
 							// Lay File ten to khai tren CSDL
-							SetNameInFileDatabaseXML(idParent, arrTokhai[iDup].NameFileDatabase, arrTokhai[iDup].XMLFile.Replace(Application.StartupPath, ""), arrTokhai[iDup].HTMLFile.Replace(Application.StartupPath, ""), arrTokhai[iDup].XMLFile.Replace(sPathFolderXML, "").Substring(1), arrTokhai[iDup].typePrint.ToString(), arrTokhai[iDup].SendType);
+							SetNameInFileDatabaseXML(idParent, arrTokhai[iDup].NameFileDatabase, arrTokhai[iDup].XMLFile.Replace(StartupPath, ""), arrTokhai[iDup].HTMLFile.Replace(StartupPath, ""), arrTokhai[iDup].XMLFile.Replace(sPathFolderXML, "").Substring(1), arrTokhai[iDup].typePrint.ToString(), arrTokhai[iDup].SendType);
 							oXmlDatabase.Load(sPathDatabase);
 
 							intStt = 0;

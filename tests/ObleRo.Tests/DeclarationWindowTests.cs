@@ -1,0 +1,373 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Windows.Forms;
+using System.Xml;
+using ESignLibrary;
+using Microsoft.Win32;
+using ObleRo;
+using Xunit;
+
+namespace ObleRo.Tests
+{
+    /// <summary>
+    /// P4-P6, P8-P11: the declaration window ("Tờ khai trình ký") against the TVAN stand-in, with
+    /// a test certificate of the tax code in the current user's store.
+    /// </summary>
+    public class DeclarationWindowTests : IClassFixture<TVANServerFixture>
+    {
+        const string MST = "0105555555";
+        private readonly TVANServerFixture tvan;
+        private readonly X509Certificate2 cert;
+        private readonly string dir;
+
+        public DeclarationWindowTests(TVANServerFixture tvan)
+        {
+            this.tvan = tvan;
+            cert = Certificate(MST);
+            foreach (string d in new[] { Path.Combine(tvan.Inbox, MST), Path.Combine(tvan.Outbox, MST) })
+                if (Directory.Exists(d)) Directory.Delete(d, true);
+            frmMain.MSTDoanhNghiep = MST;
+            frmMain.isFirstRun = false;
+            frmDeclaration.isTest = false;
+            frmDeclaration.isFastView = true;
+            frmDeclaration.TVANUrl = tvan.Url;
+            frmDeclaration.xmlDatabasePath = Application.StartupPath + @"\Data\" + MST + @"\ManageDatabase.xml";
+            frmDeclaration.filePDFpath = @"\Data\" + MST + @"\FilePDF\";
+            dir = Application.StartupPath + frmDeclaration.filePDFpath;
+            if (Directory.Exists(dir)) Directory.Delete(dir, true);
+            Directory.CreateDirectory(dir);
+            if (File.Exists(frmDeclaration.xmlDatabasePath)) File.Delete(frmDeclaration.xmlDatabasePath);
+            TVANClientXmlDBUtility.CreateDataXml(frmDeclaration.xmlDatabasePath);
+        }
+
+        [Fact]
+        public void P4_Open_ListsPendingAndCompletedDeclarations()
+        {
+            Record("1", "0", "0", "G1", "2025", "Q1");
+            Record("2", "1", "1", "G1", "2025", "Q2");
+            Record("3", "1", "2", "G1", "2025", "Q3");
+            Record("4", "0", "-3", "G1", "2025", "Q4");
+            using (Dialogs dialogs = new Dialogs())
+            using (frmDeclaration frm = Open(dialogs, null))
+            {
+                Assert.Equal(new[] { "1", "2" }, Ids(frm, "dtgDeclaration"));
+                Assert.Equal(new[] { "3" }, Ids(frm, "dtgDeclarationSend"));
+                Assert.Equal("Danh sách tờ khai trình ký (2)", ((GroupBox)Field(frm, "grbTKChuaNop")).Text);
+            }
+        }
+
+        [Fact]
+        public void P5_LayToKhai_FetchesQueuedDeclarationsOnce_AndShowsARefusedToken()
+        {
+            byte[] pdf = Pdf("to khai 1");
+            byte[] xlsx = Encoding.ASCII.GetBytes("PK xlsx");
+            Queue("a.pdf", pdf, "name=Tờ khai GTGT\ntype=842\nyear=2025\nperiod=Q1\nreference=R1");
+            Queue("b.xlsx", xlsx, "name=Phụ lục\ntype=842\nyear=2025\nperiod=Q1\nreference=R2");
+            using (Dialogs dialogs = new Dialogs())
+            using (frmDeclaration frm = Open(dialogs, cert))
+            {
+                DataGridView grid = (DataGridView)Field(frm, "dtgDeclaration");
+                List<TVANClientXmlDB_File> files = grid.Rows.Cast<DataGridViewRow>().Select(r => (TVANClientXmlDB_File)r.DataBoundItem).OrderBy(f => f.REF).ToList();
+                Assert.Equal(new[] { "R1", "R2" }, files.Select(f => f.REF));
+                Assert.Equal(pdf, File.ReadAllBytes(Application.StartupPath + files[0].filePath));
+                Assert.Equal(xlsx, File.ReadAllBytes(Application.StartupPath + files[1].filePath));
+                Assert.StartsWith(frmDeclaration.filePDFpath, files[1].filePath);
+                Assert.EndsWith(".xlsx", files[1].filePath);
+                Assert.True(File.Exists(Path.Combine(tvan.Inbox, MST, "delivered", "a.pdf")));
+                Assert.True(File.Exists(Path.Combine(tvan.Inbox, MST, "delivered", "b.xlsx")));
+
+                dialogs.Pick = cert;
+                ((Button)Field(frm, "btnLayTrinhky")).PerformClick();
+                Assert.Contains("Không có tờ khai trình ký", dialogs.Messages);
+                Assert.Equal(2, grid.Rows.Count);
+
+                dialogs.Pick = Certificate("KHONGCO");
+                ((Button)Field(frm, "btnLayTrinhky")).PerformClick();
+                Assert.Contains("Chứng thư số không có mã số thuế", dialogs.Messages);
+            }
+        }
+
+        [Fact]
+        public void P6_Xem_ShowsAFetchedPdfInTheViewer()
+        {
+            File.WriteAllBytes(dir + "a.pdf", Pdf("to khai 1"));
+            Record("1", "0", "0", "G1", "2025", "Q1", "a.pdf", "0");
+            using (Dialogs dialogs = new Dialogs())
+            using (frmDeclaration frm = Open(dialogs, null))
+            {
+                ((Button)Field(frm, "btnView")).PerformClick();
+                Assert.Contains("frmViewPdf: 1 trang", dialogs.Messages);
+            }
+        }
+
+        [Fact]
+        public void P6_Xem_XmlGoesToTheViewerOrNotice_ReplyThroughItsStylesheet_MissingFileSaysSo()
+        {
+            File.WriteAllText(dir + "tk.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><HSoThueDTu/>");
+            File.WriteAllText(dir + "tb.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><DATA><HEADER><TRAN_CODE>TBAO</TRAN_CODE><MSG_ID>1</MSG_ID></HEADER><BODY><NOI_DUNG>Chấp nhận tờ khai</NOI_DUNG></BODY></DATA>");
+            Record("1", "0", "0", "G1", "2025", "Q1", "tk.xml", "3");
+            Record("2", "0", "0", "G14", "2025", "Q1", "tb.xml", "3");
+            Record("3", "0", "0", "G1", "2025", "Q1", "gone.pdf", "0");
+            string viewer = Path.Combine(Path.GetTempPath(), "iTaxViewer-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(viewer);
+            File.Copy(Path.Combine(Application.StartupPath, "Update", "ETAXSIGNUpdater.exe"), Path.Combine(viewer, "iTaxViewer.exe"));
+            const string key = @"SOFTWARE\Classes\iTaxViewerFile\DefaultIcon";
+            try
+            {
+                using (Dialogs dialogs = new Dialogs())
+                using (frmDeclaration frm = Open(dialogs, null))
+                {
+                    DataGridView grid = (DataGridView)Field(frm, "dtgDeclaration");
+                    Button xem = (Button)Field(frm, "btnView");
+                    grid.Rows[0].Selected = true;
+                    xem.PerformClick();
+                    Assert.Contains("frmThongBaoCaiDatITaxViewer: Thông báo cài đặt iTaxViewer", dialogs.Messages);
+
+                    using (RegistryKey k = Registry.LocalMachine.CreateSubKey(key))
+                        k.SetValue("", Path.Combine(viewer, "iTaxViewer.exe") + ",0");
+                    xem.PerformClick();
+                    string log = Path.Combine(viewer, "iTaxViewer.log");
+                    for (int i = 0; i < 100 && !File.Exists(log); i++) System.Threading.Thread.Sleep(100);
+                    Assert.Contains("tk.xml", File.ReadAllText(log));
+
+                    grid.Rows[1].Selected = true;
+                    xem.PerformClick();
+                    Assert.Contains(dialogs.Messages, m => m.StartsWith("frmViewXml: Thông báo của cơ quan thuế") && m.Contains("BODY/NOI_DUNG\tChấp nhận tờ khai"));
+
+                    grid.Rows[2].Selected = true;
+                    xem.PerformClick();
+                    Assert.Equal("Không có file đính kèm", dialogs.Messages.Last());
+                }
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Classes\iTaxViewerFile", false);
+                Directory.Delete(viewer, true);
+            }
+        }
+
+        [Fact]
+        public void P8_GuiKetQua_ReturnsTickedSignedDeclarations_AndNothingWhenNoneTicked()
+        {
+            byte[] signed = Pdf("da ky");
+            File.WriteAllBytes(dir + "a.pdf", signed);
+            Record("1", "1", "1", "G1", "2025", "Q1", "a.pdf", "0");
+            using (Dialogs dialogs = new Dialogs())
+            using (frmDeclaration frm = Open(dialogs, null))
+            {
+                Button gui = (Button)Field(frm, "btnGuiketQua");
+                gui.PerformClick();
+                Assert.False(Directory.Exists(Path.Combine(tvan.Outbox, MST)));
+
+                ((DataGridView)Field(frm, "dtgDeclaration")).Rows[0].Cells[0].Value = true;
+                gui.PerformClick();
+                string[] sent = Directory.GetFiles(Path.Combine(tvan.Outbox, MST), "*.pdf");
+                Assert.Single(sent);
+                Assert.Equal(signed, File.ReadAllBytes(sent[0]));
+                XmlDocument envelope = new XmlDocument();
+                envelope.Load(sent[0].Replace(".pdf", ".envelope.xml"));
+                Assert.Equal("REF-1", envelope.SelectSingleNode("Envelope/Header/Subject/reference").InnerText);
+                Assert.True(File.Exists(sent[0].Replace(".pdf", ".confirmed")));
+                Assert.Equal("2", TVANClientXmlDBUtility.GetFileFromID(frmDeclaration.xmlDatabasePath, "1")._status);
+                Assert.Empty(Ids(frm, "dtgDeclaration"));
+                ((TabControl)Field(frm, "tabControl1")).SelectedIndex = 1;
+                Assert.Equal(new[] { "1" }, Ids(frm, "dtgDeclarationSend"));
+            }
+        }
+
+        [Fact]
+        public void P9_TuChoiKy_RefusesTickedDeclarationsAtTheService()
+        {
+            Queue("a.pdf", Pdf("to khai"), "reference=R1");
+            using (Dialogs dialogs = new Dialogs())
+            using (frmDeclaration frm = Open(dialogs, cert))
+            {
+                Button tuChoi = (Button)Field(frm, "btTuChoi");
+                tuChoi.PerformClick();
+                Assert.Contains("Bạn phải chọn các tờ khai từ chối ký.", dialogs.Messages);
+
+                DataGridView grid = (DataGridView)Field(frm, "dtgDeclaration");
+                string id = Ids(frm, "dtgDeclaration").Single();
+                grid.Rows[0].Cells[0].Value = true;
+                dialogs.Pick = cert;
+                tuChoi.PerformClick();
+                Assert.Contains("Đã từ chối ký các tờ khai được chọn", dialogs.Messages);
+                Assert.True(File.Exists(Path.Combine(tvan.Inbox, MST, "refused", "a.pdf")));
+                Assert.Equal("-3", TVANClientXmlDBUtility.GetFileFromID(frmDeclaration.xmlDatabasePath, id)._status);
+                Assert.Empty(Ids(frm, "dtgDeclaration"));
+            }
+        }
+
+        [Fact]
+        public void P10_LocToKhai_NarrowsTheCompletedListByYearPeriodAndType()
+        {
+            Record("1", "1", "2", "G1", "2025", "Q1");
+            Record("2", "1", "2", "G1", "2024", "Q1");
+            Record("3", "1", "2", "G1", "2025", "Q2");
+            Record("4", "1", "2", "G2", "2025", "Q1");
+            using (Dialogs dialogs = new Dialogs())
+            using (frmDeclaration frm = Open(dialogs, null))
+            {
+                Assert.Equal(new[] { "1", "2", "3", "4" }, Ids(frm, "dtgDeclarationSend").OrderBy(i => i));
+                ((ComboBox)Field(frm, "cmbNam")).SelectedItem = 2025;
+                ((ComboBox)Field(frm, "cmbKy")).SelectedItem = "Q1";
+                ((ComboBox)Field(frm, "cmbLoaiTK")).SelectedIndex = 1;
+                ((Button)Field(frm, "btLoc")).PerformClick();
+                Assert.Equal(new[] { "1" }, Ids(frm, "dtgDeclarationSend"));
+            }
+        }
+
+        [Fact]
+        public void P11_Chon_TicksAllThenNone_AndDongCloses()
+        {
+            Record("1", "0", "0", "G1", "2025", "Q1");
+            Record("2", "0", "0", "G1", "2025", "Q2");
+            using (Dialogs dialogs = new Dialogs())
+            using (frmDeclaration frm = Open(dialogs, null))
+            {
+                DataGridView grid = (DataGridView)Field(frm, "dtgDeclaration");
+                MethodInfo chon = frm.GetType().GetMethod("linkLabel1_LinkClicked", BindingFlags.Instance | BindingFlags.NonPublic);
+                chon.Invoke(frm, new object[] { null, null });
+                Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.True((bool)r.Cells[0].Value));
+                chon.Invoke(frm, new object[] { null, null });
+                Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.False((bool)r.Cells[0].Value));
+                ((Button)Field(frm, "btDong")).PerformClick();
+                Assert.True(frm.IsDisposed || !frm.Visible);
+            }
+        }
+
+        /// <summary>
+        /// Opens the window as the menu does; its load-time fetch picks pick (cancelled when null).
+        /// </summary>
+        static frmDeclaration Open(Dialogs dialogs, X509Certificate2 pick)
+        {
+            dialogs.Pick = pick;
+            frmDeclaration frm = new frmDeclaration();
+            frm.Show();
+            dialogs.Pick = null;
+            return frm;
+        }
+
+        /// <summary>
+        /// Adds a record the way GetTrinhKy stores a fetched declaration.
+        /// </summary>
+        static void Record(string id, string isSign, string status, string sendType, string year, string period, string file = "", string fileType = "0")
+        {
+            TVANClientXmlDB_File f = new TVANClientXmlDB_File();
+            f.id = id;
+            f.REF = "REF-" + id;
+            f.fileType = fileType;
+            f.filePath = frmDeclaration.filePDFpath + file;
+            f.sendType = sendType;
+            f.type = "842";
+            f.sendFunction = "";
+            f.name = "Tờ khai " + id;
+            f.year = year;
+            f.period = period;
+            f.ngayKeKhai = "01/01/2026 08:00:0" + id;
+            f._isSign = isSign;
+            f._status = status;
+            TVANClientXmlDBUtility.AppendFileToDataTraVeXML(frmDeclaration.xmlDatabasePath, f);
+        }
+
+        void Queue(string name, byte[] content, string info)
+        {
+            string d = Path.Combine(tvan.Inbox, MST);
+            Directory.CreateDirectory(d);
+            File.WriteAllBytes(Path.Combine(d, name), content);
+            File.WriteAllText(Path.Combine(d, name + ".info"), info);
+        }
+
+        static string[] Ids(frmDeclaration frm, string grid)
+        {
+            return ((DataGridView)Field(frm, grid)).Rows.Cast<DataGridViewRow>().Select(r => ((TVANClientXmlDB_File)r.DataBoundItem).id).ToArray();
+        }
+
+        static byte[] Pdf(string text)
+        {
+            MemoryStream ms = new MemoryStream();
+            iTextSharp.text.Document doc = new iTextSharp.text.Document();
+            iTextSharp.text.pdf.PdfWriter.GetInstance(doc, ms);
+            doc.Open();
+            doc.Add(new iTextSharp.text.Paragraph(text));
+            doc.Close();
+            return ms.ToArray();
+        }
+
+        /// <summary>
+        /// The test certificate whose subject holds "MST:" + mst (tests/make-test-cert.sh).
+        /// </summary>
+        static X509Certificate2 Certificate(string mst)
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "tests", "make-test-cert.sh"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
+            Process.Start(new ProcessStartInfo("bash", "\"" + Path.Combine(root, "tests", "make-test-cert.sh") + "\" " + mst) { UseShellExecute = false }).WaitForExit();
+            X509Store store = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+            store.Open(OpenFlags.ReadOnly);
+            X509Certificate2 c = store.Certificates.Cast<X509Certificate2>().First(x => x.Subject.Contains("MST:" + mst) && x.HasPrivateKey);
+            store.Close();
+            return c;
+        }
+
+        static object Field(object o, string name)
+        {
+            return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+        }
+
+        /// <summary>
+        /// Answers the windows the declaration window opens: the certificate pick (Pick, or cancel
+        /// when null), the message boxes (Yes), and closes every other window, keeping what each
+        /// showed in Messages.
+        /// </summary>
+        class Dialogs : IDisposable
+        {
+            public X509Certificate2 Pick;
+            public List<string> Messages = new List<string>();
+            private Timer timer = new Timer();
+
+            public Dialogs()
+            {
+                timer.Interval = 50;
+                timer.Tick += delegate
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (!f.Visible || !f.Modal) continue;
+                        if (f is frmDanhSachChuKySo)
+                        {
+                            ListView list = f.Controls.OfType<ListView>().Single();
+                            foreach (ListViewItem item in list.Items)
+                                item.Selected = Pick != null && ((X509Certificate2)item.Tag).SerialNumber == Pick.SerialNumber;
+                            (Pick != null ? f.AcceptButton : f.CancelButton).PerformClick();
+                            continue;
+                        }
+                        if (f is TSD.Util.frmMsgBox)
+                        {
+                            Messages.Add(((TSD.Util.frmMsgBox)f).Message);
+                            ((TSD.Util.frmMsgBox)f).ResultMessage = 6;
+                        }
+                        else if (f is TSD.Util.frmErrHandle)
+                            Messages.Add("frmErrHandle: " + ((TSD.Util.frmErrHandle)f).msgError + ": " + ((TSD.Util.frmErrHandle)f).ex);
+                        else if (f is frmViewPdf)
+                            Messages.Add("frmViewPdf: " + f.Controls[0].Controls.Count + " trang");
+                        else
+                            Messages.Add(f.GetType().Name + ": " + (f is frmViewXml ? f.Controls[0].Text : f.Text));
+                        f.Close();
+                    }
+                };
+                timer.Start();
+            }
+
+            public void Dispose()
+            {
+                timer.Dispose();
+            }
+        }
+    }
+}
