@@ -21,6 +21,10 @@ namespace LibraryExample
             failed += Run("L3 make the PDF of a declaration record", () => MakePdf.Run(startupPath));
             failed += Run("L6 make the TVAN registration forms 01 and 05 and read 05 back", () => HosoTVAN.Run(startupPath));
             failed += Run("L7 check an XML declaration against its schema", () => CheckXsd.Run(startupPath));
+            failed += Run("L4 make the Excel appendix of a declaration record", () => ExcelAppendix.Run(startupPath));
+            failed += Run("L5 fill, format, sign and save a workbook through Excel", () => ExcelInterop.Run(startupPath));
+            failed += Run("L1 import a declaration PDF made by HTKK", () => ImportHtkk.RunPdf(startupPath));
+            failed += Run("L2 import a declaration XML made by HTKK", () => ImportHtkk.RunXml(startupPath));
             // (later library jobs add their calls here)
 
             return failed;

@@ -48,10 +48,11 @@ namespace ObleRo.Tests
             return "<Cells>" + string.Concat(values.Select((v, i) => v == null ? "<Cell CellID=\"c_" + i + "\"/>" : "<Cell CellID=\"c_" + i + "\" Value=\"" + v + "\"/>")) + "</Cells>";
         }
 
-        void Body(string file, params string[] sections)
+        // header: the Header the import puts before the Body (its ngayKy, nguoiKy go to the footer).
+        void Body(string file, string header, params string[] sections)
         {
             File.WriteAllText(Path.Combine(dir, "Data", MST, "xml", file),
-                "<Envelope><Body>" + string.Concat(sections.Select(s => "<Section>" + s + "</Section>")) + "</Body></Envelope>", Encoding.UTF8);
+                "<Envelope>" + header + "<Body>" + string.Concat(sections.Select(s => "<Section>" + s + "</Section>")) + "</Body></Envelope>", Encoding.UTF8);
         }
 
         static string Text(SpreadsheetDocument doc, string reference)
@@ -78,11 +79,11 @@ namespace ObleRo.Tests
         [Fact]
         public void CreateFileXlsx_WritesTwoAppendixTypesWithTheirRowsAndFooter()
         {
-            Body("PL01_1_GTGT_122014_Import.xml",
+            Body("PL01_1_GTGT_122014_Import.xml", "",
                 Cells("", "01GTKT3/001", "AA/14P", "0000123", "15/12/2014", "Công ty Bình An", "0101234567", "Xi măng", "1500000.4", "150000", "") + Cells("1500000", "150000"),
                 Cells("0", "0"), Cells("0", "0"), Cells("0", "0"), Cells("0", "0"),
                 Cells("0", "1500000", "150000"));
-            Body("05B_BK_TNCN_2014_Import.xml",
+            Body("05B_BK_TNCN_2014_Import.xml", "<Header><FieldName>mst|kyKKhai|namKKhai|ngayKy|nguoiKy</FieldName><FieldValue>" + MST + "|12|2014|2015-02-10|Lê Văn Cường</FieldValue></Header>",
                 Cells("1", "Trần Thị Bình", "8012345678", "012345678", "0", "24000000", "0", "2400000", "0") + Cells("24000000", "0", "2400000", "0"));
 
             string filePath = "";
@@ -121,6 +122,8 @@ namespace ObleRo.Tests
                 Assert.Equal("2400000", Text(doc, "J23"));
                 Assert.Equal("NGƯỜI NỘP THUẾ hoặc", Text(doc, "H26"));
                 Assert.True(Merged(doc, "H26:K26"));
+                Assert.Equal("......., ngày 10 tháng 02 năm 2015", Text(doc, "H25"));
+                Assert.Equal("Lê Văn Cường", Text(doc, "H33"));
             }
         }
 
@@ -135,7 +138,7 @@ namespace ObleRo.Tests
             Assert.Contains("Không tìm thấy tệp dữ liệu", mess);
 
             // A Cell without Value stops the writer: its own catch must not turn into success.
-            Body("05B_BK_TNCN_2014_Import.xml", Cells("1", null, "8012345678") + Cells("0", "0", "0", "0"));
+            Body("05B_BK_TNCN_2014_Import.xml", "", Cells("1", null, "8012345678") + Cells("0", "0", "0", "0"));
             Assert.Equal("", Create("2", out mess));
             Assert.StartsWith("Lỗi tạo phụ lục 05B/BK-TNCN", mess);
             Assert.False(File.Exists(Path.Combine(dir, "Data", MST, "xml", "05B_BK_TNCN_2014_Import.xlsx")));
@@ -147,7 +150,7 @@ namespace ObleRo.Tests
         [Fact]
         public void CreateExcelFile_WritesNumbersInvariantUnderACommaCulture()
         {
-            Body("01_1_TTDB_122014_Import.xml",
+            Body("01_1_TTDB_122014_Import.xml", "",
                 Cells("AA/14P", "0000456", "10/12/2014", "Công ty Bia", "0101234567", "Bia lon", "100", "12,5", "3,25", "1250000,6"),
                 Cells("100", "12,5", "3,25", "1250000,6"));
             CultureInfo old = Thread.CurrentThread.CurrentCulture;

@@ -44,6 +44,12 @@ namespace ObleRo.Tests
             Directory.CreateDirectory(dir);
             if (File.Exists(frmDeclaration.xmlDatabasePath)) File.Delete(frmDeclaration.xmlDatabasePath);
             TVANClientXmlDBUtility.CreateDataXml(frmDeclaration.xmlDatabasePath);
+            // The program reads HtmFile beside its start folder, which is the test host's here.
+            Directory.CreateDirectory(Application.StartupPath + @"\HtmFile");
+            foreach (string f in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HtmFile")))
+                File.Copy(f, Path.Combine(Application.StartupPath, "HtmFile", Path.GetFileName(f)), true);
+            // and the list of declaration types is read again from there.
+            typeof(Microsoft.Xml.XMLGen.XmlSampleGenerator).GetField("danhSachToKhai", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         [Fact]
@@ -116,8 +122,12 @@ namespace ObleRo.Tests
             Record("3", "0", "0", "G1", "2025", "Q1", "gone.pdf", "0");
             string viewer = Path.Combine(Path.GetTempPath(), "iTaxViewer-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(viewer);
-            File.Copy(Path.Combine(Application.StartupPath, "Update", "ETAXSIGNUpdater.exe"), Path.Combine(viewer, "iTaxViewer.exe"));
+            File.Copy(Directory.GetFiles(Path.Combine(tvan.Root, "stubs", "Launcher", "bin"), "Launcher.exe", SearchOption.AllDirectories)[0], Path.Combine(viewer, "iTaxViewer.exe"));
             const string key = @"SOFTWARE\Classes\iTaxViewerFile\DefaultIcon";
+            object registered = null;
+            using (RegistryKey k = Registry.LocalMachine.OpenSubKey(key))
+                if (k != null) registered = k.GetValue("");
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Classes\iTaxViewerFile", false);
             try
             {
                 using (Dialogs dialogs = new Dialogs())
@@ -134,7 +144,7 @@ namespace ObleRo.Tests
                     xem.PerformClick();
                     string log = Path.Combine(viewer, "iTaxViewer.log");
                     for (int i = 0; i < 100 && !File.Exists(log); i++) System.Threading.Thread.Sleep(100);
-                    Assert.Contains("tk.xml", File.ReadAllText(log));
+                    Assert.Contains(frmDeclaration.filePDFpath + "tk.xml", File.ReadAllText(log));
 
                     grid.Rows[1].Selected = true;
                     xem.PerformClick();
@@ -148,6 +158,8 @@ namespace ObleRo.Tests
             finally
             {
                 Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Classes\iTaxViewerFile", false);
+                if (registered != null)
+                    using (RegistryKey k = Registry.LocalMachine.CreateSubKey(key)) k.SetValue("", registered);
                 Directory.Delete(viewer, true);
             }
         }
@@ -167,6 +179,7 @@ namespace ObleRo.Tests
 
                 ((DataGridView)Field(frm, "dtgDeclaration")).Rows[0].Cells[0].Value = true;
                 gui.PerformClick();
+                Assert.True(Directory.Exists(Path.Combine(tvan.Outbox, MST)), string.Join("|", dialogs.Messages));
                 string[] sent = Directory.GetFiles(Path.Combine(tvan.Outbox, MST), "*.pdf");
                 Assert.Single(sent);
                 Assert.Equal(signed, File.ReadAllBytes(sent[0]));

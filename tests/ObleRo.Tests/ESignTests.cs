@@ -23,8 +23,8 @@ namespace ObleRo.Tests
     /// </summary>
     public class ESignTests
     {
-        const string MST = "0123456787";
-        const string OtherMST = "0100100100";
+        const string MST = "0109999991";
+        const string OtherMST = "0108888882";
 
         [Fact]
         public void KyDienTu_SignsTickedPdfXlsxAndXmlInPlace()
@@ -73,6 +73,7 @@ namespace ObleRo.Tests
             XmlDocument ntdt = LoadXml(File.OpenRead(dir + "d.xml"));
             Assert.True(CheckSignature(ntdt, cert));
             Assert.NotNull(ntdt.SelectSingleNode("//DKY_NTHUE_NH/DKY_NTHUE/*[local-name()='Signature']"));
+            Directory.Delete(Path.Combine(Application.StartupPath, "Data", MST), true);
         }
 
         [Fact]
@@ -104,6 +105,7 @@ namespace ObleRo.Tests
                 Assert.Equal("0", TVANClientXmlDBUtility.GetFileFromID(frmDeclaration.xmlDatabasePath, "2")._isSign);
                 Assert.Equal("1", TVANClientXmlDBUtility.GetFileFromID(frmDeclaration.xmlDatabasePath, "1")._isSign);
             }
+            Directory.Delete(Path.Combine(Application.StartupPath, "Data", MST), true);
         }
 
         /// <summary>

@@ -1,9 +1,13 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
 using System.IO;
 using System.Text;
 using System.Xml;
+using BrileRa.XsdToXml;
 using ImportPDF;
+using Microsoft.Xml.XMLGen;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using ObleRo;
@@ -43,6 +47,18 @@ namespace ObleRo.Tests
                 + "<DiaChi>12 Lê Lợi</DiaChi><TinhThanh>Hà Nội</TinhThanh><MaChiCuc>10101</MaChiCuc>"
                 + "<TenChiCuc>Chi cục Thuế Quận Hoàn Kiếm</TenChiCuc></HeaderDN>", Encoding.UTF8);
             Assert.True(TVANClientXmlDBUtility.CreateDataXml(Db));
+            // DanhSachToKhai reads HtmFile\DanhSachToKhai.xml beside Application.StartupPath, which
+            // under the test host is the host's folder: fill it from the copy beside the tests.
+            FieldInfo list = typeof(XmlSampleGenerator).GetField("danhSachToKhai", BindingFlags.NonPublic | BindingFlags.Static);
+            if (list.GetValue(null) == null && !File.Exists(System.Windows.Forms.Application.StartupPath + "\\HtmFile\\DanhSachToKhai.xml"))
+            {
+                List<HSoThueDTu> l = new List<HSoThueDTu>();
+                XmlDocument ds = new XmlDocument();
+                ds.Load(startup + "\\HtmFile\\DanhSachToKhai.xml");
+                foreach (XmlNode n in ds.SelectNodes("DanhSachToKhai/ToKhai"))
+                    l.Add(new HSoThueDTu { maTKhai = n.Attributes["maTKhai"].Value, tenTKhai = n.Attributes["tenTKhai"].Value });
+                list.SetValue(null, l);
+            }
         }
 
         public void Dispose()
@@ -127,6 +143,68 @@ namespace ObleRo.Tests
             // The web call starts a fresh record file and returns what it imported.
             SortedList web = NewImport().ImportPDFHTKKForWeb(MakePdf("tb03web.pdf", TB03));
             Assert.Single(web);
+        }
+
+        [Fact]
+        public void ImportPdf_01TAIN_ComputesColumnsNamesResourcesAndTotals()
+        {
+            // Rows of 10 cells; the tax [6] is [2]*[5] when the unit tax [5] is set, else
+            // [2]*[3]*[4]/100; [8] = [6]-[7]; [9] is the name of the resource code [0].
+            string tain = "aa32506" + MST + "   032023" + "01/03/202331/03/20230000000"
+                + "<S01><S></S><S>II2 Đá~m3~100~50000~10~0~0~0~0~~VII2~kWh~1000~0~0~20~0~5000~0~</S>"
+                + "<S>~~~~~~~~~</S><S>~~~~~~~~~</S><S>~~Trần Thị Bình~20/04/2023~1~~~0~</S></S01>";
+            clsImportPDF imp = NewImport();
+            Assert.True(imp.ImportPDFHTKK(MakePdf("tain.pdf", tain)), imp.errorText);
+
+            XmlDocument db = new XmlDocument();
+            db.Load(Db);
+            XmlDocument body = new XmlDocument();
+            body.Load(startup + db.SelectSingleNode("//File[type='06']/xmlPath").InnerText);
+            XmlNodeList rows = body.SelectNodes("//Table[TableID='1']/Row/FieldValue");
+            Assert.Equal("II2|m3|100|50000|10|0|500000|0|500000|Đá, sỏi", rows[0].InnerText);
+            Assert.Equal("VII2|kWh|1000|0|0|20|20000|5000|15000|Nước thiên nhiên dùng cho sản xuất thủy điện", rows[1].InnerText);
+            // The declaration's totals close the last table.
+            string[] names = body.SelectSingleNode("//Table[TableID='3']/Row[last()]/FieldName").InnerText.Split('|');
+            string[] values = body.SelectSingleNode("//Table[TableID='3']/Row[last()]/FieldValue").InnerText.Split('|');
+            Assert.Equal("515000", values[Array.IndexOf(names, "tongThuePNop")]);
+            names = body.SelectSingleNode("//Table[TableID='81']/Row/FieldName").InnerText.Split('|');
+            values = body.SelectSingleNode("//Table[TableID='81']/Row/FieldValue").InnerText.Split('|');
+            Assert.Equal("[X] Tháng 03 năm 2023", values[Array.IndexOf(names, "kyKKhaiText")]);
+        }
+
+        [Fact]
+        public void ImportPdf_AgainReplacesTheUnsignedRecord_AndKeepsASignedOne()
+        {
+            Assert.True(NewImport().ImportPDFHTKK(MakePdf("a.pdf", TB03)));
+            Assert.True(NewImport().ImportPDFHTKK(MakePdf("b.pdf", TB03)));
+            XmlDocument db = new XmlDocument();
+            db.Load(Db);
+            XmlNodeList files = db.SelectNodes("//File[type='67']");
+            Assert.Equal(1, files.Count);
+            Assert.Equal("1", files[0].SelectSingleNode("lanKeKhai").InnerText);
+
+            // Once signed (status 2) it stays, under file names of its own, and the new import is
+            // the second filing.
+            files[0].SelectSingleNode("status").InnerText = "2";
+            db.Save(Db);
+            Assert.True(NewImport().ImportPDFHTKK(MakePdf("c.pdf", TB03)));
+            db.Load(Db);
+            files = db.SelectNodes("//File[type='67']");
+            Assert.Equal(2, files.Count);
+            Assert.EndsWith("1.xml", files[0].SelectSingleNode("xmlPath").InnerText);
+            Assert.Equal("2", files[1].SelectSingleNode("lanKeKhai").InnerText);
+        }
+
+        [Fact]
+        public void ImportPdf_RefusesOtherHtkkVersionsAndUnsupportedForms()
+        {
+            clsImportPDF imp = NewImport();
+            Assert.False(imp.ImportPDFHTKK(MakePdf("v320.pdf", TB03.Replace("aa32567", "aa32067"))));
+            Assert.StartsWith("Tờ khai của bạn được kết xuất từ phiên bản HTKK 3.2.0", imp.errorText);
+            imp = NewImport();
+            Assert.False(imp.ImportPDFHTKK(MakePdf("f99.pdf", TB03.Replace("aa32567", "aa32599"))));
+            Assert.StartsWith("Chức năng nhập tờ khai từ HTKK chưa hỗ trợ tờ khai này.", imp.errorText);
+            Assert.Empty(TVANClientXmlDBUtility.GetDataFromXML(Db, "", "", "", "", ""));
         }
 
         [Fact]

@@ -60,7 +60,7 @@ namespace ObleRo.Tests
     /// </summary>
     public class TVANServiceTests : IClassFixture<TVANServerFixture>
     {
-        const string MST = "0101234567";
+        const string MST = "0123456787";
         const string Pass = "TVAN_PASSWORD_PLACEHOLDER";
         private readonly TVANServerFixture tvan;
 
@@ -162,7 +162,7 @@ namespace ObleRo.Tests
 
         /// <summary>
         /// The signed token as btnLayTrinhky_Click and TuChoiKy make it, with the test certificate
-        /// "CN=CONG TY THU NGHIEM, UID=MST:0101234567" (Data/TVAN/signer.p12, password "test").
+        /// "CN=CONG TY THU NGHIEM, UID=MST:0123456787" (Data/TVAN/signer.p12, password "test").
         /// </summary>
         private byte[] Token()
         {

@@ -288,9 +288,10 @@ namespace ObleRo
                                 if (typeKey != null)
                                 {
                                     // The DefaultIcon value has the form "viewer.exe,0". The text
-                                    // before the comma is the program path.
+                                    // before the comma is the program path. The file path goes
+                                    // quoted, as one argument.
                                     string strPathSql = typeKey.GetValue("").ToString().Split(',')[0];
-                                    System.Diagnostics.Process.Start(strPathSql, filePath);
+                                    System.Diagnostics.Process.Start(strPathSql, "\"" + filePath + "\"");
                                 }
 
                                 else

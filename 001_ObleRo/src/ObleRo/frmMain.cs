@@ -203,7 +203,7 @@ namespace ObleRo
             if (FormIsOpened(frm.Name)) return;
             frm.MdiParent = this;
             frmDec = frm;
-            frm.Show(this);
+            frm.Show();
         }
 
         /// <summary>

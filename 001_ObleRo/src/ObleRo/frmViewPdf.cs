@@ -14,6 +14,8 @@ namespace ObleRo
     public class frmViewPdf : Form
     {
         private FlowLayoutPanel pnlTrang;
+        private Panel pnlDuoi;
+        private Button btDong;
 
         public frmViewPdf(string path)
         {
@@ -31,6 +33,8 @@ namespace ObleRo
         private void InitializeComponent()
         {
             this.pnlTrang = new System.Windows.Forms.FlowLayoutPanel();
+            this.pnlDuoi = new System.Windows.Forms.Panel();
+            this.btDong = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
             // pnlTrang
@@ -42,10 +46,28 @@ namespace ObleRo
             this.pnlTrang.Name = "pnlTrang";
             this.pnlTrang.WrapContents = false;
             // 
+            // pnlDuoi
+            // 
+            this.pnlDuoi.Controls.Add(this.btDong);
+            this.pnlDuoi.Dock = System.Windows.Forms.DockStyle.Bottom;
+            this.pnlDuoi.Name = "pnlDuoi";
+            this.pnlDuoi.Size = new System.Drawing.Size(880, 36);
+            // 
+            // btDong
+            // 
+            this.btDong.Anchor = System.Windows.Forms.AnchorStyles.Right;
+            this.btDong.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.btDong.Location = new System.Drawing.Point(787, 6);
+            this.btDong.Name = "btDong";
+            this.btDong.Size = new System.Drawing.Size(85, 25);
+            this.btDong.Text = "Đón&g";
+            // 
             // frmViewPdf
             // 
             this.ClientSize = new System.Drawing.Size(880, 680);
             this.Controls.Add(this.pnlTrang);
+            this.Controls.Add(this.pnlDuoi);
+            this.CancelButton = this.btDong;
             this.Name = "frmViewPdf";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Xem tờ khai";
@@ -61,7 +83,10 @@ namespace ObleRo
             Directory.CreateDirectory(thuMuc);
             try
             {
-                ProcessStartInfo si = new ProcessStartInfo("pdftoppm", "-r 100 -png \"" + path + "\" \"" + Path.Combine(thuMuc, "trang") + "\"");
+                // pdftoppm reads a copy in the temporary folder, a path it can take as it is.
+                File.Copy(path, Path.Combine(thuMuc, "tokhai.pdf"));
+                ProcessStartInfo si = new ProcessStartInfo("pdftoppm", "-r 100 -png tokhai.pdf trang");
+                si.WorkingDirectory = thuMuc;
                 si.UseShellExecute = false;
                 si.CreateNoWindow = true;
                 si.RedirectStandardError = true;

@@ -17,6 +17,8 @@ namespace ObleRo
     public class frmViewXml : Form
     {
         private TextBox txtNoiDung;
+        private Panel pnlDuoi;
+        private Button btDong;
 
         public frmViewXml(string path)
         {
@@ -28,6 +30,8 @@ namespace ObleRo
         private void InitializeComponent()
         {
             this.txtNoiDung = new System.Windows.Forms.TextBox();
+            this.pnlDuoi = new System.Windows.Forms.Panel();
+            this.btDong = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
             // txtNoiDung
@@ -40,10 +44,28 @@ namespace ObleRo
             this.txtNoiDung.ScrollBars = System.Windows.Forms.ScrollBars.Both;
             this.txtNoiDung.WordWrap = false;
             // 
+            // pnlDuoi
+            // 
+            this.pnlDuoi.Controls.Add(this.btDong);
+            this.pnlDuoi.Dock = System.Windows.Forms.DockStyle.Bottom;
+            this.pnlDuoi.Name = "pnlDuoi";
+            this.pnlDuoi.Size = new System.Drawing.Size(880, 36);
+            // 
+            // btDong
+            // 
+            this.btDong.Anchor = System.Windows.Forms.AnchorStyles.Right;
+            this.btDong.DialogResult = System.Windows.Forms.DialogResult.Cancel;
+            this.btDong.Location = new System.Drawing.Point(787, 6);
+            this.btDong.Name = "btDong";
+            this.btDong.Size = new System.Drawing.Size(85, 25);
+            this.btDong.Text = "Đón&g";
+            // 
             // frmViewXml
             // 
             this.ClientSize = new System.Drawing.Size(880, 600);
             this.Controls.Add(this.txtNoiDung);
+            this.Controls.Add(this.pnlDuoi);
+            this.CancelButton = this.btDong;
             this.Name = "frmViewXml";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Xem tờ khai";

@@ -72,8 +72,9 @@ namespace CreateExcel
                 Directory.CreateDirectory((StartupPath + sFile).Substring(0, (StartupPath + sFile).LastIndexOfAny(new[] { '\\', '/' })));
 
                 sLastColumn = nodePhuLuc.Attributes["cotCuoi"].Value;
-                sNgayKy = GetText(nodeFile, "ngayKeKhai");
-                sNguoiKy = GetText(nodeFile, "userCreate");
+                // Ngày ký, người ký: từ Header của dữ liệu (như phần nhập ghi), không có thì từ bản ghi
+                sNgayKy = GetHeaderValue(oXml, "ngayKy", GetText(nodeFile, "ngayKeKhai"));
+                sNguoiKy = GetHeaderValue(oXml, "nguoiKy", GetText(nodeFile, "userCreate"));
                 strError = "";
                 // Số trong ô số được ghi dạng bất biến (dấu chấm thập phân) với mọi thiết lập vùng của máy
                 Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
@@ -142,6 +143,13 @@ namespace CreateExcel
         {
             XmlNode n = node.SelectSingleNode(name);
             return n == null ? "" : n.InnerText.Trim();
+        }
+
+        private static string GetHeaderValue(XmlDocument oXml, string name, string defaultValue)
+        {
+            int i = Array.IndexOf(GetText(oXml.DocumentElement, "Header/FieldName").Split('|'), name);
+            string[] arrValue = GetText(oXml.DocumentElement, "Header/FieldValue").Split('|');
+            return i >= 0 && i < arrValue.Length && arrValue[i].Trim().Length > 0 ? arrValue[i].Trim() : defaultValue;
         }
 
         /// <summary>Mẫu phụ lục có mã (ví dụ "PL01-1/GTGT", hay "PL01_1_GTGT" trong tên tệp) nằm trong text; null khi không có.</summary>

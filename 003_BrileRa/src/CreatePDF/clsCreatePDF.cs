@@ -24,9 +24,10 @@ namespace CreatePDF
     public class clsCreatePDF
     {
         /// <summary>
-        /// The most characters one PDF417 barcode carries.
+        /// The most characters one PDF417 barcode carries (300 fit even when every one takes three
+        /// UTF-8 bytes).
         /// </summary>
-        public static int maxBarCodeLength = 400;
+        public static int maxBarCodeLength = 300;
 
         public bool KhaiThu;
         public string sPathDatabase;
@@ -171,7 +172,12 @@ namespace CreatePDF
             }
             style.LoadTagStyle("body", "size", "10");
             foreach (IElement element in HtmlWorker.ParseToList(new StringReader(html), style))
+            {
+                // A table would otherwise start over the last line of the text before it.
+                if (element is PdfPTable)
+                    ((PdfPTable)element).SpacingBefore = 6f;
                 document.Add(element);
+            }
         }
 
         private static string FillFields(string html, XmlNode node, bool byPosition)
@@ -199,16 +205,12 @@ namespace CreatePDF
         /// </summary>
         private static string RegisterFont()
         {
-            string[] folders = { "/usr/share/fonts/truetype/dejavu", Environment.GetFolderPath(Environment.SpecialFolder.Fonts) };
-            string[][] files = { new string[] { "DejaVuSans.ttf", "DejaVuSans-Bold.ttf" }, new string[] { "arial.ttf", "arialbd.ttf" } };
-            for (int i = 0; i < folders.Length; i++)
+            string[] fonts = { "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), "arial.ttf") };
+            foreach (string sPath in fonts)
             {
-                string sPath = Path.Combine(folders[i], files[i][0]);
                 if (!File.Exists(sPath))
                     continue;
                 FontFactory.Register(sPath, "font_unicode");
-                if (File.Exists(Path.Combine(folders[i], files[i][1])))
-                    FontFactory.Register(Path.Combine(folders[i], files[i][1]), "font_unicode_bold");
                 return "font_unicode";
             }
             return null;

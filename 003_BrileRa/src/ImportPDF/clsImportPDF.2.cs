@@ -45,6 +45,7 @@ namespace ImportPDF
             iTextSharp.text.Document pdfDoc = new iTextSharp.text.Document();
             clsCreatePDF allClass = new clsCreatePDF();
             iTextSharp.text.pdf.PdfWriter pdfWriter = null;
+            FileStream pdfStream = null;
             try
             {
                 sPathDatabase = StartupPath + DataFolderName + Key_MADN.Trim() + "\\ManageDatabase.xml";
@@ -678,7 +679,8 @@ namespace ImportPDF
                 // failure therefore leaves the entry in place.
                 this.AddNodeFileToDatabase(nDbFile, maKyToKhai2D.Substring(2, 4));
 
-                pdfWriter = iTextSharp.text.pdf.PdfWriter.GetInstance(pdfDoc, new FileStream(exPDFPath, FileMode.Create));
+                pdfStream = new FileStream(exPDFPath, FileMode.Create);
+                pdfWriter = iTextSharp.text.pdf.PdfWriter.GetInstance(pdfDoc, pdfStream);
 
                 barCodes = new List<clsCreatePDF.PDFBarCodeValue>();
                 // CreateToKhaiPDF fills barCodes and may set errorText. The images are placed only
@@ -690,6 +692,9 @@ namespace ImportPDF
                 // The document is closed first, so the file is complete before AddImage opens it
                 // again by path.
                 if (pdfDoc.IsOpen()) pdfDoc.Close();
+                // The writer leaves the file stream open, so it is closed here before AddImage
+                // opens the file again.
+                pdfStream.Close();
                 
                 if (errorText.Length == 0)
                 {

@@ -120,7 +120,6 @@ namespace ImportPDF
                     + Key_QuanHuyenDaiLy + "|" + Key_TinhThanhDaiLy + "|" + Key_DienThoaiDaiLy + "|" + Key_FaxDaLy + "|" + Key_EmailDaiLy + "|"
                     + Key_HopDongDaLy + "|" + Key_NgayHDDaiLy + "||";
                 sFieldValueChungTK = sFieldValueChungTK.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
-                dbFile = new DBNodeFile();
                 return true;
             }
             catch (Exception)
