@@ -19,12 +19,12 @@ namespace ObleRo.Tests
     /// P4-P6, P8-P11: the declaration window ("Tờ khai trình ký") against the TVAN stand-in, with
     /// a test certificate of the tax code in the current user's store.
     /// </summary>
-    public class DeclarationWindowTests : IClassFixture<TVANServerFixture>
+    public class DeclarationWindowTests : IClassFixture<TVANServerFixture>, IDisposable
     {
         const string MST = "0105555555";
         private readonly TVANServerFixture tvan;
         private readonly X509Certificate2 cert;
-        private readonly string dir;
+        private readonly string dir, run;
 
         public DeclarationWindowTests(TVANServerFixture tvan)
         {
@@ -37,12 +37,12 @@ namespace ObleRo.Tests
             frmDeclaration.isTest = false;
             frmDeclaration.isFastView = true;
             frmDeclaration.TVANUrl = tvan.Url;
-            frmDeclaration.xmlDatabasePath = Application.StartupPath + @"\Data\" + MST + @"\ManageDatabase.xml";
-            frmDeclaration.filePDFpath = @"\Data\" + MST + @"\FilePDF\";
+            // The company's folder as frmLogin sets it, under a folder of this run's own.
+            run = @"\Data\run-" + Guid.NewGuid().ToString("N");
+            frmDeclaration.xmlDatabasePath = Application.StartupPath + run + @"\" + MST + @"\ManageDatabase.xml";
+            frmDeclaration.filePDFpath = run + @"\" + MST + @"\FilePDF\";
             dir = Application.StartupPath + frmDeclaration.filePDFpath;
-            if (Directory.Exists(dir)) Directory.Delete(dir, true);
             Directory.CreateDirectory(dir);
-            if (File.Exists(frmDeclaration.xmlDatabasePath)) File.Delete(frmDeclaration.xmlDatabasePath);
             TVANClientXmlDBUtility.CreateDataXml(frmDeclaration.xmlDatabasePath);
             // The program reads HtmFile beside its start folder, which is the test host's here.
             Directory.CreateDirectory(Application.StartupPath + @"\HtmFile");
@@ -50,6 +50,11 @@ namespace ObleRo.Tests
                 File.Copy(f, Path.Combine(Application.StartupPath, "HtmFile", Path.GetFileName(f)), true);
             // and the list of declaration types is read again from there.
             typeof(Microsoft.Xml.XMLGen.XmlSampleGenerator).GetField("danhSachToKhai", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Application.StartupPath + run, true);
         }
 
         [Fact]
