@@ -56,7 +56,7 @@ namespace ObleRo.Tests
                 XmlDocument ds = new XmlDocument();
                 ds.Load(startup + "\\HtmFile\\DanhSachToKhai.xml");
                 foreach (XmlNode n in ds.SelectNodes("DanhSachToKhai/ToKhai"))
-                    l.Add(new HSoThueDTu { maTKhai = n.Attributes["maTKhai"].Value, tenTKhai = n.Attributes["tenTKhai"].Value });
+                    l.Add(new HSoThueDTu { maTKhai = n.Attributes["maTKhai"].Value, tenTKhai = n.Attributes["tenTKhai"].Value, xslName = n.Attributes["xslName"].Value });
                 list.SetValue(null, l);
             }
         }
