@@ -37,6 +37,12 @@ namespace ObleRo.Tests
             frmDeclaration.isTest = false;
             frmDeclaration.isFastView = true;
             frmDeclaration.TVANUrl = tvan.Url;
+            // Under the test host, Mono's System.Web (first used by TVANService) puts in a
+            // configuration system that finds no appSettings, which TaoMsg reads; ObleRo.exe reads
+            // them from its .config. The client one is put back.
+            FieldInfo system = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            if (system != null && system.GetValue(null).GetType().Name != "ClientConfigurationSystem")
+                system.SetValue(null, Activator.CreateInstance(typeof(System.Configuration.ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
             // The company's folder as frmLogin sets it, under a folder of this run's own.
             run = @"\Data\run-" + Guid.NewGuid().ToString("N");
             frmDeclaration.xmlDatabasePath = Application.StartupPath + run + @"\" + MST + @"\ManageDatabase.xml";

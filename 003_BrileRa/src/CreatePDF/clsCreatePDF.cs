@@ -156,9 +156,10 @@ namespace CreatePDF
                         sb.Append(FillFields(sRow, nRow, false));
                     html = html.Substring(0, iBegin) + sb.ToString() + html.Substring(iEnd + sEnd.Length);
                 }
-                else if (nRows.Count > 0)
+                else
                 {
-                    html = FillFields(html, nRows[0], false);
+                    foreach (XmlNode nRow in nRows)
+                        html = FillFields(html, nRow, false);
                 }
             }
             html = Regex.Replace(html, @"\$[A-Za-z0-9_\-]+\$", "");
