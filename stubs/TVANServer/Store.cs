@@ -57,6 +57,16 @@ namespace TVANServer
             Directory.CreateDirectory(outbox);
         }
 
+        /// <summary>
+        /// The TVAN account of a tax code: the password in &lt;inbox&gt;/&lt;MST&gt;/account when there is
+        /// one, else any password that is not empty.
+        /// </summary>
+        public bool AccountValid(string mst, string pass)
+        {
+            string file = Path.Combine(inbox, mst, "account");
+            return !string.IsNullOrEmpty(pass) && (!File.Exists(file) || File.ReadAllText(file).Trim() == pass);
+        }
+
         private static readonly string[] Extensions = { ".pdf", ".xlsx", ".docx", ".xml" };
 
         private IEnumerable<Declaration> List(string mst, string sub)

@@ -90,13 +90,13 @@ namespace TVANServer
         /// </summary>
         public string SendMsgWithType(string msg, string serial, string pass, string file, int function, int type)
         {
-            if (string.IsNullOrEmpty(pass))
-                return Reply(";103", "", "Tài khoản đăng nhập không hợp lệ");
             try
             {
                 XElement env = XElement.Parse(msg);
                 string messageId = env.Element("Header").Element("Reference").Element("messageId").Value.Trim();
                 string mst = env.Element("Header").Element("From").Element("identity").Value.Trim();
+                if (!store.AccountValid(mst, pass))
+                    return Reply(";103", mst, "Tài khoản đăng nhập không hợp lệ");
                 XElement attached = env.Descendants("AttachedFile").FirstOrDefault();
                 string fileType = attached == null ? "" : attached.Element("fileType").Value.Trim();
                 byte[] content = DeCompress(file);

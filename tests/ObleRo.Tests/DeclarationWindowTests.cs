@@ -124,13 +124,15 @@ namespace ObleRo.Tests
         }
 
         [Fact]
-        public void P6_Xem_XmlGoesToTheViewerOrNotice_ReplyThroughItsStylesheet_MissingFileSaysSo()
+        public void P6_Xem_XmlGoesToTheViewerOrNotice_ReplyThroughItsStylesheetOr999Variant_MissingFileSaysSo()
         {
             File.WriteAllText(dir + "tk.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><HSoThueDTu/>");
             File.WriteAllText(dir + "tb.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><DATA><HEADER><TRAN_CODE>TBAO</TRAN_CODE><MSG_ID>1</MSG_ID></HEADER><BODY><NOI_DUNG>Chấp nhận tờ khai</NOI_DUNG></BODY></DATA>");
             Record("1", "0", "0", "G1", "2025", "Q1", "tk.xml", "3");
             Record("2", "0", "0", "G14", "2025", "Q1", "tb.xml", "3");
             Record("3", "0", "0", "G1", "2025", "Q1", "gone.pdf", "0");
+            File.WriteAllText(dir + "loi.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><DATA><HEADER><TRAN_CODE>TBAO</TRAN_CODE><MSG_ID>999</MSG_ID></HEADER><BODY><LOI>Sai mã số thuế</LOI></BODY></DATA>");
+            Record("4", "0", "0", "G15", "2025", "Q1", "loi.xml", "3");
             string viewer = Path.Combine(Path.GetTempPath(), "iTaxViewer-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(viewer);
             File.Copy(Directory.GetFiles(Path.Combine(tvan.Root, "stubs", "Launcher", "bin"), "Launcher.exe", SearchOption.AllDirectories)[0], Path.Combine(viewer, "iTaxViewer.exe"));
@@ -164,6 +166,10 @@ namespace ObleRo.Tests
                     grid.Rows[2].Selected = true;
                     xem.PerformClick();
                     Assert.Equal("Không có file đính kèm", dialogs.Messages.Last());
+
+                    grid.Rows[3].Selected = true;
+                    xem.PerformClick();
+                    Assert.StartsWith("frmViewXml: Thông báo lỗi", dialogs.Messages.Last());
                 }
             }
             finally
@@ -187,6 +193,15 @@ namespace ObleRo.Tests
                 Button gui = (Button)Field(frm, "btnGuiketQua");
                 gui.PerformClick();
                 Assert.False(Directory.Exists(Path.Combine(tvan.Outbox, MST)));
+
+                ((DataGridView)Field(frm, "dtgDeclaration")).Rows[0].Cells[0].Value = true;
+                // An account that the service refuses asks for the account, and sends nothing.
+                Directory.CreateDirectory(Path.Combine(tvan.Inbox, MST));
+                File.WriteAllText(Path.Combine(tvan.Inbox, MST, "account"), "mat khau khac");
+                gui.PerformClick();
+                Assert.Contains(dialogs.Messages, m => m.StartsWith("frmNhapTaiKhoan"));
+                Assert.False(Directory.Exists(Path.Combine(tvan.Outbox, MST)));
+                File.Delete(Path.Combine(tvan.Inbox, MST, "account"));
 
                 ((DataGridView)Field(frm, "dtgDeclaration")).Rows[0].Cells[0].Value = true;
                 gui.PerformClick();
