@@ -8,7 +8,7 @@ namespace ObleRo
     /// </summary>
     public class frmThongBaoCaiDatITaxViewer : Form
     {
-        private Label lbThongBao;
+        protected Label lbThongBao;
         private Button btDong;
 
         public frmThongBaoCaiDatITaxViewer()
