@@ -317,10 +317,7 @@ namespace ObleRo.Tests
             public UpdateSite(string www)
             {
                 this.www = www;
-                TcpListener l = new TcpListener(IPAddress.Loopback, 0);
-                l.Start();
-                int port = ((IPEndPoint)l.LocalEndpoint).Port;
-                l.Stop();
+                int port = FreePort();
                 string proj = Path.Combine(Root(), "stubs", "UpdateSite");
                 using (Process build = Process.Start(new ProcessStartInfo("dotnet", "build \"" + proj + "\" -nologo -v q") { UseShellExecute = false }))
                     Assert.True(build.WaitForExit(300000) && build.ExitCode == 0);
@@ -338,10 +335,25 @@ namespace ObleRo.Tests
                 WebRequest.DefaultWebProxy = WebRequest.GetSystemWebProxy();
             }
 
+            /// <summary>
+            /// Stops the site. The proxy address moves to another free port, where nothing
+            /// answers: Mono may hang on a kept-alive connection to the killed server.
+            /// </summary>
             public void Stop()
             {
                 if (!server.HasExited) server.Kill();
                 server.WaitForExit(10000);
+                Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + FreePort());
+                WebRequest.DefaultWebProxy = WebRequest.GetSystemWebProxy();
+            }
+
+            static int FreePort()
+            {
+                TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+                l.Start();
+                int port = ((IPEndPoint)l.LocalEndpoint).Port;
+                l.Stop();
+                return port;
             }
 
             public void Dispose()
