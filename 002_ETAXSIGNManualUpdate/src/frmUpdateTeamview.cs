@@ -12,7 +12,6 @@ namespace ETAXSIGNManualUpdate
             Load += new EventHandler(frmSYS_UpdateOnline_Load);
             Shown += new EventHandler(frmSYS_UpdateOnline_Shown);
             myApp = new TSD.Util.clsMyApp();
-            myApp.AppStartupPath = Application.StartupPath;
             InitializeComponent();
         }
 

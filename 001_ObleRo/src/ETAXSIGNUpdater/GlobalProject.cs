@@ -13,9 +13,7 @@ namespace ETAXSIGNUpdater
 
         public static void RegWriteRegistry(RegistryHive hive, string key, string name, string value)
         {
-            using (RegistryKey baseKey = RegistryKey.OpenBaseKey(hive, RegistryView.Default))
-            using (RegistryKey k = baseKey.CreateSubKey(@"SOFTWARE\" + key))
-                k.SetValue(name, value);
+            new TSD.Util.clsMyApp().RegWriteRegistry(hive, key, name, value);
         }
 
         /// <summary>
