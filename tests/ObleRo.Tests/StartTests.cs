@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -9,7 +10,7 @@ using Xunit;
 namespace ObleRo.Tests
 {
     /// <summary>
-    /// P2: logging in by tax code, as frmMain's KhoiTao runs it.
+    /// P2: logging in by tax code, as frmMain's KhoiTao runs it; P11: quitting at the first login.
     /// </summary>
     public class StartTests
     {
@@ -44,6 +45,39 @@ namespace ObleRo.Tests
             doc.Load(db);
             Assert.NotNull(doc.SelectSingleNode("/Envelope/Database/Years"));
             Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void P11_QuitAtTheFirstLogin_EndsTheProgramWithNoErrorBox()
+        {
+            // ObleRo.exe runs as a child under mono, driven through X as a user clicks: "Đóng" (Alt+G)
+            // in "Đăng nhập", then "Có" (after "Không") in "Thông báo". An error box would keep it open.
+            string reg = Path.Combine(Path.GetTempPath(), "oblero-reg-" + Guid.NewGuid().ToString("N"));
+            using (Process p = UpdateHelpTests.StartObleRo(reg))
+            {
+                Assert.True(Xdotool("search --sync --name \"ng nh\""));
+                for (int i = 0; i < 10 && !Xdotool("search --name \"ng b\""); i++)
+                {
+                    Xdotool("key alt+g");
+                    System.Threading.Thread.Sleep(1000);
+                }
+                Xdotool("key Tab space");
+                bool ended = p.WaitForExit(20000);
+                if (!ended) p.Kill();
+                Assert.True(ended);
+                Assert.Equal(0, p.ExitCode);
+            }
+            if (Directory.Exists(reg)) Directory.Delete(reg, true);
+        }
+
+        static bool Xdotool(string args)
+        {
+            using (Process x = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                x.StandardOutput.ReadToEnd();
+                if (!x.WaitForExit(60000)) x.Kill();
+                return x.HasExited && x.ExitCode == 0;
+            }
         }
 
         internal static object Field(object o, string name)

@@ -268,7 +268,7 @@ namespace ObleRo.Tests
             foreach (string f in files) File.Delete(Path.Combine(Upd, f));
         }
 
-        static Process StartObleRo(string registry)
+        internal static Process StartObleRo(string registry)
         {
             ProcessStartInfo si = new ProcessStartInfo("mono", "\"" + Path.Combine(Prog, "ObleRo.exe") + "\"");
             si.UseShellExecute = false;

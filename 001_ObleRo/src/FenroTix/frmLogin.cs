@@ -90,10 +90,9 @@ namespace FenroTix
                 f.ShowDialog();
                 if (f.ResultMessage == 6)
                 {
-                    // Cleared before Exit, so the FormClosing that Exit raises on this form passes
-                    // without a second prompt.
-                    isClose = false;
-                    System.Windows.Forms.Application.Exit();
+                    // Ends the process at once: Application.Exit inside this modal login would let
+                    // frmMain's KhoiTao and Program.Main go on with the disposed main window.
+                    System.Environment.Exit(0);
                 }
                 else
                     return false;
