@@ -1,7 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using CreatePDF;
 using Xunit;
 
@@ -26,9 +26,10 @@ namespace ObleRo.Tests
             foreach (string f in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HtmFile"), "*.htm"))
                 File.Copy(f, Path.Combine(root, "HtmFile", Path.GetFileName(f)));
             File.WriteAllText(Path.Combine(root, "Data", MST, "ManageDatabase.xml"),
-                "<?xml version=\"1.0\" encoding=\"utf-8\"?><Envelope><Database><totalFile>2</totalFile><Years value=\"2015\">" +
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?><Envelope><Database><totalFile>3</totalFile><Years value=\"2015\">" +
                 "<File><id>1</id><year>2015</year><xmlName>01_PHXD012015_Import.xml</xmlName><xmlPath>\\Data\\" + MST + "\\XML\\2015\\01_PHXD012015_Import.xml</xmlPath><pathHTM>\\HtmFile\\01_PHXD.htm</pathHTM><typeIn>0</typeIn><filePath></filePath></File>" +
                 "<File><id>2</id><year>2015</year><xmlName>gone.xml</xmlName><xmlPath>\\Data\\" + MST + "\\XML\\2015\\gone.xml</xmlPath><pathHTM>\\HtmFile\\01_PHXD.htm</pathHTM><typeIn>0</typeIn><filePath></filePath></File>" +
+                "<File><id>3</id><year>2015</year><xmlName>rows.xml</xmlName><xmlPath>\\Data\\" + MST + "\\XML\\2015\\rows.xml</xmlPath><pathHTM>\\HtmFile\\Rows.htm</pathHTM><typeIn>0</typeIn><filePath></filePath></File>" +
                 "</Years></Database></Envelope>");
             File.WriteAllText(Path.Combine(folder, "01_PHXD012015_Import.xml"),
                 "<Envelope xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance'><BarCode>" + BarCode + "</BarCode><DataToPDF>" +
@@ -91,39 +92,21 @@ namespace ObleRo.Tests
         }
 
         [Fact]
-        public void Barcode_IsCutIntoPiecesOverThePages_AndReadsBackInOrder()
+        public void CreateFilePDF_BodyFillingItsLastPageExactly_BarcodeReadsBackWhole()
         {
-            string xml = Path.Combine(root, "Data", MST, "XML", "2015", "01_PHXD012015_Import.xml");
-            // One page already holds a form; this form takes pages 2 and 3.
-            List<clsCreatePDF.PDFBarCodeValue> barCodes = new List<clsCreatePDF.PDFBarCodeValue> { new clsCreatePDF.PDFBarCodeValue { Page = 1 } };
-            clsCreatePDF.CreateBarcode(xml, 40, 2, ref barCodes);
-
-            Assert.Equal(new[] { 1, 2, 3 }, barCodes.ConvertAll(b => b.Page).ToArray());
-            string joined = "";
-            foreach (clsCreatePDF.PDFBarCodeValue b in barCodes)
-                foreach (string v in b.Values)
-                {
-                    Assert.True(v.Length <= 40);
-                    joined += v;
-                }
-            Assert.Equal(BarCode, joined);
-            Assert.NotEmpty(barCodes[2].Values);
-
-            string pdf = Path.Combine(root, "three.pdf");
-            iTextSharp.text.Document doc = new iTextSharp.text.Document();
-            using (FileStream fs = new FileStream(pdf, FileMode.Create))
-            {
-                iTextSharp.text.pdf.PdfWriter.GetInstance(doc, fs);
-                doc.Open();
-                for (int i = 1; i <= 3; i++)
-                {
-                    if (i > 1) doc.NewPage();
-                    doc.Add(new iTextSharp.text.Paragraph("page " + i));
-                }
-                doc.Close();
-            }
-            clsCreatePDF.AddImage(pdf, barCodes);
-            Assert.Equal(BarCode, new ImportPDF.clsImportPDF().ReadPdfFile(pdf));
+            // 39 one-line rows fill the first page exactly: the writer then stands on a second
+            // page that is never written.
+            StringBuilder rows = new StringBuilder();
+            for (int i = 1; i <= 39; i++)
+                rows.Append("<Row><FieldName>c</FieldName><FieldValue>dong " + i + "</FieldValue></Row>");
+            File.WriteAllText(Path.Combine(root, "HtmFile", "Rows.htm"), "<p>$t$</p>$BEGIN_1$<p>$c$</p>$END_1$");
+            File.WriteAllText(Path.Combine(root, "Data", MST, "XML", "2015", "rows.xml"),
+                "<Envelope><BarCode>" + BarCode + "</BarCode><DataToPDF><Header><FieldName>t</FieldName><FieldValue>x</FieldValue></Header>" +
+                "<Fields><ToKhai><Tables><Table><TableID>1</TableID>" + rows + "</Table></Tables></ToKhai></Fields></DataToPDF></Envelope>");
+            string filePath = "";
+            Assert.Equal("", NewCreatePDF().CreateFilePDF("3", ref filePath));
+            Assert.Equal(1, new iTextSharp.text.pdf.PdfReader(root + filePath).NumberOfPages);
+            Assert.Equal(BarCode, new ImportPDF.clsImportPDF().ReadPdfFile(root + filePath));
         }
     }
 }

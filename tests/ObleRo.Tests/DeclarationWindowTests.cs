@@ -54,13 +54,12 @@ namespace ObleRo.Tests
             Directory.CreateDirectory(Application.StartupPath + @"\HtmFile");
             foreach (string f in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HtmFile")))
                 File.Copy(f, Path.Combine(Application.StartupPath, "HtmFile", Path.GetFileName(f)), true);
-            // and the list of declaration types is read again from there.
-            typeof(Microsoft.Xml.XMLGen.XmlSampleGenerator).GetField("danhSachToKhai", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         public void Dispose()
         {
             Directory.Delete(Application.StartupPath + run, true);
+            Directory.Delete(Application.StartupPath + @"\HtmFile", true);
         }
 
         [Fact]

@@ -1,13 +1,9 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.Reflection;
 using System.IO;
 using System.Text;
 using System.Xml;
-using BrileRa.XsdToXml;
 using ImportPDF;
-using Microsoft.Xml.XMLGen;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 using ObleRo;
@@ -47,18 +43,6 @@ namespace ObleRo.Tests
                 + "<DiaChi>12 Lê Lợi</DiaChi><TinhThanh>Hà Nội</TinhThanh><MaChiCuc>10101</MaChiCuc>"
                 + "<TenChiCuc>Chi cục Thuế Quận Hoàn Kiếm</TenChiCuc></HeaderDN>", Encoding.UTF8);
             Assert.True(TVANClientXmlDBUtility.CreateDataXml(Db));
-            // DanhSachToKhai reads HtmFile\DanhSachToKhai.xml beside Application.StartupPath, which
-            // under the test host is the host's folder: fill it from the copy beside the tests.
-            FieldInfo list = typeof(XmlSampleGenerator).GetField("danhSachToKhai", BindingFlags.NonPublic | BindingFlags.Static);
-            if (list.GetValue(null) == null && !File.Exists(System.Windows.Forms.Application.StartupPath + "\\HtmFile\\DanhSachToKhai.xml"))
-            {
-                List<HSoThueDTu> l = new List<HSoThueDTu>();
-                XmlDocument ds = new XmlDocument();
-                ds.Load(startup + "\\HtmFile\\DanhSachToKhai.xml");
-                foreach (XmlNode n in ds.SelectNodes("DanhSachToKhai/ToKhai"))
-                    l.Add(new HSoThueDTu { maTKhai = n.Attributes["maTKhai"].Value, tenTKhai = n.Attributes["tenTKhai"].Value, xslName = n.Attributes["xslName"].Value });
-                list.SetValue(null, l);
-            }
         }
 
         public void Dispose()

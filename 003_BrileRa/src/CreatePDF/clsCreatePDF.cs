@@ -84,9 +84,12 @@ namespace CreatePDF
                 html = joinContentFileHTML(html, ngang ? "" : getContentFileHTML(sHtmFolder + "Header.htm"), "$HEADER$");
                 html = joinContentFileHTML(html, ngang ? getContentFileHTML(sHtmFolder + "Header_800.htm") : "", "$HEADER_800$");
                 AddFielDocPDF(document, writer, xmlPath, html);
+                // Ends the last page; the writer is then on a new page, which is written only if
+                // something goes on it.
+                document.NewPage();
 
                 List<PDFBarCodeValue> barCodes = new List<PDFBarCodeValue>();
-                CreateBarcode(xmlPath, maxBarCodeLength, writer.PageNumber, ref barCodes);
+                CreateBarcode(xmlPath, maxBarCodeLength, writer.PageNumber - 1, ref barCodes);
                 document.Close();
                 stream.Close();
                 AddImage(sPDFPath, barCodes);

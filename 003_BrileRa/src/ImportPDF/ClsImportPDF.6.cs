@@ -2024,9 +2024,11 @@ namespace ImportPDF
 						converPDF.AddFielDocPDF(document, writer,
 							objPDF[iDup].PathFileXML,
 							htmlCode);
-						// The page argument is the writer's page number minus the barcodes already
-						// made, so each barcode is numbered against the pages added since.
-						CreatePDF.clsCreatePDF.CreateBarcode(objPDF[iDup].PathFileXML, CreatePDF.clsCreatePDF.maxBarCodeLength, writer.PageNumber - barCodes.Count, ref barCodes);
+						// The form's last page is ended first; the page argument is then the pages
+						// written minus the barcodes already made, so each barcode is numbered against
+						// the pages added since.
+						document.NewPage();
+						CreatePDF.clsCreatePDF.CreateBarcode(objPDF[iDup].PathFileXML, CreatePDF.clsCreatePDF.maxBarCodeLength, writer.PageNumber - 1 - barCodes.Count, ref barCodes);
 					}
 				}
 			}

@@ -190,7 +190,7 @@ namespace ImportPDF
                 // count must be a whole number or the import fails in the outer catch.
                 fileObj.id = (Convert.ToInt32(oXmlDatabase.SelectSingleNode("Envelope/Database/totalFile").InnerText.ToString()) + 1).ToString();
                 fileObj.idParent = "";
-                HSoThueDTu oToKhai = XmlSampleGenerator.DanhSachToKhai.Find(x => x.maTKhai == maTK);
+                HSoThueDTu oToKhai = XmlSampleGenerator.GetDanhSachToKhai(StartupPath).Find(x => x.maTKhai == maTK);
 
                 // A declaration code missing from the known list only shows a message box, even
                 // for web callers, and the import goes on with no name set on the record.

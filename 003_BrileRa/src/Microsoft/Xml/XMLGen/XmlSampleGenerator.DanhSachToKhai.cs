@@ -9,33 +9,41 @@ namespace Microsoft.Xml.XMLGen
     public partial class XmlSampleGenerator
     {
         private static List<HSoThueDTu> danhSachToKhai = null;
+        private static string danhSachToKhaiFolder = null;
         /// <summary>
-        /// The declaration types known to the program, read once from HtmFile\DanhSachToKhai.xml
-        /// beside the program: one ToKhai element per type with the attributes maTKhai, tenTKhai and
-        /// xslName.
+        /// The declaration types known to the program, from HtmFile\DanhSachToKhai.xml beside the
+        /// program.
         /// </summary>
         public static List<HSoThueDTu> DanhSachToKhai
         {
-            get
+            get { return GetDanhSachToKhai(Application.StartupPath); }
+        }
+
+        /// <summary>
+        /// The declaration types of HtmFile\DanhSachToKhai.xml under startupPath (the program's
+        /// folder, or the StartupPath a caller of the library sets): one ToKhai element per type
+        /// with the attributes maTKhai, tenTKhai and xslName. Read once, and again for another folder.
+        /// </summary>
+        public static List<HSoThueDTu> GetDanhSachToKhai(string startupPath)
+        {
+            if (danhSachToKhaiFolder != startupPath)
             {
-                if (danhSachToKhai == null)
+                List<HSoThueDTu> list = new List<HSoThueDTu>();
+                XmlDocument doc = new XmlDocument();
+                doc.Load(startupPath + "\\HtmFile\\DanhSachToKhai.xml");
+                foreach (XmlNode n in doc.SelectNodes("DanhSachToKhai/ToKhai"))
                 {
-                    List<HSoThueDTu> list = new List<HSoThueDTu>();
-                    XmlDocument doc = new XmlDocument();
-                    doc.Load(Application.StartupPath + "\\HtmFile\\DanhSachToKhai.xml");
-                    foreach (XmlNode n in doc.SelectNodes("DanhSachToKhai/ToKhai"))
+                    list.Add(new HSoThueDTu()
                     {
-                        list.Add(new HSoThueDTu()
-                        {
-                            maTKhai = n.Attributes["maTKhai"].Value,
-                            tenTKhai = n.Attributes["tenTKhai"].Value,
-                            xslName = n.Attributes["xslName"].Value
-                        });
-                    }
-                    danhSachToKhai = list;
+                        maTKhai = n.Attributes["maTKhai"].Value,
+                        tenTKhai = n.Attributes["tenTKhai"].Value,
+                        xslName = n.Attributes["xslName"].Value
+                    });
                 }
-                return danhSachToKhai;
+                danhSachToKhai = list;
+                danhSachToKhaiFolder = startupPath;
             }
+            return danhSachToKhai;
         }
     }
 }
