@@ -25,7 +25,6 @@ namespace LibraryExample
             failed += Run("L5 fill, format, sign and save a workbook through Excel", () => ExcelInterop.Run(startupPath));
             failed += Run("L1 import a declaration PDF made by HTKK", () => ImportHtkk.RunPdf(startupPath));
             failed += Run("L2 import a declaration XML made by HTKK", () => ImportHtkk.RunXml(startupPath));
-            // (later library jobs add their calls here)
 
             return failed;
         }

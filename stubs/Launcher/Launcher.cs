@@ -1,7 +1,9 @@
 // Stand-in for the outside programs that ObleRo starts by file name and that are not on this
 // machine: the maker's auto-updater (Update\ETAXSIGNUpdater.exe), the downloaded update
-// (Update\ETAXSIGNUpdateAuto.exe, Update\ETAXSIGNUpdate.exe) and TeamViewer QuickSupport
-// (Update\TeamViewerQS.exe). It does none of their work: it only records that it was started.
+// (Update\ETAXSIGNUpdateAuto.exe, Update\ETAXSIGNUpdate.exe), TeamViewer QuickSupport
+// (Update\TeamViewerQS.exe) and the tax authority's viewer iTaxViewer (./start copies it to
+// Update\iTaxViewer.exe and registers it). It does none of their work: it only records that it was
+// started.
 using System;
 using System.IO;
 using System.Reflection;

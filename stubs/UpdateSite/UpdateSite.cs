@@ -3,7 +3,7 @@
 // a request for http://<host>/<path> gets <folder>/<host>/<path>, or 404 when there is no such file.
 // The program reaches it through http_proxy=http://127.0.0.1:<port> (Mono's WebClient honours it),
 // so the request line carries the whole address: "GET http://update.example/etaxsign/... HTTP/1.1".
-// usage: mono UpdateSite.exe <port> <folder>
+// usage: dotnet UpdateSite.dll <port> <folder>   (a net10.0 program, as ./start runs it)
 using System;
 using System.IO;
 using System.Net;

@@ -18,7 +18,7 @@ namespace ObleRo.Tests
     public class CreateExcelTests : IDisposable
     {
         const string MST = "0100231226";
-        readonly string dir = Path.Combine(Path.GetTempPath(), "h9excel_" + Guid.NewGuid().ToString("N"));
+        readonly string dir = Path.Combine(Path.GetTempPath(), "oblero-excel-" + Guid.NewGuid().ToString("N"));
         string Db { get { return dir + @"\Data\" + MST + @"\ManageDatabase.xml"; } }
 
         public CreateExcelTests()

@@ -15,7 +15,7 @@ namespace ObleRo.Tests
     {
         const string MST = "0100231226";
         const string BarCode = "aa320150100231226   012015000000000000000000000000000<S01><S>~</S><S>1000~500~0~3000~1500~0~3000000~750000~0~3750000~0~0~0</S><S>~Nguyễn Văn An~~20/02/2015~1~0~0</S></S01>";
-        readonly string root = Path.Combine(Path.GetTempPath(), "h7pdf_" + Guid.NewGuid().ToString("N"));
+        readonly string root = Path.Combine(Path.GetTempPath(), "oblero-pdf-" + Guid.NewGuid().ToString("N"));
 
         public CreatePdfTests()
         {

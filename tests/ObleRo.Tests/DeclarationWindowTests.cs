@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -16,8 +18,49 @@ using Xunit;
 namespace ObleRo.Tests
 {
     /// <summary>
-    /// P4-P6, P8-P11: the declaration window ("Tờ khai trình ký") against the TVAN stand-in, with
-    /// a test certificate of the tax code in the current user's store.
+    /// Starts stubs/TVANServer (built by the test project) on a free loopback port with its own
+    /// inbox and outbox folders, and stops it at the end.
+    /// </summary>
+    public class TVANServerFixture : IDisposable
+    {
+        public string Url, Inbox, Outbox, Root;
+        private readonly string dir;
+        private readonly Process server;
+
+        public TVANServerFixture()
+        {
+            Root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(Root, "stubs", "TVANServer"))) Root = Path.GetDirectoryName(Root.TrimEnd('/'));
+            string dll = Directory.GetFiles(Path.Combine(Root, "stubs", "TVANServer", "bin"), "TVANServer.dll", SearchOption.AllDirectories)
+                .OrderByDescending(File.GetLastWriteTimeUtc).First();
+            dir = Path.Combine(Path.GetTempPath(), "oblero-tvan-" + Guid.NewGuid().ToString("N"));
+            Inbox = Path.Combine(dir, "inbox");
+            Outbox = Path.Combine(dir, "outbox");
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            server = Process.Start(new ProcessStartInfo("dotnet", string.Format("\"{0}\" --port {1} --inbox \"{2}\" --outbox \"{3}\"", dll, port, Inbox, Outbox)) { UseShellExecute = false });
+            Url = "http://127.0.0.1:" + port + "/TVANService.asmx";
+            for (int i = 0; i < 300; i++)
+            {
+                try { new TcpClient("127.0.0.1", port).Close(); return; }
+                catch (SocketException) { System.Threading.Thread.Sleep(100); }
+            }
+        }
+
+        public void Dispose()
+        {
+            server.Kill();
+            server.WaitForExit();
+            Directory.Delete(dir, true);
+        }
+    }
+
+    /// <summary>
+    /// P3: the TVAN settings window (frmCauHinh); P4-P6, P8-P11: the declaration window ("Tờ khai
+    /// trình ký"); against the TVAN stand-in, with a test certificate of the tax code in the
+    /// current user's store.
     /// </summary>
     public class DeclarationWindowTests : IClassFixture<TVANServerFixture>, IDisposable
     {
@@ -60,6 +103,40 @@ namespace ObleRo.Tests
         {
             Directory.Delete(Application.StartupPath + run, true);
             Directory.Delete(Application.StartupPath + @"\HtmFile", true);
+        }
+
+        [Fact]
+        public void P3_KiemTra_SavesTheAddressAndReachesTheServiceThere_OrSaysItCannot()
+        {
+            string config = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None).FilePath;
+            byte[] saved = File.ReadAllBytes(config);
+            TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            string nowhere = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port + "/TVANService.asmx";
+            l.Stop();
+            // Program.Main makes myApp before any window.
+            frmDeclaration.myApp = new TSD.Util.clsMyApp();
+            try
+            {
+                using (Dialogs dialogs = new Dialogs())
+                using (FenroTix.frmCauHinh frm = new FenroTix.frmCauHinh())
+                {
+                    frm.Show();
+                    ((TextBox)Field(frm, "txtTVANServiceUrl")).Text = tvan.Url;
+                    ((Button)Field(frm, "btKiemTraService")).PerformClick();
+                    Assert.Equal(new[] { "Kết nối TVAN thành công" }, dialogs.Messages);
+                    Assert.Contains("<value>" + tvan.Url + "</value>", File.ReadAllText(config));
+
+                    dialogs.Messages.Clear();
+                    ((TextBox)Field(frm, "txtTVANServiceUrl")).Text = nowhere;
+                    ((Button)Field(frm, "btKiemTraService")).PerformClick();
+                    Assert.StartsWith("frmErrHandle: Không kết nối được TVAN Service", Assert.Single(dialogs.Messages));
+                }
+            }
+            finally
+            {
+                File.WriteAllBytes(config, saved);
+            }
         }
 
         [Fact]

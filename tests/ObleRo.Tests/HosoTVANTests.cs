@@ -15,7 +15,7 @@ namespace ObleRo.Tests
         // A self-signed test certificate (CN=Cong ty Thu nghiem, O=ACME, C=VN), public part only.
         const string CertDer = "MIICTjCCAbegAwIBAgIUdJyrscJEU1zScW7/imFxnezmEsUwDQYJKoZIhvcNAQELBQAwOTEbMBkGA1UEAwwSQ29uZyB0eSBUaHUgbmdoaWVtMQ0wCwYDVQQKDARBQ01FMQswCQYDVQQGEwJWTjAeFw0yNjEyMTQwNTU5MzlaFw00NjEyMDkwNTU5MzlaMDkxGzAZBgNVBAMMEkNvbmcgdHkgVGh1IG5naGllbTENMAsGA1UECgwEQUNNRTELMAkGA1UEBhMCVk4wgZ8wDQYJKoZIhvcNAQEBBQADgY0AMIGJAoGBANbeJ38RxVovS5FYSKXigVCpUOJM7iEYnp/gkH7u1t/q0BLfa1MplP42hC4SKl4IUSZDH3LZVE4las6SKjnqbPw5aS89UE6UuhbhP1H5u/lg2ZOP7AogjcaimS9Mh78bEyv4QHvFPGfu5JPXN0JRCp++UFOXZ66Yy6yLYo9VHm6jAgMBAAGjUzBRMB0GA1UdDgQWBBQRtqXk/OaqGReBDHc8X5seF/ZcTzAfBgNVHSMEGDAWgBQRtqXk/OaqGReBDHc8X5seF/ZcTzAPBgNVHRMBAf8EBTADAQH/MA0GCSqGSIb3DQEBCwUAA4GBAAU+kT+Fhu1t5PXECFnrMjaUQNRfIrsgwHIVSQg4xELFO8fYaLUm72fvPp8tc+YwKNEF7n/uJWLRKZyZU1TuWNvW8jhfGCTMd3+V6Uq1agvYqemQDT4bbQweesvhpgaZoP4nPyZZNDy2gjIQ6LQ44uGk7y7pydm1s5nf0cIObfvV";
 
-        readonly string dir = Path.Combine(Path.GetTempPath(), "h10tvan_" + Guid.NewGuid().ToString("N"));
+        readonly string dir = Path.Combine(Path.GetTempPath(), "oblero-registration-" + Guid.NewGuid().ToString("N"));
         readonly X509Certificate2 cert = new X509Certificate2(Convert.FromBase64String(CertDer));
 
         public HosoTVANTests()

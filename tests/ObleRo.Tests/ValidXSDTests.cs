@@ -19,7 +19,7 @@ namespace ObleRo.Tests
  </xs:sequence></xs:complexType></xs:element>
 </xs:schema>";
 
-        readonly string dir = Path.Combine(Path.GetTempPath(), "h10xsd_" + Guid.NewGuid().ToString("N"));
+        readonly string dir = Path.Combine(Path.GetTempPath(), "oblero-xsd-" + Guid.NewGuid().ToString("N"));
 
         public ValidXSDTests() { Directory.CreateDirectory(dir); File.WriteAllText(Path.Combine(dir, "tk.xsd"), Xsd); }
         public void Dispose() { Directory.Delete(dir, true); }
