@@ -19,7 +19,7 @@ namespace ETAXSIGNManualUpdate
         private DateTime NewDateUpdate;
         private TSD.Util.clsMyApp myApp;
         private const long TEAMVIEW_UPDATE_DOWNLOAD_FILE_SIZE = 3500L;
-        private const string TEAMVIEW_URL_DOWNLOAD = "http://downloads.example/TeamViewerQS.exe";
+        private const string TEAMVIEW_URL_DOWNLOAD = "https://downloads.example/TeamViewerQS.exe";
         public const string TEAMVIEW_UPDATE_DOWNLOAD_FILE_COMPLETE = "TeamViewerQS.exe";
         private const string TEAMVIEW_UPDATE_DOWNLOAD_FILE_TEMP = "TeamViewerQSTempt.exe";
 
@@ -75,7 +75,7 @@ namespace ETAXSIGNManualUpdate
             string sTempt;
             bool isOpenFile = false;
             int cur_file_no = 0;
-            long hOpen;
+            long hOpen = 0L;
             long hFile = default;
             bool isOpenURL;
             long cur_file_length = 0;
@@ -106,7 +106,7 @@ namespace ETAXSIGNManualUpdate
                 string sChunk = Microsoft.VisualBasic.Strings.Space(4096);
                 do
                 {
-                    isOpenURL = mdUpdateOnline.InternetReadFile(hFile, ref sChunk, sChunk.Length, cur_file_length) != 0;
+                    isOpenURL = mdUpdateOnline.InternetReadFile(hFile, ref sChunk, sChunk.Length, ref cur_file_length) != 0;
                     if (!isOpenURL) lDownlFinished = true;
                     if (cur_file_length == 0L | !isOpenURL)
                         break;
@@ -117,23 +117,30 @@ namespace ETAXSIGNManualUpdate
                         ProgressBar1.Value = checked((int)Math.Round(ProgressBar1.Value + 4.1d));
                 }
                 while (true);
+                Microsoft.VisualBasic.FileSystem.FileClose(cur_file_no);
+                isOpenFile = false;
 
                 if (!lDownlFinished)
                 {
                     if (Microsoft.VisualBasic.FileIO.FileSystem.FileExists(myApp.AppStartupPath + @"\Update\ETAXSIGNUpdate.exe"))
                         Microsoft.VisualBasic.FileSystem.Kill(myApp.AppStartupPath + @"\Update\ETAXSIGNUpdate.exe");
                     Microsoft.VisualBasic.FileIO.FileSystem.CopyFile(sTempt, myApp.AppStartupPath + @"\Update\ETAXSIGNUpdate.exe");
-                    myApp.RegWriteRegistry((Microsoft.Win32.RegistryHive)Microsoft.VisualBasic.CompilerServices.Conversions.ToInteger(myApp.APP_NAME), "ECUSVAR", "DateDownloadOnline", Microsoft.VisualBasic.Strings.Format(NewDateUpdate, "dd/MM/yyyy"));
+                    myApp.RegWriteRegistry(Microsoft.Win32.RegistryHive.LocalMachine, "ECUSVAR", "DateDownloadOnline", Microsoft.VisualBasic.Strings.Format(NewDateUpdate, "dd/MM/yyyy"));
                 }
             }
             catch (Exception ex)
             {
                 Exception ex2 = ex;
                 fso = null;
+            }
+            finally
+            {
                 if (isOpenFile)
                     Microsoft.VisualBasic.FileSystem.FileClose(cur_file_no);
                 if (hFile != 0L)
                     mdUpdateOnline.InternetCloseHandle(hFile);
+                if (hOpen != 0L)
+                    mdUpdateOnline.InternetCloseHandle(hOpen);
             }
         }
 
@@ -144,24 +151,26 @@ namespace ETAXSIGNManualUpdate
             bool DownStatus = false;
             try
             {
-                var wc = new System.Net.WebClient();
-                var reader = new StreamReader(wc.OpenRead(RemoteUri));
-                string currentStatus = reader.ReadToEnd();
-                reader.Close();
-                if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(currentStatus, "", false) != 0)
+                using (var wc = new System.Net.WebClient())
                 {
-                    s = Microsoft.VisualBasic.Strings.Split(currentStatus, "|");
-                    if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(s[0], Application.ProductVersion, false) > 0)
+                    string currentStatus;
+                    using (var reader = new StreamReader(wc.OpenRead(RemoteUri)))
+                        currentStatus = reader.ReadToEnd();
+                    if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(currentStatus, "", false) != 0)
                     {
-                        wc.DownloadFile(RemoteUri, Application.StartupPath + @"\Update\TeamViewerQS.exe");
-                        DownStatus = true;
+                        s = Microsoft.VisualBasic.Strings.Split(currentStatus, "|");
+                        if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(s[0], Application.ProductVersion, false) > 0)
+                        {
+                            wc.DownloadFile(RemoteUri, Application.StartupPath + @"\Update\TeamViewerQS.exe");
+                            DownStatus = true;
+                        }
                     }
                 }
             }
             catch (Exception ex)
             {
                 Exception ex2 = ex;
-                DownStatus = true;
+                DownStatus = false;
                 try
                 {
                     ErrorLog.ErrHandle(ex, "CopyURLFile");

@@ -14,7 +14,7 @@ namespace ETAXSIGNManualUpdate
         public static extern long InternetOpenUrl(long hInternetSession, [MarshalAs(UnmanagedType.VBByRefStr)] ref string sUrl, [MarshalAs(UnmanagedType.VBByRefStr)] ref string sHeaders, long lHeadersLength, long lFlags, long lContext);
 
         [DllImport("wininet.dll", CharSet = CharSet.Ansi)]
-        public static extern int InternetReadFile(long hFile, [MarshalAs(UnmanagedType.VBByRefStr)] ref string sBuffer, long lNumBytesToRead, long lNumberOfBytesRead);
+        public static extern int InternetReadFile(long hFile, [MarshalAs(UnmanagedType.VBByRefStr)] ref string sBuffer, long lNumBytesToRead, ref long lNumberOfBytesRead);
 
         [DllImport("wininet.dll")]
         public static extern short InternetCloseHandle(long hInet);

@@ -4,8 +4,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Windows.Forms;
 using ETAXSIGNManualUpdate;
@@ -100,8 +102,11 @@ namespace ObleRo.Tests
                     AppDomain.CurrentDomain.ExecuteAssembly(Launcher);
                     File.Delete(Path.ChangeExtension(Launcher, ".log"));
                 }
-                using (new UpdateSite(www))
+                using (UpdateSite site = new UpdateSite(www))
+                {
                     Assert.Empty(Menu("trợGiúpQuaTeamViewerToolStripMenuItem_Click", f => Call(f, "btnCapNhat_Click")));
+                    Assert.Contains("GET https://downloads.example/TeamViewerQS.exe -> 200 OK", site.Log);
+                }
                 Assert.Equal(1, LogLines("TeamViewerQS"));
 
                 string[] dialogs = Menu("trợGiúpQuaTeamViewerToolStripMenuItem_Click", null);
@@ -306,11 +311,13 @@ namespace ObleRo.Tests
 
         /// <summary>
         /// stubs/UpdateSite on a free port of 127.0.0.1 serving the folder www (taken away after),
-        /// with http_proxy pointing at it as ./start sets it.
+        /// with http_proxy pointing at it as ./start sets it, and its certificate trusted for https
+        /// as ./start trusts it.
         /// </summary>
         class UpdateSite : IDisposable
         {
             private Process server;
+            public readonly List<string> Log = new List<string>();
             private string proxy = Environment.GetEnvironmentVariable("http_proxy");
             private string www;
 
@@ -326,11 +333,13 @@ namespace ObleRo.Tests
                 si.RedirectStandardOutput = true;
                 ManualResetEvent ready = new ManualResetEvent(false);
                 server = new Process { StartInfo = si };
-                server.OutputDataReceived += (s, e) => { if (e.Data != null && e.Data.StartsWith("UpdateSite:")) ready.Set(); };
+                server.OutputDataReceived += (s, e) => { if (e.Data != null) lock (Log) Log.Add(e.Data); if (e.Data != null && e.Data.StartsWith("UpdateSite:")) ready.Set(); };
                 server.Start();
                 server.BeginOutputReadLine();
                 if (!ready.WaitOne(60000)) Stop();
                 Assert.False(server.HasExited);
+                string site = new X509Certificate2(Path.Combine(www, "site.cer")).GetCertHashString();
+                ServicePointManager.ServerCertificateValidationCallback = (s, c, chain, errors) => errors == SslPolicyErrors.None || c.GetCertHashString() == site;
                 Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
                 WebRequest.DefaultWebProxy = WebRequest.GetSystemWebProxy();
             }
@@ -361,6 +370,7 @@ namespace ObleRo.Tests
                 Stop();
                 server.Dispose();
                 Directory.Delete(www, true);
+                ServicePointManager.ServerCertificateValidationCallback = null;
                 Environment.SetEnvironmentVariable("http_proxy", proxy);
                 WebRequest.DefaultWebProxy = WebRequest.GetSystemWebProxy();
             }
