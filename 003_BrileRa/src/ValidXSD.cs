@@ -50,9 +50,15 @@ public class ValidXSD
             filePath, settings);
 
         // Parse the file. 
-        while (reader.Read()) ;
-        // When parsing throws, this line is not reached and the reader stays open.
-        reader.Close();
+        try
+        {
+            while (reader.Read()) ;
+        }
+        finally
+        {
+            // Closed also when parsing throws, so the file is not left locked.
+            reader.Close();
+        }
         reader = null;
     }
 }

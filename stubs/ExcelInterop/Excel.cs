@@ -255,12 +255,18 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>Every cell of the sheet.</summary>
         public Range Cells { get { return new Range(this, 1, 1, 1048576, 16384); } }
 
-        /// <summary>"B5", "A1:C4", or the two corners as two addresses.</summary>
+        /// <summary>"B5", "A1:C4", or the two corners as two addresses; also whole columns ("B:B"),
+        /// which here reach down to the last row holding a cell (Excel: all 1048576 rows).</summary>
         public Range get_Range(object Cell1, object Cell2)
         {
             string[] a = ((string)Cell1).Split(':');
             string b = Cell2 as string ?? a[a.Length - 1];
             int r1, c1, r2, c2;
+            if (a.Length == 2 && b == a[1] && a.All(x => x.Length > 0 && x.All(char.IsLetter)))
+            {
+                c1 = ColumnOf(a[0]); c2 = ColumnOf(a[1]);
+                return new Range(this, 1, Math.Min(c1, c2), cells.Count == 0 ? 1 : (int)(cells.Keys.Max() >> 16), Math.Max(c1, c2));
+            }
             ParseAddress(a[0], out r1, out c1);
             ParseAddress(b, out r2, out c2);
             return new Range(this, Math.Min(r1, r2), Math.Min(c1, c2), Math.Max(r1, r2), Math.Max(c1, c2));

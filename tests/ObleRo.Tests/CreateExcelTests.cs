@@ -169,6 +169,30 @@ namespace ObleRo.Tests
         }
 
         [Fact]
+        public void CreateExcelFile_01_1_TTDB_KeepsABlankAmountAsTextAndPutsALoneTotalsRowUnderTheHeader()
+        {
+            string mess, filePath;
+            Body("01_1_TTDB_122014_Import.xml", "",
+                Cells("AA/14P", "0000456", "10/12/2014", "Công ty Bia", "0101234567", "Bia lon", "100", "", "3,25", "1250000,6"),
+                Cells("100", "", "3,25", "1250000,6"));
+            filePath = Create("3", out mess);
+            Assert.Equal("", mess);
+            using (SpreadsheetDocument doc = SpreadsheetDocument.Open(dir + filePath.Replace('\\', '/'), false))
+                Assert.Equal("", Text(doc, "J17"));
+
+            // Only the totals section: its row is the first table row, the header stays.
+            Body("01_1_TTDB_122014_Import.xml", "", Cells("100", "12,5", "3,25", "1250000,6"));
+            filePath = Create("3", out mess);
+            Assert.Equal("", mess);
+            using (SpreadsheetDocument doc = SpreadsheetDocument.Open(dir + filePath.Replace('\\', '/'), false))
+            {
+                Assert.Equal("TỔNG CỘNG", Text(doc, "H17"));
+                Assert.Equal("3.25", Text(doc, "K17"));
+                Assert.StartsWith("BẢNG KÊ HÀNG HOÁ MUA VÀO", Text(doc, "B4"));
+            }
+        }
+
+        [Fact]
         public void ExcelInterop_WritesFormatsMergesAndSavesTheWorkbook()
         {
             string path = Path.Combine(dir, "book.xlsx");
@@ -188,12 +212,14 @@ namespace ObleRo.Tests
             x.AddValueToCell(sheet, "1234567.8", "C", "2", 3);
             x.SetStyle1(sheet, "B", "4", "D", "5", 5);
             x.MergeCells(sheet, "", "4", "B", "D");
+            x.SetStyle(sheet, "B", 8);
             Microsoft.Office.Interop.Excel.Workbook book = x.workBook;
             x.SaveAndClose();
             x.Quit();
 
             Assert.Equal(old, Thread.CurrentThread.CurrentCulture);
             Assert.Equal(true, sheet.get_Range("B2", "B2").Font.Bold);
+            Assert.Equal("@", sheet.get_Range("B2", "B2").NumberFormat);
             Assert.Equal("#,##0", sheet.get_Range("C2", "C2").NumberFormat);
             Assert.Equal(Microsoft.Office.Interop.Excel.XlHAlign.xlHAlignRight, sheet.get_Range("C2", "C2").HorizontalAlignment);
             Assert.Equal(Microsoft.Office.Interop.Excel.XlLineStyle.xlContinuous, sheet.get_Range("D5", "D5").Borders.LineStyle);

@@ -41,7 +41,7 @@ namespace BrileRa
                 Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
                 workBook = _excelApp.Workbooks.Open(thisFileName, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing, missing);
                 // Events, alerts and status bar are switched off while the workbook is open; Quit
-                // turns them back on, but manual calculation is left set.
+                // turns them back on, and SaveAndClose sets calculation back to automatic.
                 _excelApp.Application.EnableEvents = false;
                 _excelApp.Application.ScreenUpdating = false;    //to improve performance
                 _excelApp.Application.Calculation = Excel.XlCalculation.xlCalculationManual;    //to improve performance
@@ -80,6 +80,7 @@ namespace BrileRa
         {
             try
             {
+                _excelApp.Application.Calculation = Excel.XlCalculation.xlCalculationAutomatic;
                 workBook.Save();
                 // The file was just saved, so closing with save-changes true under the same name
                 // writes nothing new; FileName is only set by ExcelOpenSpreadsheets.
@@ -198,10 +199,9 @@ namespace BrileRa
         public void SetStyle(Excel.Worksheet sheet, string colIndex,  int style)
         {
 
-            // The address repeats colIndex twice, so colIndex must hold a column part that,
-            // doubled, forms a cell address; the style argument is ignored and the cell is always
-            // text format.
-            Excel.Range tRange = (Excel.Range)sheet.get_Range(colIndex + colIndex, colIndex + colIndex);
+            // The whole column colIndex (e.g. "B:B"); the style argument is ignored and the
+            // column is always text format.
+            Excel.Range tRange = (Excel.Range)sheet.get_Range(colIndex + ":" + colIndex, missing);
             tRange.NumberFormat = "@"; 
 
         }

@@ -52,7 +52,7 @@ namespace CreateExcel
 
             int stt = 0;
             int sttCell = 0;
-            double valueNumber = 0;
+            double valueNumber = 0, valueSum = 0;
             bool isNumber = false;
 
             string colmNActiveStyle = colmN;
@@ -107,9 +107,9 @@ namespace CreateExcel
                                 // Every Cell must carry a Value attribute; a missing one makes
                                 // GetNamedItem return null and the whole sheet stops.
                                 string cellValue = child.Attributes.GetNamedItem("Value").Value.ToString();
-                                if (index_ChiTieu == 8) total_Tong_Cong_HangMuaVaoBanRa += Convert.ToDouble(cellValue);
-                                if (index_ChiTieu == 9) total_Tong_Cong_HangMuaVaoSuDungNoiBo += Convert.ToDouble(cellValue);
-                                if (index_ChiTieu == 10) total_Tong_Cong_HangMuaVao += Convert.ToDouble(cellValue);
+                                if (index_ChiTieu == 8 && double.TryParse(cellValue, out valueSum)) total_Tong_Cong_HangMuaVaoBanRa += valueSum;
+                                if (index_ChiTieu == 9 && double.TryParse(cellValue, out valueSum)) total_Tong_Cong_HangMuaVaoSuDungNoiBo += valueSum;
+                                if (index_ChiTieu == 10 && double.TryParse(cellValue, out valueSum)) total_Tong_Cong_HangMuaVao += valueSum;
                                 isNumber = false;
                                 UInt32Value styleIndex_ = (UInt32Value)sKeyCellFormat_Boder;
                                 // Only the 8th XML cell and later (columns J, K, L) are parsed as
@@ -157,8 +157,8 @@ namespace CreateExcel
                     }
                     else
                     {
-                        // Leaves one blank row between the last data row and the totals row.
-                        rowCurrent++;//make new row when have section end
+                        // The totals row follows the last data row; with no data rows it is row 17.
+                        rowCurrent = startRow + index;//make new row when have section end
 
                         #region Group Sum
                         index = 0;
@@ -171,9 +171,8 @@ namespace CreateExcel
                             XmlNodeList childNodeList = parentNode.SelectNodes("Cell");
 
                             // index is 0 on the first pass, so the first totals Cells element
-                            // stays on the row chosen above; later elements move down by 1, then
-                            // 2, and so on (cumulative), not by a steady step.
-                            rowCurrent += index;
+                            // stays on the row chosen above; each later element goes one row down.
+                            rowCurrent += Math.Min(index, 1);
                             indexDataRow++;
                             index++;
                             // The label is written only once, on the first totals row.
@@ -246,7 +245,7 @@ namespace CreateExcel
         /// Fills appendix 01-2. Section 1 is a goods table ending in a totals row; before section 2
         /// a heading and a column-header row are written, and its rows use merged pairs C:D, F:G,
         /// H:I. Only sections 1 and 2 have layouts here; a third would be drawn with the section-1
-        /// columns. Errors are swallowed as above.
+        /// columns. Errors are kept in strError as above.
         /// </summary>
         private void CreateExcelPhuLuc01_2_TTDB(XmlDocument oXml, WorksheetPart worksheetPart, SharedStringTablePart shareStringPart)
         {
