@@ -22,7 +22,7 @@ namespace ETAXSIGNManualUpdate
         private TSD.Util.clsMyApp myApp;
         private IFormatProvider culture = new System.Globalization.CultureInfo("fr-FR", true);
         private const string ETAXSIGN_URL_VERSION = "http://update.example/etaxsign/ETAXSIGNVersion.txt";
-        private const string ETAXSIGN_URL_DOWNLOAD = "http://update.example/etaxsign/ETAXSIGNUpdate.exe";
+        private const string ETAXSIGN_URL_DOWNLOAD = "https://update.example/etaxsign/ETAXSIGNUpdate.exe";
         public const string ETAXSIGN_UPDATE_DOWNLOAD_FILE_COMPLETE = "ETAXSIGNUpdate.exe";
         private const string ETAXSIGN_UPDATE_DOWNLOAD_FILE_TEMP = "ETAXSIGNUpdateTempt.exe";
 

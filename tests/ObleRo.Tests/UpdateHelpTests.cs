@@ -39,11 +39,12 @@ namespace ObleRo.Tests
             string www = Site("15/06/2021");
             string saved = GlobalProject.RegReadRegistry(GlobalProject.Reg_Key_LocalMachine, GlobalProject.Reg_Key_ECUSVAR, "DateDownload");
             using (new Beside(Upd))
-            using (new UpdateSite(www))
+            using (UpdateSite site = new UpdateSite(www))
             {
                 try
                 {
                     Assert.Empty(Menu("cậpNhậtPhiênBảnMớiToolStripMenuItem1_Click", f => Call(f, "btnCapNhat_Click")));
+                    Assert.Contains("GET https://update.example/etaxsign/ETAXSIGNUpdate.exe -> 200 OK", site.Log);
                     Assert.Equal("15/06/2021", GlobalProject.RegReadRegistry(GlobalProject.Reg_Key_LocalMachine, GlobalProject.Reg_Key_ECUSVAR, "DateDownload"));
                     Assert.Equal(File.ReadAllBytes(Launcher), File.ReadAllBytes(Path.Combine(Upd, "ETAXSIGNUpdate.exe")));
                     Assert.Equal(1, LogLines("ETAXSIGNUpdate"));
