@@ -66,6 +66,21 @@ namespace ObleRo.Tests
         }
 
         [Fact]
+        public void FormsKeepNamesAndAddressesWithAmpersandApostropheAndLessThan()
+        {
+            string header = Path.Combine(dir, "Data", MST, "Header_01.xml");
+            File.WriteAllText(header, File.ReadAllText(header).Replace("Công ty Thử Nghiệm", "Công ty A &amp; B &lt;HN&gt;").Replace("1 Tràng Tiền", "1 O'Neil"));
+            clsCreateHosoTVAN hoso = NewHoso();
+            Assert.Equal("1", hoso.create05_DK_T_VAN(new[] { "Q3" }, new[] { "2013" }, new[] { "01/GTGT" }, new[] { "Tờ khai thuế GTGT" }));
+            Assert.Equal("2", hoso.create01_DK_T_VAN());
+
+            XmlNode f01 = Load(Path.Combine(dir, "Data", MST, "ManageDatabase.xml")).SelectSingleNode("//File[id='2']");
+            XmlDocument x01 = Load(dir + f01["xmlPath"].InnerText.Replace('\\', '/'));
+            Assert.Equal("Công ty A & B <HN>", x01.SelectSingleNode("//Cell[@CellID='D_7']/@Value").Value);
+            Assert.Contains("|1 O'Neil|", x01.SelectSingleNode("//Table[TableID='1']/Row/FieldValue").InnerText);
+        }
+
+        [Fact]
         public void AgentForm01IsTheAgentsAndRecordedInBothIndexes()
         {
             Assert.Equal("1", NewHoso().create01_DK_T_VAN_DLT());

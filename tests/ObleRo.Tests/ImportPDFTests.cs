@@ -127,6 +127,11 @@ namespace ObleRo.Tests
             // The web call starts a fresh record file and returns what it imported.
             SortedList web = NewImport().ImportPDFHTKKForWeb(MakePdf("tb03web.pdf", TB03));
             Assert.Single(web);
+            // A file that is not a PDF: nothing imported, and the reason in errorText.
+            File.WriteAllText(work + "\\notpdf.pdf", "not a PDF");
+            imp = NewImport();
+            Assert.Empty(imp.ImportPDFHTKKForWeb(work + "\\notpdf.pdf"));
+            Assert.NotEmpty(imp.errorText);
         }
 
         [Fact]
@@ -154,6 +159,25 @@ namespace ObleRo.Tests
             names = body.SelectSingleNode("//Table[TableID='81']/Row/FieldName").InnerText.Split('|');
             values = body.SelectSingleNode("//Table[TableID='81']/Row/FieldValue").InnerText.Split('|');
             Assert.Equal("[X] Tháng 03 năm 2023", values[Array.IndexOf(names, "kyKKhaiText")]);
+        }
+
+        [Fact]
+        public void ImportPdf_03TNDN_WritesAppendix03_5AndTable6OfAppendix07()
+        {
+            string tndn = "aa32503" + MST + "   002023" + "01/01/202331/12/20230000000"
+                + "<S03><S></S><S>" + new string('~', 29) + "</S><S></S><S>~</S><S></S><S>~Trần Thị Bình~~31/03/2024~x~~0~~</S></S03>"
+                + "<S03-5><S>1~2~3~4~5~6~7~8~9~10~11~12~13~14~15~16~17~18</S></S03-5>"
+                + "<S03-7><S>VND~0~0</S><S></S><S></S><S></S><S></S><S>Công ty Liên Kết~1000~500~PP1~PP2</S><S></S><S></S><S></S><S></S><S></S></S03-7>";
+            clsImportPDF imp = NewImport();
+            Assert.True(imp.ImportPDFHTKK(MakePdf("tndn.pdf", tndn)), imp.errorText);
+            string dir = DataDir + "\\XML\\2023\\";
+            Assert.True(File.Exists(dir + "PL03_5_TNDN_002023_Import.xml"), string.Join(" ", Directory.GetFiles(dir.Replace('\\', '/'))));
+            XmlDocument pl07 = new XmlDocument();
+            pl07.Load(dir + "PL_GCN_01_QLT_002023_Import.xml");
+            XmlNode row = pl07.SelectSingleNode("//Table[TableID='6']/Row");
+            Assert.True(row != null, pl07.OuterXml);
+            Assert.EndsWith("|tongGTriDThu_ctII_2_3|tongGTriCPhi_ctII_2_3", row["FieldName"].InnerText);
+            Assert.Equal("Công ty Liên Kết|1000|500|PP1|PP2|1000|500", row["FieldValue"].InnerText);
         }
 
         [Fact]
@@ -213,6 +237,24 @@ namespace ObleRo.Tests
             imp = NewImport();
             Assert.False(imp.ImportXMLHTKK(work + "\\other.xml"));
             Assert.StartsWith("Tờ khai không phải của doanh nghiệp!", imp.errorText);
+
+            // A declaration code not in DanhSachToKhai: refused with its message, no record.
+            File.WriteAllText(work + "\\unknown.xml", xml.Replace("MST", MST).Replace("<maTKhai>42<", "<maTKhai>999<"));
+            imp = NewImport();
+            Assert.Empty(imp.ImportXMLHTKKForWeb(work + "\\unknown.xml"));
+            Assert.Equal("Không tìm thấy tờ khai có mã 999", imp.errorText);
+        }
+
+        [Fact]
+        public void Records_WithoutStatusTypeFunctionOrErrorText_ReadBackWhatIsStored()
+        {
+            // As the declaration window's grids read them (frmDeclaration binds lists of these).
+            Assert.Null(new TVANClientXmlDB_File().status);
+            TVANClientXmlDB_KetQua reply = new TVANClientXmlDB_KetQua { ResultText = "Chấp nhận" };
+            Assert.Null(reply.status);
+            Assert.Null(reply.type);
+            Assert.Null(reply.sendFunction);
+            Assert.Equal("Chấp nhận", reply.ResultText);
         }
     }
 }

@@ -82,7 +82,7 @@ namespace CreateHosoTVAN
         public string createHeader01DK()
         {
             string fieldName = "<FieldName>maCQT|tenCQT|maDVu|tenDVu|soGPhepKDoanh|maDKy|mauDKy|tenDKy|ngayDKy|pBanDKy|tIN|tenNNT</FieldName>";
-            string fieldValue = "<FieldValue>" +
+            string fieldValue = "<FieldValue>" + System.Security.SecurityElement.Escape(
                 Key_MaChiCuc + "|" +
                 Key_TenChiCuc + "|" +
                 "00006|" +
@@ -93,7 +93,7 @@ namespace CreateHosoTVAN
                 "Hồ sơ đăng ký nộp hồ sơ thuế qua dịch vụ T-VAN|" +
                 System.DateTime.Now.ToString("yyyy-MM-dd") + "||" +
                 Key_MADN + "|" +
-                Key_TenDN +
+                Key_TenDN) +
                 "</FieldValue>";
             return (fieldName + fieldValue);
         }
@@ -103,7 +103,7 @@ namespace CreateHosoTVAN
         public string createHeader01DKDLT()
         {
             string fieldName = "<FieldName>maCQT|tenCQT|maDVu|tenDVu|soGPhepKDoanh|maDKy|mauDKy|tenDKy|ngayDKy|pBanDKy|tIN|tenNNT</FieldName>";
-            string fieldValue = "<FieldValue>" +
+            string fieldValue = "<FieldValue>" + System.Security.SecurityElement.Escape(
                 Key_MaChiCuc + "|" +
                 Key_TenChiCuc + "|" +
                 "00006|" +
@@ -114,14 +114,14 @@ namespace CreateHosoTVAN
                 "Hồ sơ đăng ký nộp hồ sơ thuế qua dịch vụ T-VAN|" +
                 System.DateTime.Now.ToString("yyyy-MM-dd") + "||" +
                 Key_MADN + "|" +
-                Key_TenDN +
+                Key_TenDN) +
                 "</FieldValue>";
             return (fieldName + fieldValue);
         }
         public string createHeader05DK()
         {
             string fieldName = "<FieldName>maCQT|tenCQT|maDVu|tenDVu|soGPhepKDoanh|maDKy|mauDKy|tenDKy|ngayDKy|pBanDKy|tIN|tenNNT</FieldName>";
-            string fieldValue = "<FieldValue>" +
+            string fieldValue = "<FieldValue>" + System.Security.SecurityElement.Escape(
                 Key_MaChiCuc + "|" +
                 Key_TenChiCuc + "|" +
                 "00006|" +
@@ -132,7 +132,7 @@ namespace CreateHosoTVAN
                 "Hồ sơ đăng ký nộp hồ sơ thuế qua dịch vụ T-VAN|" +
                 System.DateTime.Now.ToString("yyyy-MM-dd") + "||" +
                 Key_MADN + "|" +
-                Key_TenDN +
+                Key_TenDN) +
                 "</FieldValue>";
             return (fieldName + fieldValue);
         }
@@ -142,7 +142,7 @@ namespace CreateHosoTVAN
         public string createHeader05DKDLT()
         {
             string fieldName = "<FieldName>maCQT|tenCQT|maDVu|tenDVu|soGPhepKDoanh|maDKy|mauDKy|tenDKy|ngayDKy|pBanDKy|tIN|tenNNT</FieldName>";
-            string fieldValue = "<FieldValue>" +
+            string fieldValue = "<FieldValue>" + System.Security.SecurityElement.Escape(
                 Key_MaChiCuc + "|" +
                 Key_TenChiCuc + "|" +
                 "00006|" +
@@ -153,7 +153,7 @@ namespace CreateHosoTVAN
                 "Hồ sơ đăng ký nộp hồ sơ thuế qua dịch vụ T-VAN|" +
                 System.DateTime.Now.ToString("yyyy-MM-dd") + "||" +
                 Key_MADN + "|" +
-                Key_TenDN +
+                Key_TenDN) +
                 "</FieldValue>";
             return (fieldName + fieldValue);
         }
@@ -186,10 +186,8 @@ namespace CreateHosoTVAN
                 {
                     System.IO.Directory.CreateDirectory(sPath);
                 }
-                // The "hh" pattern is a 12-hour clock, so the same minute and second in the
-                // morning and the afternoon give the same name on the same day. Names are unique
-                // only to the second.
-                tempFileName = "05_DK_T_VAN" + System.DateTime.Now.ToString("dd_MM_yyyy_hh_mm_ss") + ".xml";
+                // Names are unique only to the second.
+                tempFileName = "05_DK_T_VAN" + System.DateTime.Now.ToString("dd_MM_yyyy_HH_mm_ss") + ".xml";
                 // Replacing "/" keeps a culture date separator from becoming a path separator.
                 tempFileName = tempFileName.Replace("/", "_");
 
@@ -310,8 +308,9 @@ namespace CreateHosoTVAN
                         }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Common.ErrorLog.WriteToErrorLog(fileLog, ex.Message, ex.StackTrace, "Loi GetNoiDungToDK05");
                 arrPeriod = new string[0];
                 arrNam = new string[0];
                 arrMaToKhai = new string[0];
@@ -438,10 +437,10 @@ namespace CreateHosoTVAN
                     "|tenHSo_" + (i + 1).ToString() +
                     "|kyBDau_" + (i + 1).ToString() +
                     "</FieldName>";
-                strAdd01 += "<FieldValue>" +
+                strAdd01 += "<FieldValue>" + System.Security.SecurityElement.Escape(
                     maHSo +
                     "|" + tenHSo +
-                    "|" + kyBdau +
+                    "|" + kyBdau) +
                     "</FieldValue>";
                 strAdd01 += "</Row>";
 
@@ -464,7 +463,7 @@ namespace CreateHosoTVAN
             sb.Append("ChiCucThue|TenDonViNopThue|tIN|TenDonVi");
             sb.Append("</FieldName>");
             sb.Append("<FieldValue>");
-            sb.Append(Key_TenChiCuc + "|" + Key_TenDN + "|" + Key_MADN + "|Công ty TNHH Phát triển công nghệ JalviRen");
+            sb.Append(System.Security.SecurityElement.Escape(Key_TenChiCuc + "|" + Key_TenDN + "|" + Key_MADN + "|Công ty TNHH Phát triển công nghệ JalviRen"));
             sb.Append("</FieldValue>");
             sb.Append("</Row>");
 
@@ -722,7 +721,7 @@ namespace CreateHosoTVAN
             sb.Append("</FieldName>");
             sb.Append("<FieldValue>");
 
-            sb.Append(Key_TenChiCuc + "|"
+            sb.Append(System.Security.SecurityElement.Escape(Key_TenChiCuc + "|"
                     + Key_TenDN + "|"
                     + Key_MADN + "|"
                     + objCertificate.SerialNumber + "|"
@@ -736,7 +735,7 @@ namespace CreateHosoTVAN
                     + "Công ty TNHH Phát triển công nghệ JalviRen|"
                     + "07/GCN-TCT|"
                     + Key_DiaChi + "|"
-                    + "Ngày " + System.DateTime.Now.Day.ToString() + " tháng " + System.DateTime.Now.Month + " năm " + System.DateTime.Now.Year.ToString());
+                    + "Ngày " + System.DateTime.Now.Day.ToString() + " tháng " + System.DateTime.Now.Month + " năm " + System.DateTime.Now.Year.ToString()));
             sb.Append("</FieldValue>");
             sb.Append("</Row>");
             sb.Append("</Table>");
@@ -801,7 +800,7 @@ namespace CreateHosoTVAN
             sb.Append("</FieldName>");
             sb.Append("<FieldValue>");
 
-            sb.Append(Key_TenChiCuc + "|"
+            sb.Append(System.Security.SecurityElement.Escape(Key_TenChiCuc + "|"
                     + Key_TenDaiLy + "|"
                     + Key_MADaiLy + "|"
                     + objCertificate.SerialNumber + "|"
@@ -816,7 +815,7 @@ namespace CreateHosoTVAN
                     + "07/GCN-TCT|"
                     + Key_DiaChi + "|"
                     + "Ngày " + System.DateTime.Now.Day.ToString() + " tháng " + System.DateTime.Now.Month + " năm " + System.DateTime.Now.Year.ToString()
-                    + "|" + Key_TenDaiLy + "|Mẫu số: 01-ĐK/TVAN-ĐLT|Chữ ký số của đại lý thuế");
+                    + "|" + Key_TenDaiLy + "|Mẫu số: 01-ĐK/TVAN-ĐLT|Chữ ký số của đại lý thuế"));
             sb.Append("</FieldValue>");
             sb.Append("</Row>");
             sb.Append("</Table>");
@@ -964,8 +963,7 @@ namespace CreateHosoTVAN
             xml_status = xmlDoc.CreateElement("status");
             xml_status.InnerText = dbf.status;
             xml_statusText = xmlDoc.CreateElement("statusText");
-            // statusText is always "Đã in" in the stored record, whatever dbf.statusText holds.
-            xml_statusText.InnerText = "Đã in";
+            xml_statusText.InnerText = dbf.statusText;
             xml_isImport = xmlDoc.CreateElement("isImport");
             xml_isImport.InnerText = dbf.isImport;
             xml_isSuaToKhai = xmlDoc.CreateElement("isSuaToKhai");
@@ -1053,7 +1051,7 @@ namespace CreateHosoTVAN
         private string createNodeCell(string iCellID, string iValue, string iTotal)
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append("<Cell CellID='" + iCellID + "' Value='" + iValue + "' Total='" + iTotal + "' notRound='0' /> ");
+            sb.Append("<Cell CellID='" + iCellID + "' Value='" + System.Security.SecurityElement.Escape(iValue) + "' Total='" + iTotal + "' notRound='0' /> ");
             return sb.ToString();
         }
         /// <summary>

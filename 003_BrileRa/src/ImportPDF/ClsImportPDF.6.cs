@@ -74,7 +74,8 @@ namespace ImportPDF
 				iDupToKhai = InitToKhai(sTypeTK, sKy, arrTokhai);
 				if (iDupToKhai == 0)
 				{
-					TVANClientXmlDBUtility.MsgBox("Chức năng nhập tờ khai từ HTKK chưa hỗ trợ tờ khai này." + Environment.NewLine + "Bạn có thể sử dụng ETAX để lập tờ khai, thao tác tương tự như phần mềm HTKK.");
+					if (!isUseForWeb)
+						TVANClientXmlDBUtility.MsgBox("Chức năng nhập tờ khai từ HTKK chưa hỗ trợ tờ khai này." + Environment.NewLine + "Bạn có thể sử dụng ETAX để lập tờ khai, thao tác tương tự như phần mềm HTKK.");
 					return;
 				}
 				#endregion --Init To Khai--
@@ -1312,7 +1313,7 @@ namespace ImportPDF
 								strTemp1.Append(strFieldName);
 								strTemp1.Append("</FieldName>");
 								strTemp1.Append("<FieldValue>");
-								strTemp1.Append(strTmp);
+								strTemp1.Append(System.Security.SecurityElement.Escape(strTmp));
 								strTemp1.Append("</FieldValue>");
 								strTemp1.Append("</Row>");
 								elementTable.InnerXml = strTemp1.ToString();
@@ -1620,7 +1621,8 @@ namespace ImportPDF
 													if (!hasError)
 													{
 														errorText = "Dữ liệu kết xuất từ HTKK có chứa ký tự đặc biệt. Bạn cần kiểm tra lại dữ liệu của tờ khai sau khi nhập vào hệ thống.";
-														TVANClientXmlDBUtility.MsgBox(errorText);
+														if (!isUseForWeb)
+															TVANClientXmlDBUtility.MsgBox(errorText);
 														hasError = true;
 													}
 													// Nối giá trị lỗi vào cột trước

@@ -344,9 +344,10 @@ namespace ImportPDF
                     sBarCode = sBarCode.Replace("\n</S></S01>", "</S></S01>");
                     sBarCode = sBarCode.Replace("</S> </S01>", "</S></S01>");
                     // For forms 66 and 67 the period is read from the first row, the text between
-                    // "<S01><S>" and the first "</S><S>".
+                    // "<S01><S>" and the first "</S><S>" ("</S></S01>" when it is the only row).
                     viTriBatDau = sBarCode.IndexOf("<S01><S>");
                     viTriKetThuc = sBarCode.IndexOf("</S><S>");
+                    if (viTriKetThuc < 0) viTriKetThuc = sBarCode.IndexOf("</S></S01>");
                     chuoiCuoi = sBarCode.Substring(viTriBatDau, viTriKetThuc - viTriBatDau);
                     chuoiCuoi = chuoiCuoi.Replace("<S01><S>", "");
                     mangGiaTri = chuoiCuoi.Split('~');
@@ -363,6 +364,7 @@ namespace ImportPDF
                     sBarCode = sBarCode.Replace("</S> </S01>", "</S></S01>");
                     viTriBatDau = sBarCode.IndexOf("<S01><S>");
                     viTriKetThuc = sBarCode.IndexOf("</S><S>");
+                    if (viTriKetThuc < 0) viTriKetThuc = sBarCode.IndexOf("</S></S01>");
                     chuoiCuoi = sBarCode.Substring(viTriBatDau, viTriKetThuc - viTriBatDau);
                     chuoiCuoi = chuoiCuoi.Replace("<S01><S>", "");
                     mangGiaTri = chuoiCuoi.Split('~');

@@ -179,9 +179,8 @@ namespace ImportPDF
                         {
                             try
                             {
-                                // If the record is not under ndYear, this removal fails silently,
-                                // but lanKeKhai is still lowered by one.
-                                ndYear.RemoveChild(nd);
+                                // Removed from its own Years node, which may differ from ndYear.
+                                nd.ParentNode.RemoveChild(nd);
                             }
                             catch
                             {

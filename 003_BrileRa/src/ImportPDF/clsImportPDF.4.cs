@@ -276,7 +276,7 @@ namespace ImportPDF
             pl03_5.NameFileDatabase = "Phu luc 03_5/TNDN";
             pl03_5.Name = "S03-5";
             pl03_5.Code = "";
-            pl03_5.XMLFile = sPathFolderXML + @"\PL03_5_TNDN" + sKy + "_Import.xml";
+            pl03_5.XMLFile = sPathFolderXML + @"\PL03_5_TNDN_" + sKy + "_Import.xml";
             pl03_5.HTMLFile = StartupPath + @"\HtmFile\PL03_5_TNDN.htm";
             pl03_5.HeaderFileHTML = StartupPath + @"\HtmFile\Header.htm";
             pl03_5.FooterFileHTML = StartupPath + @"\HtmFile\Footer.htm";
@@ -343,9 +343,9 @@ namespace ImportPDF
             pl06.FieldName[1] = "namTrLap|mucTrLap_KyNay|soTienTrLap_KyNay|soTienSDung_KyNay|soTienTrLap_KyTruoc|soTienTrLap_KySau";
             pl06.xuLy[1] = 1;
             pl06.FieldNameTotal[1] = "tongTienTrLap_KyNay|tongTienSDung_KyNay|tongTienTrLap_KyTruoc|tongTienTrLap_KySau";
-            // The value 2 points to TableID[1, 1] below, not to the group index 1. Changing the
-            // table number means changing these entries too.
-            pl06.FieldNameTotalGroup[1] = "2|2|2|2";
+            // The value 1 is the group within this row set (TotalGroup 1) that the totals close,
+            // not the table number TableID[1, 1] below.
+            pl06.FieldNameTotalGroup[1] = "1|1|1|1";
             // Columns 2 to 5 of FieldName[1] are soTienTrLap_KyNay, soTienSDung_KyNay,
             // soTienTrLap_KyTruoc and soTienTrLap_KySau, in the same order as the four totals.
             // Columns 0 and 1 (year and rate) are not summed.
@@ -379,11 +379,11 @@ namespace ImportPDF
             pl07.FieldType[1] = "";
             pl07.FieldName[1] = "tenLienKet_ctII_1_1|gtriDThu_ctII_1_1|gtriCPhi_ctII_1_1|pphapDThu_ctII_1_1|pphapCPhi_ctII_1_1";
             pl07.xuLy[1] = 1;
-            // From here on, each group's table number is its index plus one, and its
-            // FieldNameTotalGroup repeats that number.
+            // From here on, each group's table number is its index plus one. Each group is a
+            // row set of its own, so its FieldNameTotalGroup is 1.
             pl07.TableID[1, 1] = 2;
             pl07.FieldNameTotal[1] = "tongGTriDThu_ctII_1_1|tongGTriCPhi_ctII_1_1";
-            pl07.FieldNameTotalGroup[1] = "2|2";
+            pl07.FieldNameTotalGroup[1] = "1|1";
             // Column 1 is gtriDThu and column 2 is gtriCPhi. They feed the two totals in the same
             // order, while the name and method columns are not summed.
             pl07.ColumnNumberCount[1] = "1|2";
@@ -395,7 +395,7 @@ namespace ImportPDF
             pl07.xuLy[2] = 1;
             pl07.TableID[2, 1] = 3;
             pl07.FieldNameTotal[2] = "tongGTriDThu_ctII_1_2|tongGTriCPhi_ctII_1_2";
-            pl07.FieldNameTotalGroup[2] = "3|3";
+            pl07.FieldNameTotalGroup[2] = "1|1";
             pl07.ColumnNumberCount[2] = "1|2";
 
             pl07.TotalGroup[3] = 1;
@@ -405,7 +405,7 @@ namespace ImportPDF
             pl07.xuLy[3] = 1;
             pl07.TableID[3, 1] = 4;
             pl07.FieldNameTotal[3] = "tongGTriDThu_ctII_2_1|tongGTriCPhi_ctII_2_1";
-            pl07.FieldNameTotalGroup[3] = "4|4";
+            pl07.FieldNameTotalGroup[3] = "1|1";
             pl07.ColumnNumberCount[3] = "1|2";
 
             pl07.TotalGroup[4] = 1;
@@ -415,7 +415,7 @@ namespace ImportPDF
             pl07.xuLy[4] = 1;
             pl07.TableID[4, 1] = 5;
             pl07.FieldNameTotal[4] = "tongGTriDThu_ctII_2_2|tongGTriCPhi_ctII_2_2";
-            pl07.FieldNameTotalGroup[4] = "5|5";
+            pl07.FieldNameTotalGroup[4] = "1|1";
             pl07.ColumnNumberCount[4] = "1|2";
 
             pl07.TotalGroup[5] = 1;
@@ -423,8 +423,9 @@ namespace ImportPDF
             pl07.FieldType[5] = "";
             pl07.FieldName[5] = "tenLienKet_ctII_2_3|gtriDThu_ctII_2_3|gtriCPhi_ctII_2_3|pphapDThu_ctII_2_3|pphapCPhi_ctII_2_3";
             pl07.xuLy[5] = 1;
+            pl07.TableID[5, 1] = 6;
             pl07.FieldNameTotal[5] = "tongGTriDThu_ctII_2_3|tongGTriCPhi_ctII_2_3";
-            pl07.FieldNameTotalGroup[5] = "6|6";
+            pl07.FieldNameTotalGroup[5] = "1|1";
             pl07.ColumnNumberCount[5] = "1|2";
 
             pl07.TotalGroup[6] = 1;
@@ -434,7 +435,7 @@ namespace ImportPDF
             pl07.xuLy[6] = 1;
             pl07.TableID[6, 1] = 7;
             pl07.FieldNameTotal[6] = "tongGTriDThu_ctII_2_4_1|tongGTriCPhi_ctII_2_4_1";
-            pl07.FieldNameTotalGroup[6] = "7|7";
+            pl07.FieldNameTotalGroup[6] = "1|1";
             pl07.ColumnNumberCount[6] = "1|2";
 
             pl07.TotalGroup[7] = 1;
@@ -444,7 +445,7 @@ namespace ImportPDF
             pl07.xuLy[7] = 1;
             pl07.TableID[7, 1] = 8;
             pl07.FieldNameTotal[7] = "tongGTriDThu_ctII_2_4_2|tongGTriCPhi_ctII_2_4_2";
-            pl07.FieldNameTotalGroup[7] = "8|8";
+            pl07.FieldNameTotalGroup[7] = "1|1";
             pl07.ColumnNumberCount[7] = "1|2";
 
             pl07.TotalGroup[8] = 1;
@@ -454,7 +455,7 @@ namespace ImportPDF
             pl07.xuLy[8] = 1;
             pl07.TableID[8, 1] = 9;
             pl07.FieldNameTotal[8] = "tongGTriDThu_ctII_2_5_1|tongGTriCPhi_ctII_2_5_1";
-            pl07.FieldNameTotalGroup[8] = "9|9";
+            pl07.FieldNameTotalGroup[8] = "1|1";
             pl07.ColumnNumberCount[8] = "1|2";
 
             pl07.TotalGroup[9] = 1;
@@ -464,7 +465,7 @@ namespace ImportPDF
             pl07.xuLy[9] = 1;
             pl07.TableID[9, 1] = 10;
             pl07.FieldNameTotal[9] = "tongGTriDThu_ctII_2_5_2|tongGTriCPhi_ctII_2_5_2";
-            pl07.FieldNameTotalGroup[9] = "10|10";
+            pl07.FieldNameTotalGroup[9] = "1|1";
             pl07.ColumnNumberCount[9] = "1|2";
 
             pl07.TotalGroup[10] = 1;

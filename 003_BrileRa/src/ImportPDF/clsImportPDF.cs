@@ -101,9 +101,7 @@ namespace ImportPDF
 
             if (!TVANClientXmlDBUtility.CreateDataXml(sPathXMLData))
             {
-                // On a database creation failure this path leaves errorText empty, so callers see
-                // only an empty list.
-                errorText = "";
+                errorText = "Lỗi tạo file DB";
                 return tokhai;
             }
 
@@ -192,12 +190,15 @@ namespace ImportPDF
                 fileObj.idParent = "";
                 HSoThueDTu oToKhai = XmlSampleGenerator.GetDanhSachToKhai(StartupPath).Find(x => x.maTKhai == maTK);
 
-                // A declaration code missing from the known list only shows a message box, even
-                // for web callers, and the import goes on with no name set on the record.
+                // A declaration code missing from the known list is refused like the checks above.
                 if (oToKhai == null)
-                    TVANClientXmlDBUtility.MsgBox("Không tìm thấy tờ khai có mã " + maTK);
-                else
-                    fileObj.name = oToKhai.tenTKhai;
+                {
+                    errorText = "Không tìm thấy tờ khai có mã " + maTK;
+                    if (!isUseForWeb)
+                        TVANClientXmlDBUtility.MsgBox(errorText);
+                    return false;
+                }
+                fileObj.name = oToKhai.tenTKhai;
                     
                 
                 fileObj.version = Version;
@@ -347,7 +348,7 @@ namespace ImportPDF
             }
             catch (Exception ex)
             {
-                // Unlike the XML path, this catch leaves errorText empty.
+                errorText = ex.Message;
                 if (!isUseForWeb)
                     TVANClientXmlDBUtility.ErrorBox(ex, "Lỗi import tờ khai từ HTKK");
 

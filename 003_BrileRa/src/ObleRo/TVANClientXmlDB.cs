@@ -68,7 +68,7 @@ namespace ObleRo
             // unchanged, so a value written and then read back may differ.
             get
             {
-                if (TrangThaiToKhai.HashTable.Contains(_status))
+                if (_status != null && TrangThaiToKhai.HashTable.Contains(_status))
                     return TrangThaiToKhai.HashTable[_status].ToString();
                 else
                     return _status;
@@ -102,9 +102,8 @@ namespace ObleRo
         {
             get
             {
-                // ErrorText must be set, even to an empty string, before this is read, because its
-                // length is checked. Any non-empty error text hides the stored result text.
-                if (ErrorText.Length > 0)
+                // Any non-empty error text hides the stored result text.
+                if (!string.IsNullOrEmpty(ErrorText))
                     return ErrorText;
                 else
                     return _ResultText;
@@ -124,7 +123,7 @@ namespace ObleRo
             get
             {
                 // Same lookup as status, against the function table.
-                if (LoaiFunction.HashTable.Contains(_sendFunction))
+                if (_sendFunction != null && LoaiFunction.HashTable.Contains(_sendFunction))
                     return LoaiFunction.HashTable[_sendFunction].ToString();
                 else
                     return _sendFunction;
@@ -141,7 +140,7 @@ namespace ObleRo
             {
                 // Same lookup against the form-type table. loaiToKhai is a separate, unmapped
                 // property.
-                if (LoaiToKhai.HashTable.Contains(_type))
+                if (_type != null && LoaiToKhai.HashTable.Contains(_type))
                     return LoaiToKhai.HashTable[_type].ToString();
                 else
                     return _type;
@@ -162,7 +161,7 @@ namespace ObleRo
         {
             get
             {
-                if (TrangThaiToKhai.HashTable.Contains(_status))
+                if (_status != null && TrangThaiToKhai.HashTable.Contains(_status))
                     return TrangThaiToKhai.HashTable[_status].ToString();
                 else
                     return _status;
