@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -80,12 +82,7 @@ namespace ObleRo.Tests
             frmDeclaration.isTest = false;
             frmDeclaration.isFastView = true;
             frmDeclaration.TVANUrl = tvan.Url;
-            // Under the test host, Mono's System.Web (first used by TVANService) puts in a
-            // configuration system that finds no appSettings, which TaoMsg reads; ObleRo.exe reads
-            // them from its .config. The client one is put back.
-            FieldInfo system = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-            if (system != null && system.GetValue(null).GetType().Name != "ClientConfigurationSystem")
-                system.SetValue(null, Activator.CreateInstance(typeof(System.Configuration.ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
+            ClientConfiguration();
             // The company's folder as frmLogin sets it, under a folder of this run's own.
             run = @"\Data\run-" + Guid.NewGuid().ToString("N");
             frmDeclaration.xmlDatabasePath = Application.StartupPath + run + @"\" + MST + @"\ManageDatabase.xml";
@@ -140,6 +137,31 @@ namespace ObleRo.Tests
         }
 
         [Fact]
+        public void P3_Dong_YesToSaveWithTheProxyAddressMissing_KeepsTheWindowOpen()
+        {
+            string config = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None).FilePath;
+            byte[] saved = File.ReadAllBytes(config);
+            frmDeclaration.myApp = new TSD.Util.clsMyApp();
+            try
+            {
+                using (Dialogs dialogs = new Dialogs())
+                using (FenroTix.frmCauHinh frm = new FenroTix.frmCauHinh())
+                {
+                    frm.Show();
+                    ((RadioButton)Field(frm, "radioProxy")).Checked = true;
+                    ((TextBox)Field(frm, "txtProxyName")).Text = "";
+                    ((Button)Field(frm, "btDong")).PerformClick();
+                    Assert.Contains("Bạn chưa nhập địa chỉ Proxy", dialogs.Messages);
+                    Assert.True(frm.Visible && !frm.IsDisposed);
+                }
+            }
+            finally
+            {
+                File.WriteAllBytes(config, saved);
+            }
+        }
+
+        [Fact]
         public void P4_Open_ListsPendingAndCompletedDeclarations()
         {
             Record("1", "0", "0", "G1", "2025", "Q1");
@@ -184,6 +206,15 @@ namespace ObleRo.Tests
                 ((Button)Field(frm, "btnLayTrinhky")).PerformClick();
                 Assert.Contains("Chứng thư số không có mã số thuế", dialogs.Messages);
             }
+        }
+
+        [Fact]
+        public void P5_Register_AppendedRecordReadsBackItsXmlNameXmlPathDateSignAndName()
+        {
+            TVANClientXmlDB_File f = new TVANClientXmlDB_File { id = "1", REF = "R1", name = "Tờ khai A & B", xmlName = "tk.xml", xmlPath = @"\XML\tk.xml", dateSign = "01/01/2026 14:00:00", _status = "0" };
+            TVANClientXmlDBUtility.AppendFileToDataTraVeXML(frmDeclaration.xmlDatabasePath, f);
+            TVANClientXmlDB_File back = TVANClientXmlDBUtility.GetFileFromID(frmDeclaration.xmlDatabasePath, "1");
+            Assert.Equal(new[] { "tk.xml", @"\XML\tk.xml", "01/01/2026 14:00:00", "Tờ khai A & B" }, new[] { back.xmlName, back.xmlPath, back.dateSign, back.name });
         }
 
         [Fact]
@@ -297,6 +328,64 @@ namespace ObleRo.Tests
         }
 
         [Fact]
+        public void P8_GuiKetQua_SignsATickedUnsignedXmlBeforeReturningIt()
+        {
+            File.WriteAllText(dir + "tk.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><HSoThueDTu><maTKhai>842</maTKhai></HSoThueDTu>");
+            Record("1", "0", "0", "G1", "2025", "Q1", "tk.xml", "3");
+            // Signing asks the service for the time first.
+            new FenroTix.TVAN.TVANService { Url = tvan.Url }.GetCurrentDateTime();
+            ClientConfiguration();
+            using (Dialogs dialogs = new Dialogs())
+            using (frmDeclaration frm = Open(dialogs, null))
+            {
+                ((DataGridView)Field(frm, "dtgDeclaration")).Rows[0].Cells[0].Value = true;
+                dialogs.Pick = cert;
+                ((Button)Field(frm, "btnGuiketQua")).PerformClick();
+                Assert.True(Directory.Exists(Path.Combine(tvan.Outbox, MST)), string.Join("|", dialogs.Messages));
+                string sent = Directory.GetFiles(Path.Combine(tvan.Outbox, MST), "*.xml").Single(p => !p.EndsWith(".envelope.xml"));
+                XmlDocument doc = new XmlDocument();
+                doc.Load(sent);
+                Assert.Equal(1, doc.GetElementsByTagName("Signature", "http://www.w3.org/2000/09/xmldsig#").Count);
+            }
+        }
+
+        [Fact]
+        public void P8_KiemTraNghiepVu_FirstRegistrationWithNoReplyYet_SaysSo()
+        {
+            Record("1", "0", "0", "G12", "2025", "Q1", type: "200");
+            frmDeclaration.xmlKetQuaDatabasePath = Application.StartupPath + run + @"\KetQua";
+            Assert.Equal("Chua dang ky nop ho so thue qua TVAN", TVANClientXmlDBUtility.KiemTraNghiepVu(Sending("1")));
+        }
+
+        [Fact]
+        public void P8_KiemTraNghiepVu_TakesTheLatestFilingByDayFirstDates_OnAMonthFirstCulture()
+        {
+            Record("1", "1", "10", "G12", "2025", "Q1", type: "200", ngayKeKhai: "13/01/2026 08:00:00");
+            Record("2", "1", "10", "G12", "2025", "Q1", type: "200", ngayKeKhai: "20/01/2026 14:00:00");
+            Record("3", "0", "0", "G12", "2025", "Q1", type: "201");
+            frmDeclaration.xmlKetQuaDatabasePath = Application.StartupPath + run + @"\KetQua";
+            Reply("REF-1", "", "");
+            Reply("REF-2", "", "E01");
+            CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                Assert.Equal("Chua dang ky su dung TVAN", TVANClientXmlDBUtility.KiemTraNghiepVu(Sending("3")));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void P8_SoSanhKyKeKhai_ComparesPeriodNumbers()
+        {
+            Assert.False(TVANClientXmlDBUtility.SoSanhKyKeKhai("842:02(10/2025)", "842", "9", "2025"));
+            Assert.True(TVANClientXmlDBUtility.SoSanhKyKeKhai("842:02(9/2025)", "842", "10", "2025"));
+        }
+
+        [Fact]
         public void P9_TuChoiKy_RefusesTickedDeclarationsAtTheService()
         {
             Queue("a.pdf", Pdf("to khai"), "reference=R1");
@@ -339,6 +428,17 @@ namespace ObleRo.Tests
         }
 
         [Fact]
+        public void P10_Replies_FilteredByResultCode()
+        {
+            Record("1", "1", "2", "G1", "2025", "Q1");
+            frmDeclaration.xmlKetQuaDatabasePath = Application.StartupPath + run + @"\KetQua";
+            Reply("REF-1", "842:02", "");
+            TVANClientXmlDB_File f = TVANClientXmlDBUtility.GetFileFromID(frmDeclaration.xmlDatabasePath, "1");
+            Assert.Single(TVANClientXmlDBUtility.GetDataTraVeFromXML(f, "='842:02'"));
+            Assert.Empty(TVANClientXmlDBUtility.GetDataTraVeFromXML(f, "='842:03'"));
+        }
+
+        [Fact]
         public void P11_Chon_TicksAllThenNone_AndDongCloses()
         {
             Record("1", "0", "0", "G1", "2025", "Q1");
@@ -358,6 +458,18 @@ namespace ObleRo.Tests
         }
 
         /// <summary>
+        /// Under the test host, Mono's System.Web (first used by TVANService) puts in a
+        /// configuration system that finds no appSettings, which TaoMsg reads; ObleRo.exe reads
+        /// them from its .config. The client one is put back.
+        /// </summary>
+        static void ClientConfiguration()
+        {
+            FieldInfo system = typeof(System.Configuration.ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+            if (system != null && system.GetValue(null).GetType().Name != "ClientConfigurationSystem")
+                system.SetValue(null, Activator.CreateInstance(typeof(System.Configuration.ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true));
+        }
+
+        /// <summary>
         /// Opens the window as the menu does; its load-time fetch picks pick (cancelled when null).
         /// </summary>
         static frmDeclaration Open(Dialogs dialogs, X509Certificate2 pick)
@@ -372,7 +484,7 @@ namespace ObleRo.Tests
         /// <summary>
         /// Adds a record the way GetTrinhKy stores a fetched declaration.
         /// </summary>
-        static void Record(string id, string isSign, string status, string sendType, string year, string period, string file = "", string fileType = "0")
+        static void Record(string id, string isSign, string status, string sendType, string year, string period, string file = "", string fileType = "0", string type = "842", string ngayKeKhai = null)
         {
             TVANClientXmlDB_File f = new TVANClientXmlDB_File();
             f.id = id;
@@ -380,15 +492,35 @@ namespace ObleRo.Tests
             f.fileType = fileType;
             f.filePath = frmDeclaration.filePDFpath + file;
             f.sendType = sendType;
-            f.type = "842";
+            f.type = type;
             f.sendFunction = "";
             f.name = "Tờ khai " + id;
             f.year = year;
             f.period = period;
-            f.ngayKeKhai = "01/01/2026 08:00:0" + id;
+            f.ngayKeKhai = ngayKeKhai ?? "01/01/2026 08:00:0" + id;
             f._isSign = isSign;
             f._status = status;
             TVANClientXmlDBUtility.AppendFileToDataTraVeXML(frmDeclaration.xmlDatabasePath, f);
+        }
+
+        /// <summary>
+        /// Writes the TVAN replies to the record REF: one reply with these codes.
+        /// </summary>
+        static void Reply(string REF, string resultCode, string errorCode)
+        {
+            Directory.CreateDirectory(frmDeclaration.xmlKetQuaDatabasePath);
+            File.WriteAllText(frmDeclaration.xmlKetQuaDatabasePath + @"\" + REF + ".xml", "<DeclarationGets><ref>" + REF + "</ref><resultCode>" + resultCode + "</resultCode><Contents><content><loai>;200</loai><Root/><path/><ngaynhan/><resultText/><resultCode>"
+                + resultCode + "</resultCode><errorText/><errorCode>" + errorCode + "</errorCode></content></Contents></DeclarationGets>");
+        }
+
+        /// <summary>
+        /// The send list KiemTraNghiepVu takes, holding the record id.
+        /// </summary>
+        static SortedList Sending(string id)
+        {
+            SortedList list = new SortedList();
+            list.Add(id, new ArrayList { "", new byte[0], "Tờ khai " + id, id });
+            return list;
         }
 
         void Queue(string name, byte[] content, string info)

@@ -48,6 +48,40 @@ namespace ObleRo.Tests
         }
 
         [Fact]
+        public void Login_CopiesTheOldSharedDataIntoAnEmptyCompanyDatabaseOnly()
+        {
+            string mst = "0123456787";
+            string db = Path.Combine(Application.StartupPath, "Data", mst, "ManageDatabase.xml");
+            string shared = Path.Combine(Application.StartupPath, "Data", "ManageDatabase.xml");
+            frmDeclaration.myApp = new TSD.Util.clsMyApp();
+            MethodInfo convert = typeof(frmMain).GetMethod("ConvertData", BindingFlags.Instance | BindingFlags.NonPublic);
+            try
+            {
+                TVANClientXmlDBUtility.CreateDataXml(db);
+                TVANClientXmlDBUtility.AppendFileToDataTraVeXML(db, new TVANClientXmlDB_File { id = "cu", _status = "0" });
+                // Copied outside Mono: beside a "data" folder, Mono's path mapping may put a new
+                // file of "Data" there.
+                Process.Start("cp", "\"" + db + "\" \"" + shared + "\"").WaitForExit();
+                // The company's database as the login makes it: empty.
+                TVANClientXmlDBUtility.CreateDataXml(db);
+                using (frmMain main = new frmMain())
+                {
+                    convert.Invoke(main, new object[] { mst });
+                    Assert.NotNull(TVANClientXmlDBUtility.GetFileFromID(db, "cu"));
+                    TVANClientXmlDBUtility.CreateDataXml(db);
+                    TVANClientXmlDBUtility.AppendFileToDataTraVeXML(db, new TVANClientXmlDB_File { id = "moi", _status = "0" });
+                    convert.Invoke(main, new object[] { mst });
+                }
+                Assert.NotNull(TVANClientXmlDBUtility.GetFileFromID(db, "moi"));
+            }
+            finally
+            {
+                File.Delete(shared);
+                Directory.Delete(Path.GetDirectoryName(db), true);
+            }
+        }
+
+        [Fact]
         public void P11_QuitAtTheFirstLogin_EndsTheProgramWithNoErrorBox()
         {
             // ObleRo.exe runs as a child under mono, driven through X as a user clicks: "Đóng" (Alt+G)

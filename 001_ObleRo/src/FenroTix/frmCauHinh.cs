@@ -69,10 +69,11 @@ namespace FenroTix
 				frmMsg.ShowDialog();
                 if (frmMsg.ResultMessage == 6)
                 {
-                    ThuHien();
+                    // A failed save keeps the form open for the correction.
+                    if (!ThuHien())
+                        return;
                 }
             }
-            // The form closes whether or not saving succeeded.
             this.Close();
         }
 

@@ -181,6 +181,7 @@ namespace ObleRo
                                 RegistryKey typeKey = registryKey.OpenSubKey(".xml");
                                 if (typeKey != null)
                                 {
+                                    typeKey.Close();
                                 }
                                 else
                                 {
@@ -253,6 +254,7 @@ namespace ObleRo
                                registryKey.OpenSubKey(".pdf");
                                 if (typeKey != null)
                                 {
+                                    typeKey.Close();
                                     System.Diagnostics.Process p = new System.Diagnostics.Process();
                                     p.StartInfo.FileName = filePath;
                                     p.Start();
@@ -291,6 +293,7 @@ namespace ObleRo
                                     // before the comma is the program path. The file path goes
                                     // quoted, as one argument.
                                     string strPathSql = typeKey.GetValue("").ToString().Split(',')[0];
+                                    typeKey.Close();
                                     System.Diagnostics.Process.Start(strPathSql, "\"" + filePath + "\"");
                                 }
 
@@ -318,6 +321,7 @@ namespace ObleRo
                            registryKey.OpenSubKey(".xlsx");
                             if (typeKey != null)
                             {
+                                typeKey.Close();
                                 System.Diagnostics.Process p = new System.Diagnostics.Process();
                                 p.StartInfo.FileName = filePath;
                                 p.Start();
@@ -491,7 +495,7 @@ namespace ObleRo
                     // Parsing uses the current culture. Text that does not parse is kept as
                     // stored.
                     DateTime dt = DateTime.Parse(n.SelectSingleNode(@"dateCreate").InnerText);
-                    f.dateCreate = dt.ToString("dd/MM/yyyy hh:mm:ss");
+                    f.dateCreate = dt.ToString("dd/MM/yyyy HH:mm:ss");
                 }
                 catch
                 {
@@ -640,7 +644,7 @@ namespace ObleRo
         /// Inserts the index before every "." in the path, so "\Data\tk.xml" with 2 becomes
         /// "\Data\tk2.xml", and a dotted folder name changes too. The stored path is appended
         /// directly to StartupPath, so it must begin with a separator. The target is overwritten.
-        /// On failure the caller stores "".
+        /// On failure the original path is returned, so the caller keeps it.
         /// </summary>
         public static string ThayDoiDuongDan(string s,int index,bool copy)
         {
@@ -657,7 +661,7 @@ namespace ObleRo
             catch (Exception ex)
             {
                 MessageBox.Show("Không sao lưu được tệp:" + s);
-                return "";
+                return s;
             }
 
         }
@@ -881,7 +885,7 @@ namespace ObleRo
             string query = "";
             if (resultCode.Length != 0)
                 query = @" and resultCode " + resultCode + "";
-            docNode = doc.SelectSingleNode(@"/DeclarationGets[ref ='" + f.REF + query + @"']");
+            docNode = doc.SelectSingleNode(@"/DeclarationGets[ref ='" + f.REF + "'" + query + @"]");
             if (docNode != null)
             {
                 XmlNode contentRoot =
@@ -935,9 +939,9 @@ namespace ObleRo
         }
 
         /// <summary>
-        /// Field values go into the markup unescaped, so they must contain no XML markup
-        /// characters. Otherwise InnerXml throws and nothing is saved. The new record goes last
-        /// under Years.
+        /// Field values go into the markup unescaped, except the names, so they must contain no
+        /// XML markup characters. Otherwise InnerXml throws and nothing is saved. The new record
+        /// goes last under Years.
         /// </summary>
         public static void AppendFileToDataTraVeXML(string filePath, TVANClientXmlDB_File f)
         {
@@ -954,21 +958,21 @@ namespace ObleRo
                 sb.Append(@"<ref>" + f.REF + @"</ref>");
                 sb.Append(@"<sendType>" + f.sendType + @"</sendType>");
                 sb.Append(@"<toCode>" + f.toCode + @"</toCode>");
-                sb.Append(@"<toName>" + f.toName + @"</toName>");
+                sb.Append(@"<toName>" + System.Security.SecurityElement.Escape(f.toName) + @"</toName>");
                 sb.Append(@"<addTime></addTime>");
                 sb.Append(@"<addDate></addDate>");
                 sb.Append(@"<addition>" + f.loaiToKhai + @"</addition>");
                 sb.Append(@"<listItem></listItem>");
-                sb.Append(@"<xmlName></xmlName>");
-                sb.Append(@"<xmlPath></xmlPath>");
+                sb.Append(@"<xmlName>" + f.xmlName + @"</xmlName>");
+                sb.Append(@"<xmlPath>" + f.xmlPath + @"</xmlPath>");
                 sb.Append(@"<typeIn></typeIn>");
                 sb.Append(@"<listTypeIn></listTypeIn>");
                 sb.Append(@"<listItemHTM></listItemHTM>");
                 sb.Append(@"<pathHTM></pathHTM>");
                 sb.Append(@"<fileType>" + f.fileType + @"</fileType>");
-                sb.Append(@"<dateSign></dateSign>");
+                sb.Append(@"<dateSign>" + f.dateSign + @"</dateSign>");
                 sb.Append(@"<type>" + f.type + @"</type>");
-                sb.Append(@"<name>" + f.name + @"</name>");
+                sb.Append(@"<name>" + System.Security.SecurityElement.Escape(f.name) + @"</name>");
                 sb.Append(@"<sendFunction>" + f.sendFunction + @"</sendFunction>");
                 sb.Append(@"<period>" + f.period + @"</period>");
                 sb.Append(@"<year>" + f.year + @"</year>");
@@ -1060,14 +1064,15 @@ namespace ObleRo
            SortedList arToKhaiDaNhan = GetDataFromXML(frmDeclaration.xmlDatabasePath, "",
                 "", "='G12'", "='10' or status = '-3'", "");
             SortedList arLatestKhai = new SortedList();
+            IFormatProvider culture = new CultureInfo("fr-FR", true);
             for (int i = 0; i < arToKhaiDaNhan.Count; i++)
             {
 
 
                 TVANClientXmlDB_File f = arToKhaiDaNhan[i] as TVANClientXmlDB_File;
                 // For every sendType except G12;201 and G12;203, the filing with the later
-                // ngayKeKhai wins, parsed with the current culture. For those two types the first
-                // one found in register order is kept.
+                // ngayKeKhai wins, read day-first through the fr-FR culture. For those two types
+                // the first one found in register order is kept.
                 if (f.sendType != "G12;201" & f.sendType != "G12;203")
                 {
 
@@ -1080,8 +1085,8 @@ namespace ObleRo
                 {
 
                         TVANClientXmlDB_File f1 = (TVANClientXmlDB_File)arLatestKhai[f.sendType];
-                    DateTime date1 = DateTime.Parse(f1.ngayKeKhai);
-                    DateTime date2 = DateTime.Parse(f.ngayKeKhai);
+                    DateTime date1 = DateTime.Parse(f1.ngayKeKhai, culture);
+                    DateTime date2 = DateTime.Parse(f.ngayKeKhai, culture);
                     if (date1 < date2)
                     {
                             arLatestKhai[f.sendType] = f;
@@ -1124,9 +1129,8 @@ namespace ObleRo
                 return kq;
             if (fileKhaiDangGui.sendType != "G12;200")
             {
-                // These casts need a stored result for the key. A missing key gives null and the
-                // unbox throws, so a G12;200 reply must exist before any other type is checked.
-                if (!(bool)arKetQua["G12;200"])
+                // A type with no stored result counts as not accepted.
+                if (!arKetQua.ContainsKey("G12;200") || !(bool)arKetQua["G12;200"])
                 {
                     kq = "Chua dang ky su dung TVAN";
                     return kq;
@@ -1134,7 +1138,7 @@ namespace ObleRo
             }
             if (fileKhaiDangGui.sendType != "G12;201")
             {
-                if (!(bool)arKetQua["G12;201"])
+                if (!arKetQua.ContainsKey("G12;201") || !(bool)arKetQua["G12;201"])
                 {
                     kq = "Chua dang ky nop ho so thue qua TVAN";
                     return kq;
@@ -1399,9 +1403,10 @@ namespace ObleRo
         }
         /// <summary>
         /// Returns true when the period in the reply is not after the requested one. Periods and
-        /// years compare as text, not numbers, so "10" sorts before "9". No period in parentheses,
-        /// or one without a "/", also gives true; the missing "/" reaches the catch. False only
-        /// when the code has no "&lt;maToKhai&gt;:02" entry or the reply's period is later.
+        /// years compare as text, periods padded to two characters, so "9" sorts before "10". No
+        /// period in parentheses, or one without a "/", also gives true; the missing "/" reaches
+        /// the catch. False only when the code has no "&lt;maToKhai&gt;:02" entry or the reply's
+        /// period is later.
         /// </summary>
         public static bool SoSanhKyKeKhai(string resultCode, string maToKhai,string ky, string nam)
         {
@@ -1419,7 +1424,7 @@ namespace ObleRo
 
                     if (string.Compare(kqNam,nam,true) < 0)
                         return true;
-                    if ((kqNam == nam) & (string.Compare(kqKy, ky, true) <= 0))
+                    if ((kqNam == nam) & (string.Compare(kqKy.PadLeft(2, '0'), ky.PadLeft(2, '0'), true) <= 0))
                         return true;
                     return false;
                 }

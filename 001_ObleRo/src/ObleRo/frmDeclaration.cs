@@ -1247,7 +1247,7 @@ namespace ObleRo
                     // Status "1" keeps the record in the pending list (below '2'), so it can be
                     // returned next.
                     node.SelectSingleNode("status").InnerText = "1";
-                    node.SelectSingleNode("dateSign").InnerText = DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss");
+                    node.SelectSingleNode("dateSign").InnerText = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
                     xml.Save(xmlDatabasePath);
 
                     return true;
@@ -1403,6 +1403,12 @@ namespace ObleRo
                             else
                                 if (fileType == "1" & card != null)
                                     kyTK = ESignLibrary.ESign.SignOfficeDocument(filePath, card);
+                                else
+                                    if (fileType == "2" & card != null)
+                                        kyTK = ESignLibrary.ESign.SignOfficeDocument(filePath, card);
+                                    else
+                                        if (fileType == "3" & card != null)
+                                            kyTK = Ky("", filePath, mangToKhaiChuaKy.GetKey(i).ToString(), xml.SelectSingleNode("Envelope/Database/Years/File[id='" + mangToKhaiChuaKy.GetKey(i).ToString() + "']").SelectSingleNode("ref").InnerText, fileType);
                             if (kyTK)
                             {
                                 String expression = "Envelope/Database/Years/File[id='" + mangToKhaiChuaKy.GetKey(i).ToString() + "']";
@@ -1411,7 +1417,7 @@ namespace ObleRo
                                 node.SelectSingleNode("isSign").InnerText = "1";
                                 node.SelectSingleNode("status").InnerText = "1";
                                 node.SelectSingleNode("filePath").InnerText = filePath.Replace(Application.StartupPath, "");
-                                node.SelectSingleNode("dateSign").InnerText = DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss");
+                                node.SelectSingleNode("dateSign").InnerText = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
                                 xml.Save(xmlDatabasePath);
                                 ArrayList msg = TaoMsg(mangToKhaiChuaKy.GetKey(i).ToString(), filePath, false);
                                 mangToKhaiGui.Add(mangToKhaiChuaKy.GetKey(i).ToString(), msg);
@@ -1627,7 +1633,7 @@ namespace ObleRo
                     // Status "2" moves the record out of the pending list (status below '2') and
                     // into the completed-list filter (from '2' up to below '10').
                     TVANClientXmlDBUtility.UpdateStatusDataFromXMLByID(xmlDatabasePath, mangTKGui.GetKey(i) as string, "2");
-                    TVANClientXmlDBUtility.UpdateNgayKeKhaiFromXMLByID(xmlDatabasePath, mangTKGui.GetKey(i) as string, DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss"));
+                    TVANClientXmlDBUtility.UpdateNgayKeKhaiFromXMLByID(xmlDatabasePath, mangTKGui.GetKey(i) as string, DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"));
                     messageResult = messageResult + Environment.NewLine + "   " + (mangTKGui.GetByIndex(i) as ArrayList)[2];
                 }
                 // Skips progress reporting on the pass that only triggered the restart.
@@ -1780,7 +1786,7 @@ namespace ObleRo
             sBuild.Append("<version>3.00</version><companyName>" + System.Configuration.ConfigurationManager.AppSettings.Get("companyName").ToString() + "</companyName>");
             sBuild.Append("<companyIdentity>" + frmMain.MSTDoanhNghiep + "</companyIdentity>");
             
-                sBuild.Append("<createMessageIssue>" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + "</createMessageIssue>");
+                sBuild.Append("<createMessageIssue>" + DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + "</createMessageIssue>");
 
             sBuild.Append("<Signature>");
             sBuild.Append("<data></data><fileCert></fileCert></Signature>");
@@ -1788,7 +1794,7 @@ namespace ObleRo
             sBuild.Append("<identity>" + frmMain.MSTDoanhNghiep + "</identity>");
             sBuild.Append("</From>");
             sBuild.Append("<To>");
-            sBuild.Append("<name>" + ChiCucThueName + "</name>");
+            sBuild.Append("<name>" + System.Security.SecurityElement.Escape(ChiCucThueName) + "</name>");
             sBuild.Append("<identity>" + ChiCucThueCode + "</identity>");
             sBuild.Append("</To>");
             sBuild.Append("<TVAN>");
@@ -1814,7 +1820,7 @@ namespace ObleRo
                 sBuild.Append(" <Declaration>");
                 sBuild.Append(" <issuer>" + file.userCreate + "</issuer>");
                 sBuild.Append("<reference>" + file.REF + "</reference>");
-                sBuild.Append("<issue>" + DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + "</issue>");
+                sBuild.Append("<issue>" + DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + "</issue>");
                 sBuild.Append("<function>" + file.sendFunction + "</function><issueLocation></issueLocation>");
                 sBuild.Append(" <status>" + file.sendFunction + "</status> ");
                 sBuild.Append("<declarationOffice></declarationOffice>");
@@ -1828,7 +1834,7 @@ namespace ObleRo
                 sBuild.Append("<AdditionalInformation> ");
                 sBuild.Append("<statement></statement>");
                 sBuild.Append("<content></content> ");
-                sBuild.Append("<name>" + file.name + "</name> ");
+                sBuild.Append("<name>" + System.Security.SecurityElement.Escape(file.name) + "</name> ");
                 sBuild.Append("<year>" + file.year + "</year> ");
                 sBuild.Append("<period>" + file.period + "</period> ");
                 sBuild.Append("<typeParent_PL>" + parentType + ";" + file.type + "</typeParent_PL> ");
@@ -1841,7 +1847,7 @@ namespace ObleRo
                 sBuild.Append("<description></description>");
                 sBuild.Append("<AttachedFiles>");
                 sBuild.Append(" <AttachedFile>");
-                sBuild.Append("<fileName>" + file.name + "</fileName>");
+                sBuild.Append("<fileName>" + System.Security.SecurityElement.Escape(file.name) + "</fileName>");
                 sBuild.Append("<fileType>" + file.fileType + "</fileType>");
                 sBuild.Append("<content></content>");
                 sBuild.Append("<description></description>");
@@ -3043,6 +3049,9 @@ namespace ObleRo
                                 else
                                     if (fileType == "2" & card != null)
                                         kyTK = ESignLibrary.ESign.SignOfficeDocument(filePath, card);
+                                    else
+                                        if (fileType == "3" & card != null)
+                                            kyTK = Ky("", filePath, mangToKhaiChuaKy.GetKey(i).ToString(), xml.SelectSingleNode("Envelope/Database/Years/File[id='" + mangToKhaiChuaKy.GetKey(i).ToString() + "']").SelectSingleNode("ref").InnerText, fileType);
                             if (kyTK)
                             {
                                 String expression = "Envelope/Database/Years/File[id='" + mangToKhaiChuaKy.GetKey(i).ToString() + "']";
@@ -3053,7 +3062,7 @@ namespace ObleRo
                                 // The stored path is kept relative to StartupPath, because every
                                 // reader prepends it.
                                 node.SelectSingleNode("filePath").InnerText = filePath.Replace(Application.StartupPath, "");
-                                node.SelectSingleNode("dateSign").InnerText = DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss");
+                                node.SelectSingleNode("dateSign").InnerText = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
                                 xml.Save(xmlDatabasePath);
                                 // The freshly signed file is packed and joins the send list under
                                 // its id.
@@ -3090,8 +3099,6 @@ namespace ObleRo
                     }
                 }
 
-                // With nothing to send, the method returns without a message.
-                if (mangToKhaiGui.Count == 0) return;
                 if (soTKDaChon == 0)
                 {
                     TVANClientXmlDBUtility.MsgBox("Bạn phải chọn các tờ khai trả về.");
@@ -3144,7 +3151,7 @@ namespace ObleRo
                         string obj = "";
                         
                         // Keys are REFs. Two ticked rows with the same REF make Add throw, and the
-                        // action then ends without a message.
+                        // action then ends with the error shown.
                         mangToKhaiChuaKy.Add(dtgDeclaration.Rows[i].Cells["REF"].Value.ToString(), obj); 
                     }
                 }
@@ -3239,8 +3246,9 @@ namespace ObleRo
                 }
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                TVANClientXmlDBUtility.ErrorBox(ex, "Lỗi khi từ chối ký tờ khai.");
             }
             finally { Cursor = Cursors.Default; }
         

@@ -199,8 +199,8 @@ namespace ObleRo
         {
             frmDeclaration frm = new frmDeclaration();
             // The new form is built only to read its Name. If a child of that name is already
-            // open, that one is brought forward and the new instance is dropped.
-            if (FormIsOpened(frm.Name)) return;
+            // open, that one is brought forward and the new instance is disposed.
+            if (FormIsOpened(frm.Name)) { frm.Dispose(); return; }
             frm.MdiParent = this;
             frmDec = frm;
             frm.Show();
@@ -264,6 +264,7 @@ namespace ObleRo
 
                     TVANClientXmlDBUtility.MsgBox("Chương trình không thể chạy vì thiếu file liên quan!" + Environment.NewLine + Application.StartupPath + @"\Update\ETAXSIGNUpdater.exe");
                     Application.Exit();
+                    return;
                 }
                 System.Configuration.Configuration config = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Configuration.ConfigurationUserLevel.None);
                 XmlDocument xmlConfig = new XmlDocument();
@@ -327,15 +328,16 @@ namespace ObleRo
 
         /// <summary>
         /// Copies the old shared data into Data\&lt;mst&gt;\. For tax code 0100000001 this gives
-        /// Data\0100000001\ManageDatabase.xml. The shared originals are kept, so this repeats on
-        /// every login and overwrites the per-company copy. Errors are shown but do not stop the
-        /// tool.
+        /// Data\0100000001\ManageDatabase.xml. The shared originals are kept, so this is tried on
+        /// every login, but a per-company database that holds records is not overwritten. Errors
+        /// are shown but do not stop the tool.
         /// </summary>
         private void ConvertData(string mst)
         {
             try
             {
-                if (File.Exists(Application.StartupPath + @"\Data\ManageDatabase.xml"))
+                if (File.Exists(Application.StartupPath + @"\Data\ManageDatabase.xml")
+                    && (!File.Exists(Application.StartupPath + @"\Data\" + mst + @"\ManageDatabase.xml") || TVANClientXmlDBUtility.GetDataFromXML(Application.StartupPath + @"\Data\" + mst + @"\ManageDatabase.xml", "", "", "", "", "").Count == 0))
                 {
                     if (!Directory.Exists(Application.StartupPath + @"\Data\" + mst))
                     {
@@ -359,7 +361,7 @@ namespace ObleRo
         private void button1_Click(object sender, EventArgs e)
         {
             frmDeclaration frm = new frmDeclaration();
-            if (FormIsOpened(frm.Name)) return;
+            if (FormIsOpened(frm.Name)) { frm.Dispose(); return; }
             frm.MdiParent = this;
             frm.Show();
         }

@@ -63,8 +63,8 @@ namespace ObleRo
         private void timer1_Tick(object sender, EventArgs e)
         {
             // The target is 100 units per finished declaration: with Maximum 500, soTK 5 and 3
-            // done, the target is 300. The form closes once the bar reaches it.
-            if (prBar.Value < prBar.Maximum / soTK * SoTKHoanThanh)
+            // done, the target is 300. The form closes once the bar reaches it, or is full.
+            if (prBar.Value < Math.Min(prBar.Maximum, prBar.Maximum / soTK * SoTKHoanThanh))
                 prBar.PerformStep();
             else
             {
