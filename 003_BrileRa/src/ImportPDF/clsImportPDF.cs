@@ -190,15 +190,20 @@ namespace ImportPDF
                 fileObj.idParent = "";
                 HSoThueDTu oToKhai = XmlSampleGenerator.GetDanhSachToKhai(StartupPath).Find(x => x.maTKhai == maTK);
 
-                // A declaration code missing from the known list is refused like the checks above.
+                // A declaration code missing from the known list shows a message box and the import
+                // goes on with no name set on the record; a web caller, with no one to see the box,
+                // is refused with the message instead.
                 if (oToKhai == null)
                 {
-                    errorText = "Không tìm thấy tờ khai có mã " + maTK;
-                    if (!isUseForWeb)
-                        TVANClientXmlDBUtility.MsgBox(errorText);
-                    return false;
+                    if (isUseForWeb)
+                    {
+                        errorText = "Không tìm thấy tờ khai có mã " + maTK;
+                        return false;
+                    }
+                    TVANClientXmlDBUtility.MsgBox("Không tìm thấy tờ khai có mã " + maTK);
                 }
-                fileObj.name = oToKhai.tenTKhai;
+                else
+                    fileObj.name = oToKhai.tenTKhai;
                     
                 
                 fileObj.version = Version;
