@@ -4,7 +4,7 @@ using System.IO;
 namespace LibraryExample
 {
     /// <summary>
-    /// Calls the jobs of the 003_BrileRa library as a caller would and prints what came back.
+    /// Calls the jobs of the BrileRa library as a caller would and prints what came back.
     /// Everything is written under the program's own folder, which stands for the caller's
     /// StartupPath (the shipped HtmFile folder is beside it).
     /// </summary>
