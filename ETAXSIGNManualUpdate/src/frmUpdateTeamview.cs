@@ -9,8 +9,8 @@ namespace ETAXSIGNManualUpdate
     {
         public frmUpdateTeamview()
         {
-            Load += new EventHandler(frmSYS_UpdateOnline_Load);
-            Shown += new EventHandler(frmSYS_UpdateOnline_Shown);
+            Load += new EventHandler(frmUpdateTeamview_Load);
+            Shown += new EventHandler(frmUpdateTeamview_Shown);
             myApp = new TSD.Util.clsMyApp();
             InitializeComponent();
         }
@@ -205,7 +205,7 @@ namespace ETAXSIGNManualUpdate
             }
         }
 
-        private void frmSYS_UpdateOnline_Load(object sender, EventArgs e)
+        private void frmUpdateTeamview_Load(object sender, EventArgs e)
         {
             try
             {
@@ -232,7 +232,7 @@ namespace ETAXSIGNManualUpdate
             ThongBaoPhienBanMoi();
         }
 
-        private void frmSYS_UpdateOnline_Shown(object sender, EventArgs e)
+        private void frmUpdateTeamview_Shown(object sender, EventArgs e)
         {
         }
 
