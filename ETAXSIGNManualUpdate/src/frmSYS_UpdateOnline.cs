@@ -71,9 +71,8 @@ namespace ETAXSIGNManualUpdate
                 {
                     ErrorLog.ErrHandle(ex, "Save", this);
                 }
-                catch (Exception ex3)
+                catch (Exception)
                 {
-                    System.Exception ex4 = ex3;
                 }
             }
         }
@@ -135,9 +134,8 @@ namespace ETAXSIGNManualUpdate
                 {
                     ErrorLog.ErrHandle(ex, "ThongBaoPhienBanMoi", this);
                 }
-                catch (Exception ex3)
+                catch (Exception)
                 {
-                    System.Exception ex4 = ex3;
                 }
             }
         }
@@ -156,9 +154,8 @@ namespace ETAXSIGNManualUpdate
                 {
                     ErrorLog.ErrHandle(ex, "BindingData");
                 }
-                catch (Exception ex3)
+                catch (Exception)
                 {
-                    System.Exception ex4 = ex3;
                 }
             }
         }

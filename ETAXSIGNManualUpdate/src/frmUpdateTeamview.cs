@@ -54,16 +54,14 @@ namespace ETAXSIGNManualUpdate
             }
             catch (Exception ex)
             {
-                Exception ex2 = ex;
                 cmdDong.Enabled = true;
                 myMouseFree(this);
                 try
                 {
                     ErrorLog.ErrHandle(ex, "Save");
                 }
-                catch (Exception ex3)
+                catch (Exception)
                 {
-                    System.Exception ex4 = ex3;
                 }
             }
         }
@@ -128,9 +126,8 @@ namespace ETAXSIGNManualUpdate
                     myApp.RegWriteRegistry(Microsoft.Win32.RegistryHive.LocalMachine, "ECUSVAR", "DateDownloadOnline", Microsoft.VisualBasic.Strings.Format(NewDateUpdate, "dd/MM/yyyy"));
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                Exception ex2 = ex;
                 fso = null;
             }
             finally
@@ -169,15 +166,13 @@ namespace ETAXSIGNManualUpdate
             }
             catch (Exception ex)
             {
-                Exception ex2 = ex;
                 DownStatus = false;
                 try
                 {
                     ErrorLog.ErrHandle(ex, "CopyURLFile");
                 }
-                catch (Exception ex3)
+                catch (Exception)
                 {
-                    System.Exception ex4 = ex3;
                 }
             }
             return DownStatus;
@@ -197,9 +192,8 @@ namespace ETAXSIGNManualUpdate
                 myMouseBusy(this);
                 myMouseFree(this);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                Exception ex2 = ex;
                 myMouseFree(this);
                 cmdRefresh.Enabled = true;
             }
@@ -214,14 +208,12 @@ namespace ETAXSIGNManualUpdate
             }
             catch (Exception ex)
             {
-                Exception ex2 = ex;
                 try
                 {
                     ErrorLog.ErrHandle(ex, "BindingData");
                 }
-                catch (Exception ex3)
+                catch (Exception)
                 {
-                    System.Exception ex4 = ex3;
                 }
             }
         }
