@@ -34,7 +34,6 @@ namespace ETAXSIGNManualUpdate
         {
             try
             {
-                var fso = new Microsoft.VisualBasic.FileIO.FileSystem();
                 cmdRefresh.Enabled = false;
                 cmdCapNhat.Enabled = false;
                 cmdDong.Enabled = false;
@@ -69,7 +68,6 @@ namespace ETAXSIGNManualUpdate
         public void CopyURLToFile1(string URL)
         {
             long nRetVal = default;
-            var fso = new Microsoft.VisualBasic.FileIO.FileSystem();
             string sTempt;
             bool isOpenFile = false;
             int cur_file_no = 0;
@@ -128,7 +126,6 @@ namespace ETAXSIGNManualUpdate
             }
             catch (Exception)
             {
-                fso = null;
             }
             finally
             {
@@ -185,8 +182,6 @@ namespace ETAXSIGNManualUpdate
 
         public void ThongBaoPhienBanMoi()
         {
-            DateTime date_install = default;
-            DateTime date_dll = default;
             try
             {
                 myMouseBusy(this);
