@@ -67,18 +67,18 @@ namespace ETAXSIGNManualUpdate
 
         public void CopyURLToFile1(string URL)
         {
-            long nRetVal = default;
+            long totalBytes = default;
             string sTempt;
             bool isOpenFile = false;
             int cur_file_no = 0;
             long hOpen = 0L;
             long hFile = default;
-            bool isOpenURL;
-            long cur_file_length = 0;
+            bool readOk;
+            long bytesRead = 0;
             try
             {
                 sTempt = myApp.AppStartupPath + @"\Update\ETAXSIGNUpdateTempt.exe";
-                bool lDownlFinished = false;
+                bool readFailed = false;
                 if (Microsoft.VisualBasic.Strings.Len(URL) == 0 | Microsoft.VisualBasic.Strings.Len(sTempt) == 0)
                     Microsoft.VisualBasic.Information.Err().Raise(5);
 
@@ -102,13 +102,13 @@ namespace ETAXSIGNManualUpdate
                 string sChunk = Microsoft.VisualBasic.Strings.Space(4096);
                 do
                 {
-                    isOpenURL = mdUpdateOnline.InternetReadFile(hFile, ref sChunk, sChunk.Length, ref cur_file_length) != 0;
-                    if (!isOpenURL) lDownlFinished = true;
-                    if (cur_file_length == 0L | !isOpenURL)
+                    readOk = mdUpdateOnline.InternetReadFile(hFile, ref sChunk, sChunk.Length, ref bytesRead) != 0;
+                    if (!readOk) readFailed = true;
+                    if (bytesRead == 0L | !readOk)
                         break;
-                    Microsoft.VisualBasic.FileSystem.FilePut(cur_file_no, sChunk.Substring(0, checked((int)cur_file_length)));
-                    nRetVal = checked(nRetVal + cur_file_length);
-                    lblTotalByte.Text = Microsoft.VisualBasic.CompilerServices.Conversions.ToString(Math.Round(nRetVal / 1024d)) + " KB";
+                    Microsoft.VisualBasic.FileSystem.FilePut(cur_file_no, sChunk.Substring(0, checked((int)bytesRead)));
+                    totalBytes = checked(totalBytes + bytesRead);
+                    lblTotalByte.Text = Microsoft.VisualBasic.CompilerServices.Conversions.ToString(Math.Round(totalBytes / 1024d)) + " KB";
                     if (ProgressBar1.Value + 4.1d < ProgressBar1.Maximum)
                         ProgressBar1.Value = checked((int)Math.Round(ProgressBar1.Value + 4.1d));
                 }
@@ -116,7 +116,7 @@ namespace ETAXSIGNManualUpdate
                 Microsoft.VisualBasic.FileSystem.FileClose(cur_file_no);
                 isOpenFile = false;
 
-                if (!lDownlFinished)
+                if (!readFailed)
                 {
                     if (Microsoft.VisualBasic.FileIO.FileSystem.FileExists(myApp.AppStartupPath + @"\Update\ETAXSIGNUpdate.exe"))
                         Microsoft.VisualBasic.FileSystem.Kill(myApp.AppStartupPath + @"\Update\ETAXSIGNUpdate.exe");
