@@ -626,12 +626,9 @@ namespace ObleRo
         {
             // SqlDateTime.MinValue is the earliest value a SQL Server datetime column accepts,
             // whereas DateTime.MinValue falls outside that range.
-            SqlDateTime minTime = SqlDateTime.MinValue;
-            this._nGAY_KB = minTime.Value;
-            minTime = SqlDateTime.MinValue;
-            this._nGAY_XL = minTime.Value;
-            minTime = SqlDateTime.MinValue;
-            this._nGAY_DONG_GOI = minTime.Value;
+            this._nGAY_KB = SqlDateTime.MinValue.Value;
+            this._nGAY_XL = SqlDateTime.MinValue.Value;
+            this._nGAY_DONG_GOI = SqlDateTime.MinValue.Value;
         }
 
     }
