@@ -825,7 +825,6 @@ namespace ObleRo
                 dtgDeclarationSend.Rows.RemoveAt(0);
             }
             SortedList LS = TVANClientXmlDBUtility.GetDataFromXML(xmlDatabasePath, year, period, type, status, function);
-            IList values = (IList)LS.GetValueList();
             MySortableBindingList<TVANClientXmlDB_File> list = new MySortableBindingList<TVANClientXmlDB_File>();
             for (int i = 0; i < LS.Count; i++)
             {
@@ -984,7 +983,6 @@ namespace ObleRo
                 // card is cleared so the certificate prompt appears again at the start of each
                 // signing run.
                 card = null;
-                X509Certificate2 card1 = null;
                 SortedList mangTamThoi = new SortedList();
                 bool isChuaCoChuKy = ESignLibrary.ESign.NumberOfWindowCertificate() == 0;
                 bool inDinhDanh = true;
@@ -1054,7 +1052,6 @@ namespace ObleRo
                             if (card == null & inDinhDanh)
                             {
                                 card = ESignLibrary.ESign.GetCertificate(this.Handle, title, message);
-                                card1 = card;
                             }
                             if (card == null & inDinhDanh)
                             {
@@ -1283,7 +1280,6 @@ namespace ObleRo
 
                 Cursor = Cursors.WaitCursor;
 
-                string xmlDatabase = xmlDatabasePath;
                 if (!Directory.Exists(Application.StartupPath + "\\data"))  Directory.CreateDirectory(Application.StartupPath + "\\data"); 
                 SortedList mangToKhaiChuaKy = new SortedList();
                 SortedList mangToKhaiGui = MangToKhaiGui(ref mangToKhaiChuaKy);
@@ -1554,9 +1550,8 @@ namespace ObleRo
         private bool GuiToKhai(SortedList mangTKGui, string serial, ref int soTKHoanThanh)
         {
             //SortedList chua cac to khai da ky roi
-            string xmlDatabase = xmlDatabasePath;
             XmlDocument xmlD = new XmlDocument();
-            xmlD.Load(xmlDatabase);
+            xmlD.Load(xmlDatabasePath);
             XmlDocument kq = new XmlDocument();
             SortedList mangTKLoi = new SortedList();
             // One service object serves the whole batch, including the restart after a new account
@@ -1724,9 +1719,8 @@ namespace ObleRo
 
             //SortedList chua cac to khai chua ky
             
-            string xmlDatabase = xmlDatabasePath;
             XmlDocument xmlSendFile = new XmlDocument();
-            xmlSendFile.Load(xmlDatabase);
+            xmlSendFile.Load(xmlDatabasePath);
             if (xmlSendFile == null)
             {
                 return mangTKGui;
@@ -1864,13 +1858,12 @@ namespace ObleRo
             string initMessage = sBuild.ToString();
 
 
-            string filePath2 = filePath;
             Byte[] datafilecontent = new byte[] { };
             try
             {
                 // An empty path or an unreadable file leaves the content empty instead of failing.
-                if (filePath2.Length > 0)
-                    datafilecontent = File.ReadAllBytes(filePath2);
+                if (filePath.Length > 0)
+                    datafilecontent = File.ReadAllBytes(filePath);
             }
             catch { }
 
@@ -2692,7 +2685,6 @@ namespace ObleRo
                 // When signing fails, nothing is requested from the service.
                 if (result)
                 {
-                    string s1 = cert1.GetSerialNumberString();
                     GetTrinhKy(byteArray);
                     Declarationdata();
                 }
@@ -2939,7 +2931,6 @@ namespace ObleRo
 
                 Cursor = Cursors.WaitCursor;
 
-                string xmlDatabase = xmlDatabasePath;
                 if (!Directory.Exists(Application.StartupPath + "\\data")) Directory.CreateDirectory(Application.StartupPath + "\\data");
                 SortedList mangToKhaiChuaKy = new SortedList();
                 // Splits the ticked rows into those ready to send and those still to be signed,
@@ -3140,19 +3131,17 @@ namespace ObleRo
                 // count kept in CellBeginEdit.
                 soTKDaChon = 0;
                 SortedList mangToKhaiChuaKy = new SortedList();
-                string xmlDatabase = xmlDatabasePath;
                 XmlDocument xml = new XmlDocument();
-                xml.Load(xmlDatabase);
+                xml.Load(xmlDatabasePath);
                 for (int i = 0; i < dtgDeclaration.Rows.Count; i++)
                 {
                     if (Convert.ToBoolean(dtgDeclaration.Rows[i].Cells[0].Value))
                     {
                         soTKDaChon++;
-                        string obj = "";
                         
                         // Keys are REFs. Two ticked rows with the same REF make Add throw, and the
                         // action then ends with the error shown.
-                        mangToKhaiChuaKy.Add(dtgDeclaration.Rows[i].Cells["REF"].Value.ToString(), obj); 
+                        mangToKhaiChuaKy.Add(dtgDeclaration.Rows[i].Cells["REF"].Value.ToString(), ""); 
                     }
                 }
                 if (soTKDaChon == 0)
