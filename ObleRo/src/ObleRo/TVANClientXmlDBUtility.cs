@@ -797,8 +797,7 @@ namespace ObleRo
                 @"/Envelope/Database/Years/File[ref ='" + refValue + @"']");
                 if (nodeList != null)
                 {
-                    TVANClientXmlDB_File f = GetFileFromNode(nodeList);
-                    return f;
+                    return GetFileFromNode(nodeList);
                 }
                 return null;
             }
@@ -821,8 +820,7 @@ namespace ObleRo
                 @"/Envelope/Database/Years/File[id ='" + idValue + @"']");
                 if (nodeList != null)
                 {
-                    TVANClientXmlDB_File f = GetFileFromNode(nodeList);
-                    return f;
+                    return GetFileFromNode(nodeList);
                 }
                 return null;
             }
@@ -860,10 +858,8 @@ namespace ObleRo
         public static SortedList GetDataTraVeFromXML(string filePath,
             string REF, string resultCode)
         {
-            SortedList retlist = new SortedList();
             TVANClientXmlDB_File file = GetDataFromXML(filePath, REF);
-            retlist = GetDataTraVeFromXML(file, resultCode);
-            return retlist;
+            return GetDataTraVeFromXML(file, resultCode);
         }
 
         /// <summary>
@@ -873,7 +869,6 @@ namespace ObleRo
         public static SortedList GetDataTraVeFromXML(TVANClientXmlDB_File toKhai, string resultCode)
         {
             SortedList retlist = new SortedList();
-            string REF = toKhai.REF;
 
             TVANClientXmlDB_File f = toKhai;
             if (!File.Exists(frmDeclaration.xmlKetQuaDatabasePath + "\\" + f.REF + ".xml"))
@@ -1047,9 +1042,7 @@ namespace ObleRo
         /// </summary>
         public static int KiemTraNghiepVu(SortedList arGui, int a)
         {
-            int vesql = DaDangKySuDungDichVuTVAN();
-
-            return vesql;
+            return DaDangKySuDungDichVuTVAN();
         }
         /// <summary>
         /// Returns "" when the filing may be sent, otherwise a message. Element 3 of the first
