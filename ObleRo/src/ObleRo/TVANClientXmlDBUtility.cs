@@ -108,7 +108,7 @@ namespace ObleRo
                     doc.Load(filePath);
                     string maTKThongBao = "";
                     try
-                    { maTKThongBao = doc.SelectSingleNode("DATA/HEADER/TRAN_CODE").InnerText.ToString(); }
+                    { maTKThongBao = doc.SelectSingleNode("DATA/HEADER/TRAN_CODE").InnerText; }
                     catch (Exception ex)
                     {
 
@@ -124,7 +124,7 @@ namespace ObleRo
                     }
                     string msgID = "";
                     try
-                    { msgID = doc.SelectSingleNode("DATA/HEADER/MSG_ID").InnerText.ToString(); }
+                    { msgID = doc.SelectSingleNode("DATA/HEADER/MSG_ID").InnerText; }
                     catch (Exception ex)
                     {
 
