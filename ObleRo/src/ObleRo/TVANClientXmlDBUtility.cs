@@ -1240,7 +1240,6 @@ namespace ObleRo
                 
             }
             int doituongtikhoandoanhnghiep = -1;
-            doituongtikhoandoanhnghiep = -1;
             if (arKetQua.ContainsKey("G12;204"))
             {
                 if ((bool)arKetQua["G12;204"])
@@ -1344,7 +1343,6 @@ namespace ObleRo
 
             }
             int doituongtikhoandoanhnghiep = -1;
-            doituongtikhoandoanhnghiep = -1;
             if (arLatestKhai.ContainsKey("G12;203"))
             {
                 
