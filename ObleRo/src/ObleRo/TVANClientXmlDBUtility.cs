@@ -1582,30 +1582,30 @@ namespace ObleRo
          public static IWebProxy SetUsingIEProxy(string TVANUrl)
          {
              Uri u = new Uri(TVANUrl);
-             System.Net.IWebProxy temp = System.Net.WebRequest.GetSystemWebProxy();
+             System.Net.IWebProxy systemProxy = System.Net.WebRequest.GetSystemWebProxy();
 
 
-             bool yy = temp.IsBypassed(u);
+             bool isBypassed = systemProxy.IsBypassed(u);
 
-             Uri aa = null;
+             Uri proxyUri = null;
 
 
-             if (!yy)
+             if (!isBypassed)
              {
-                 aa = temp.GetProxy(u);
+                 proxyUri = systemProxy.GetProxy(u);
              }
 
 
 
-             if (aa != null)
+             if (proxyUri != null)
              {
-                 if (aa.AbsoluteUri != string.Empty)
+                 if (proxyUri.AbsoluteUri != string.Empty)
                  {
                      //Co mang
                      TSD.Util.frmMsgBox f = new frmMsgBox();
                      f.TopMost = true;
                      f.StyleMessage = MessageBoxStyle.MsgBoxYesNo;
-                     f.Message = "Bạn đang kết nối internet qua proxy " + aa.AbsoluteUri + Environment.NewLine +
+                     f.Message = "Bạn đang kết nối internet qua proxy " + proxyUri.AbsoluteUri + Environment.NewLine +
                             "Bạn có muốn thiết lập kết nối TVAN qua proxy này không?";
                      frmDeclaration.myApp.SetTitleFont(f, true);
                      f.ShowDialog();
@@ -1621,7 +1621,7 @@ namespace ObleRo
                          config.Save(ConfigurationSaveMode.Modified);
                          ConfigurationManager.RefreshSection("appSettings");
                          ConfigurationManager.AppSettings["UseProxy"] = "2";//Tu SD
-                         return temp;
+                         return systemProxy;
                      }
                  }
              }
