@@ -292,9 +292,9 @@ namespace ObleRo
                                     // The DefaultIcon value has the form "viewer.exe,0". The text
                                     // before the comma is the program path. The file path goes
                                     // quoted, as one argument.
-                                    string strPathSql = typeKey.GetValue("").ToString().Split(',')[0];
+                                    string viewerPath = typeKey.GetValue("").ToString().Split(',')[0];
                                     typeKey.Close();
-                                    System.Diagnostics.Process.Start(strPathSql, "\"" + filePath + "\"");
+                                    System.Diagnostics.Process.Start(viewerPath, "\"" + filePath + "\"");
                                 }
 
                                 else
@@ -650,13 +650,13 @@ namespace ObleRo
         {
             try
             {
-                string s1 = s.Replace(".", index.ToString()+ ".");
+                string newPath = s.Replace(".", index.ToString()+ ".");
                 if (File.Exists(Application.StartupPath + s))
                 {
-                    File.Copy(Application.StartupPath + s, Application.StartupPath + s1, true);
+                    File.Copy(Application.StartupPath + s, Application.StartupPath + newPath, true);
                 }
 
-                return s1;
+                return newPath;
             }
             catch (Exception ex)
             {
@@ -1050,9 +1050,9 @@ namespace ObleRo
         /// </summary>
         public static string KiemTraNghiepVu(SortedList arGui)
         {
-            string resource = (arGui.GetByIndex(0) as ArrayList)[3] as string;
+            string idToKhai = (arGui.GetByIndex(0) as ArrayList)[3] as string;
             TVANClientXmlDB_File fileKhaiDangGui = 
-                GetFileFromID(frmDeclaration.xmlDatabasePath, resource);
+                GetFileFromID(frmDeclaration.xmlDatabasePath, idToKhai);
 
            SortedList arToKhaiDaNhan = GetDataFromXML(frmDeclaration.xmlDatabasePath, "",
                 "", "='G12'", "='10' or status = '-3'", "");
