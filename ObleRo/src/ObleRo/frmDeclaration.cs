@@ -1566,8 +1566,8 @@ namespace ObleRo
             {
                 // Item 0 of the entry is the envelope text TaoMsg built. Item 3 is the message id
                 // it generated, and that id is what gets confirmed below.
-                string messageID = ((ArrayList)mangTKGui.GetByIndex(i))[0] as string;
-                string refs = ((ArrayList)mangTKGui.GetByIndex(i))[3] as string;
+                string msg = ((ArrayList)mangTKGui.GetByIndex(i))[0] as string;
+                string messageID = ((ArrayList)mangTKGui.GetByIndex(i))[3] as string;
                 // ketquaGui starts at 1. If sending succeeds but the confirm call throws, the
                 // entry still counts as failed.
                 int ketquaGui = 1; string valuesResult = "";
@@ -1575,8 +1575,8 @@ namespace ObleRo
                 try
                 {
                     // Item 1, the raw declaration file, is compressed before sending.
-                    valuesResult = TVAN_Service.SendMsgWithType(messageID, serial, DefaultPass, ObveDex.Compression.Compress(((ArrayList)mangTKGui.GetByIndex(i))[1] as Byte[]), 1, 2);
-                    ketquaGui = TVAN_Service.ConfirmMsgWithType(refs, serial, DefaultPass, 2);
+                    valuesResult = TVAN_Service.SendMsgWithType(msg, serial, DefaultPass, ObveDex.Compression.Compress(((ArrayList)mangTKGui.GetByIndex(i))[1] as Byte[]), 1, 2);
+                    ketquaGui = TVAN_Service.ConfirmMsgWithType(messageID, serial, DefaultPass, 2);
                 }
                 catch (Exception ex)
                 {
