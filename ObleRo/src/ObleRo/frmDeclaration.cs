@@ -2704,29 +2704,29 @@ namespace ObleRo
 
         /// <summary>
         /// Pulls declarations waiting for signature from the TVAN service, one message per request,
-        /// until the service answers with type ";102". serial is the signed byte array made in
+        /// until the service answers with type ";102". signedToken is the signed byte array made in
         /// btnLayTrinhky_Click, and it is passed unchanged to every request.
         /// </summary>
-        public void GetTrinhKy(byte[] serial)
+        public void GetTrinhKy(byte[] signedToken)
         {
             try
             {
                 string messageID = "";
                 byte[] fileContent = new byte[] { };
-                string function = "1";
+                string replyType = "1";
                 string valuesResult = "";
                 string messageGet = "";
                 TVANService TVAN_Service = TVANClientXmlDBUtility.CreateTVANService();
                 MessageBox.Show("t.Url " + TVAN_Service.Url);
                 int soLuongTK = 0;
-                MessageBox.Show("funtion " + function);
+                MessageBox.Show("funtion " + replyType);
                 // Each pass handles one reply. ";102" and ";103" end the loop, and any other type
                 // is stored as a declaration.
-                while (function != ";102")
+                while (replyType != ";102")
                 {
                     Cursor = Cursors.WaitCursor;
                     int kqGui = 0;
-                    valuesResult = TVAN_Service.RequestMsgByTaxCode(serial, 1);
+                    valuesResult = TVAN_Service.RequestMsgByTaxCode(signedToken, 1);
 
                     // The reply arrives compressed and entity-escaped. It is decompressed first,
                     // then the angle brackets are restored so the text parses as XML.
@@ -2738,10 +2738,10 @@ namespace ObleRo
                     // The reply is saved in the current working directory under today's long date.
                     // Each reply therefore overwrites the one before it on the same day.
                     xmlMessageGet.Save(System.DateTime.Today.ToLongDateString() + ".xml");
-                    function = xmlMessageGet.SelectSingleNode("Envelope/Header/Subject/type").InnerText;
+                    replyType = xmlMessageGet.SelectSingleNode("Envelope/Header/Subject/type").InnerText;
                     // ";999" carries an error text from the service. The text is shown and the
                     // whole fetch stops.
-                    if (function == ";999")
+                    if (replyType == ";999")
                     {
                         MsgBox(xmlMessageGet.SelectSingleNode("Envelope/Body/Content").InnerText);
                         return;
@@ -2750,7 +2750,7 @@ namespace ObleRo
                     // For ";102" and ";103" the tax code comes from the To part, and for
                     // declarations from the From part. The subject reference is used when that
                     // value is empty.
-                    if (function == ";102" || function == ";103")
+                    if (replyType == ";102" || replyType == ";103")
                     {
                         MST = xmlMessageGet.SelectSingleNode("Envelope/Header/To/identity").InnerText;
                     }
@@ -2799,7 +2799,7 @@ namespace ObleRo
                         if (!Directory.Exists(Application.StartupPath + filePDFpath)) Directory.CreateDirectory(Application.StartupPath + filePDFpath);
 
                     }
-                    if (function == ";102" || function == ";103")
+                    if (replyType == ";102" || replyType == ";103")
                     {
                         // This content is kept only so it can be shown for ";103" after the loop.
                         messageGet = xmlMessageGet.SelectSingleNode("Envelope/Body/Content/Declaration/AdditionalInformation/content").InnerText;
@@ -2823,25 +2823,25 @@ namespace ObleRo
                         // twice never overwrites the first file. fileType picks the extension: "0"
                         // .pdf, "1" .xlsx, "2" .docx, "3" .xml. Any other value leaves the name
                         // without an extension.
-                        string filePath2 = filePDFpath + System.Guid.NewGuid().ToString();
+                        string filePath = filePDFpath + System.Guid.NewGuid().ToString();
                         if (fileType == "0")
-                            filePath2 += ".pdf";
+                            filePath += ".pdf";
                         else
                             if (fileType == "1")
-                                filePath2 += ".xlsx";
+                                filePath += ".xlsx";
                         else
                                 if (fileType == "2")
-                                    filePath2 += ".docx";
+                                    filePath += ".docx";
                         else if (fileType == "3")
-                            filePath2 += ".xml";
+                            filePath += ".xml";
                         // The file is written before the receipt is confirmed. When the confirm
                         // result is non-zero, the file stays on disk but no record is added.
-                        File.WriteAllBytes(Application.StartupPath + filePath2, dataFile);
+                        File.WriteAllBytes(Application.StartupPath + filePath, dataFile);
                         int kqNhanTVAN = TVAN_Service.ConfirmGotMsgByRefWithType(messageID, "", DefaultPass, 2);
                         if (kqNhanTVAN == 0)
                         {
 
-                            tvanFile.filePath = filePath2;
+                            tvanFile.filePath = filePath;
                             tvanFile.name = xmlMessageGet.SelectSingleNode("Envelope/Body/Content/Declaration/AdditionalInformation/name").InnerText;
                             tvanFile.year = xmlMessageGet.SelectSingleNode("Envelope/Body/Content/Declaration/AdditionalInformation/year").InnerText;
                             tvanFile.period = xmlMessageGet.SelectSingleNode("Envelope/Body/Content/Declaration/AdditionalInformation/period").InnerText;
@@ -2897,11 +2897,11 @@ namespace ObleRo
                     }
                 }
                 // ";102" with nothing stored means the queue was empty from the start.
-                if (function == ";102" && soLuongTK <= 0)
+                if (replyType == ";102" && soLuongTK <= 0)
                 {
                     TVANClientXmlDBUtility.MsgBox("Không có tờ khai trình ký");
                 }
-                if (function == ";103")
+                if (replyType == ";103")
                 {
                     TVANClientXmlDBUtility.MsgBox(messageGet);
                 }
