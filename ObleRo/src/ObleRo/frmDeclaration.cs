@@ -1738,11 +1738,11 @@ namespace ObleRo
                     }
                     else
                     {
-                        ArrayList obj = new ArrayList();
-                        obj.Add("");
-                        obj.Add(new byte[] { });
-                        obj.Add(dtgDeclaration.Rows[i].Cells["name"].Value.ToString());
-                        MangToKhaiChuaKy.Add(dtgDeclaration.Rows[i].Cells["ID"].Value.ToString(), obj);
+                        ArrayList msg = new ArrayList();
+                        msg.Add("");
+                        msg.Add(new byte[] { });
+                        msg.Add(dtgDeclaration.Rows[i].Cells["name"].Value.ToString());
+                        MangToKhaiChuaKy.Add(dtgDeclaration.Rows[i].Cells["ID"].Value.ToString(), msg);
                     }
                 }
             }
@@ -1754,14 +1754,14 @@ namespace ObleRo
         /// </summary>
         private ArrayList TaoMsg(string id, string filePath, bool isLayPhanHoi)
         {
-            string[] xa = new string[2];
+            string[] chiCuc = new string[2];
             try
             {
                 // If the lookup fails, the tax office code and name from the previous call stay in
                 // the fields and go into this envelope.
-                xa = TVANClientXmlDBUtility.GetChiCucFromXML(xmlDatabasePath, id);
-                ChiCucThueCode = xa[0];
-                ChiCucThueName = xa[1];
+                chiCuc = TVANClientXmlDBUtility.GetChiCucFromXML(xmlDatabasePath, id);
+                ChiCucThueCode = chiCuc[0];
+                ChiCucThueName = chiCuc[1];
             }
             catch { }
             StringBuilder sBuild = new StringBuilder();
