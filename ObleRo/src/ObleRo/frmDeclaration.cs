@@ -1448,7 +1448,6 @@ namespace ObleRo
                 if (mangToKhaiGui.Count == 0) return;
 
                 string thongBao = "";
-                string sendType = (mangToKhaiGui.GetByIndex(0) as ArrayList)[3] as string;
                 TVANClientXmlDB_File fileObject = TVANClientXmlDBUtility.GetFileFromID(xmlDatabasePath, mangToKhaiGui.GetKey(0).ToString());
                 int regType = TVANClientXmlDBUtility.DaDangKySuDungDichVuTVAN();
                 if (regType != 1 && fileObject.sendType != "G12;200")
@@ -1461,7 +1460,6 @@ namespace ObleRo
                 {
                     for (int i = 0; i < mangToKhaiGui.Count; i++)
                     {
-                        sendType = (mangToKhaiGui.GetByIndex(i) as ArrayList)[3] as string;
                         fileObject = TVANClientXmlDBUtility.GetFileFromID(xmlDatabasePath, mangToKhaiGui.GetKey(i).ToString());
                         if (!fileObject.sendType.Contains("G12;"))
                         {
