@@ -63,11 +63,11 @@ namespace FenroTix
             {
 				TSD.Util.frmMsgBox frmMsg = new TSD.Util.frmMsgBox();
 				frmMsg.TopMost = true;
-                frmMsg.StyleMessage = 4;
+                frmMsg.StyleMessage = TSD.Util.MessageBoxStyle.MsgBoxYesNo;
                 frmMsg.Message = "Cấu hình đã thay đổi" + System.Environment.NewLine + "Bạn có muốn ghi lại không?";
 				ObleRo.frmDeclaration.myApp.SetTitleFont(frmMsg, false);
 				frmMsg.ShowDialog();
-                if (frmMsg.ResultMessage == 6)
+                if (frmMsg.ResultMessage == TSD.Util.MessageBoxResult.Yes)
                 {
                     // A failed save keeps the form open for the correction.
                     if (!ThuHien())

@@ -84,11 +84,11 @@ namespace FenroTix
             {
                 TSD.Util.frmMsgBox f = new frmMsgBox();
                 f.TopMost = true;
-                f.StyleMessage = 4;
+                f.StyleMessage = MessageBoxStyle.MsgBoxYesNo;
                 f.Message = "Bạn có chắc chắn muốn thoát khỏi chương trình không?";
                 ObleRo.frmDeclaration.myApp.SetTitleFont(f, false);
                 f.ShowDialog();
-                if (f.ResultMessage == 6)
+                if (f.ResultMessage == MessageBoxResult.Yes)
                 {
                     // Ends the process at once: Application.Exit inside this modal login would let
                     // frmMain's KhoiTao and Program.Main go on with the disposed main window.
