@@ -108,7 +108,7 @@ namespace ObleRo
                     doc.Load(filePath);
                     string maTKThongBao = "";
                     try
-                    { maTKThongBao = doc.SelectSingleNode("DATA/HEADER/TRAN_CODE").InnerText.ToString(); }
+                    { maTKThongBao = doc.SelectSingleNode("DATA/HEADER/TRAN_CODE").InnerText; }
                     catch (Exception ex)
                     {
 
@@ -124,7 +124,7 @@ namespace ObleRo
                     }
                     string msgID = "";
                     try
-                    { msgID = doc.SelectSingleNode("DATA/HEADER/MSG_ID").InnerText.ToString(); }
+                    { msgID = doc.SelectSingleNode("DATA/HEADER/MSG_ID").InnerText; }
                     catch (Exception ex)
                     {
 
@@ -292,9 +292,9 @@ namespace ObleRo
                                     // The DefaultIcon value has the form "viewer.exe,0". The text
                                     // before the comma is the program path. The file path goes
                                     // quoted, as one argument.
-                                    string strPathSql = typeKey.GetValue("").ToString().Split(',')[0];
+                                    string viewerPath = typeKey.GetValue("").ToString().Split(',')[0];
                                     typeKey.Close();
-                                    System.Diagnostics.Process.Start(strPathSql, "\"" + filePath + "\"");
+                                    System.Diagnostics.Process.Start(viewerPath, "\"" + filePath + "\"");
                                 }
 
                                 else
@@ -650,13 +650,13 @@ namespace ObleRo
         {
             try
             {
-                string s1 = s.Replace(".", index.ToString()+ ".");
+                string newPath = s.Replace(".", index.ToString()+ ".");
                 if (File.Exists(Application.StartupPath + s))
                 {
-                    File.Copy(Application.StartupPath + s, Application.StartupPath + s1, true);
+                    File.Copy(Application.StartupPath + s, Application.StartupPath + newPath, true);
                 }
 
-                return s1;
+                return newPath;
             }
             catch (Exception ex)
             {
@@ -797,8 +797,7 @@ namespace ObleRo
                 @"/Envelope/Database/Years/File[ref ='" + refValue + @"']");
                 if (nodeList != null)
                 {
-                    TVANClientXmlDB_File f = GetFileFromNode(nodeList);
-                    return f;
+                    return GetFileFromNode(nodeList);
                 }
                 return null;
             }
@@ -821,8 +820,7 @@ namespace ObleRo
                 @"/Envelope/Database/Years/File[id ='" + idValue + @"']");
                 if (nodeList != null)
                 {
-                    TVANClientXmlDB_File f = GetFileFromNode(nodeList);
-                    return f;
+                    return GetFileFromNode(nodeList);
                 }
                 return null;
             }
@@ -860,10 +858,8 @@ namespace ObleRo
         public static SortedList GetDataTraVeFromXML(string filePath,
             string REF, string resultCode)
         {
-            SortedList retlist = new SortedList();
             TVANClientXmlDB_File file = GetDataFromXML(filePath, REF);
-            retlist = GetDataTraVeFromXML(file, resultCode);
-            return retlist;
+            return GetDataTraVeFromXML(file, resultCode);
         }
 
         /// <summary>
@@ -873,7 +869,6 @@ namespace ObleRo
         public static SortedList GetDataTraVeFromXML(TVANClientXmlDB_File toKhai, string resultCode)
         {
             SortedList retlist = new SortedList();
-            string REF = toKhai.REF;
 
             TVANClientXmlDB_File f = toKhai;
             if (!File.Exists(frmDeclaration.xmlKetQuaDatabasePath + "\\" + f.REF + ".xml"))
@@ -1047,9 +1042,7 @@ namespace ObleRo
         /// </summary>
         public static int KiemTraNghiepVu(SortedList arGui, int a)
         {
-            int vesql = DaDangKySuDungDichVuTVAN();
-
-            return vesql;
+            return DaDangKySuDungDichVuTVAN();
         }
         /// <summary>
         /// Returns "" when the filing may be sent, otherwise a message. Element 3 of the first
@@ -1057,9 +1050,9 @@ namespace ObleRo
         /// </summary>
         public static string KiemTraNghiepVu(SortedList arGui)
         {
-            string resource = (arGui.GetByIndex(0) as ArrayList)[3] as string;
+            string idToKhai = (arGui.GetByIndex(0) as ArrayList)[3] as string;
             TVANClientXmlDB_File fileKhaiDangGui = 
-                GetFileFromID(frmDeclaration.xmlDatabasePath, resource);
+                GetFileFromID(frmDeclaration.xmlDatabasePath, idToKhai);
 
            SortedList arToKhaiDaNhan = GetDataFromXML(frmDeclaration.xmlDatabasePath, "",
                 "", "='G12'", "='10' or status = '-3'", "");
@@ -1247,7 +1240,6 @@ namespace ObleRo
                 
             }
             int doituongtikhoandoanhnghiep = -1;
-            doituongtikhoandoanhnghiep = -1;
             if (arKetQua.ContainsKey("G12;204"))
             {
                 if ((bool)arKetQua["G12;204"])
@@ -1351,7 +1343,6 @@ namespace ObleRo
 
             }
             int doituongtikhoandoanhnghiep = -1;
-            doituongtikhoandoanhnghiep = -1;
             if (arLatestKhai.ContainsKey("G12;203"))
             {
                 
@@ -1591,30 +1582,30 @@ namespace ObleRo
          public static IWebProxy SetUsingIEProxy(string TVANUrl)
          {
              Uri u = new Uri(TVANUrl);
-             System.Net.IWebProxy temp = System.Net.WebRequest.GetSystemWebProxy();
+             System.Net.IWebProxy systemProxy = System.Net.WebRequest.GetSystemWebProxy();
 
 
-             bool yy = temp.IsBypassed(u);
+             bool isBypassed = systemProxy.IsBypassed(u);
 
-             Uri aa = null;
+             Uri proxyUri = null;
 
 
-             if (!yy)
+             if (!isBypassed)
              {
-                 aa = temp.GetProxy(u);
+                 proxyUri = systemProxy.GetProxy(u);
              }
 
 
 
-             if (aa != null)
+             if (proxyUri != null)
              {
-                 if (aa.AbsoluteUri != string.Empty)
+                 if (proxyUri.AbsoluteUri != string.Empty)
                  {
                      //Co mang
                      TSD.Util.frmMsgBox f = new frmMsgBox();
                      f.TopMost = true;
                      f.StyleMessage = MessageBoxStyle.MsgBoxYesNo;
-                     f.Message = "Bạn đang kết nối internet qua proxy " + aa.AbsoluteUri + Environment.NewLine +
+                     f.Message = "Bạn đang kết nối internet qua proxy " + proxyUri.AbsoluteUri + Environment.NewLine +
                             "Bạn có muốn thiết lập kết nối TVAN qua proxy này không?";
                      frmDeclaration.myApp.SetTitleFont(f, true);
                      f.ShowDialog();
@@ -1630,7 +1621,7 @@ namespace ObleRo
                          config.Save(ConfigurationSaveMode.Modified);
                          ConfigurationManager.RefreshSection("appSettings");
                          ConfigurationManager.AppSettings["UseProxy"] = "2";//Tu SD
-                         return temp;
+                         return systemProxy;
                      }
                  }
              }

@@ -825,7 +825,6 @@ namespace ObleRo
                 dtgDeclarationSend.Rows.RemoveAt(0);
             }
             SortedList LS = TVANClientXmlDBUtility.GetDataFromXML(xmlDatabasePath, year, period, type, status, function);
-            IList values = (IList)LS.GetValueList();
             MySortableBindingList<TVANClientXmlDB_File> list = new MySortableBindingList<TVANClientXmlDB_File>();
             for (int i = 0; i < LS.Count; i++)
             {
@@ -984,7 +983,6 @@ namespace ObleRo
                 // card is cleared so the certificate prompt appears again at the start of each
                 // signing run.
                 card = null;
-                X509Certificate2 card1 = null;
                 SortedList mangTamThoi = new SortedList();
                 bool isChuaCoChuKy = ESignLibrary.ESign.NumberOfWindowCertificate() == 0;
                 bool inDinhDanh = true;
@@ -1054,7 +1052,6 @@ namespace ObleRo
                             if (card == null & inDinhDanh)
                             {
                                 card = ESignLibrary.ESign.GetCertificate(this.Handle, title, message);
-                                card1 = card;
                             }
                             if (card == null & inDinhDanh)
                             {
@@ -1283,7 +1280,6 @@ namespace ObleRo
 
                 Cursor = Cursors.WaitCursor;
 
-                string xmlDatabase = xmlDatabasePath;
                 if (!Directory.Exists(Application.StartupPath + "\\data"))  Directory.CreateDirectory(Application.StartupPath + "\\data"); 
                 SortedList mangToKhaiChuaKy = new SortedList();
                 SortedList mangToKhaiGui = MangToKhaiGui(ref mangToKhaiChuaKy);
@@ -1452,7 +1448,6 @@ namespace ObleRo
                 if (mangToKhaiGui.Count == 0) return;
 
                 string thongBao = "";
-                string sendType = (mangToKhaiGui.GetByIndex(0) as ArrayList)[3] as string;
                 TVANClientXmlDB_File fileObject = TVANClientXmlDBUtility.GetFileFromID(xmlDatabasePath, mangToKhaiGui.GetKey(0).ToString());
                 int regType = TVANClientXmlDBUtility.DaDangKySuDungDichVuTVAN();
                 if (regType != 1 && fileObject.sendType != "G12;200")
@@ -1465,7 +1460,6 @@ namespace ObleRo
                 {
                     for (int i = 0; i < mangToKhaiGui.Count; i++)
                     {
-                        sendType = (mangToKhaiGui.GetByIndex(i) as ArrayList)[3] as string;
                         fileObject = TVANClientXmlDBUtility.GetFileFromID(xmlDatabasePath, mangToKhaiGui.GetKey(i).ToString());
                         if (!fileObject.sendType.Contains("G12;"))
                         {
@@ -1554,9 +1548,8 @@ namespace ObleRo
         private bool GuiToKhai(SortedList mangTKGui, string serial, ref int soTKHoanThanh)
         {
             //SortedList chua cac to khai da ky roi
-            string xmlDatabase = xmlDatabasePath;
             XmlDocument xmlD = new XmlDocument();
-            xmlD.Load(xmlDatabase);
+            xmlD.Load(xmlDatabasePath);
             XmlDocument kq = new XmlDocument();
             SortedList mangTKLoi = new SortedList();
             // One service object serves the whole batch, including the restart after a new account
@@ -1571,8 +1564,8 @@ namespace ObleRo
             {
                 // Item 0 of the entry is the envelope text TaoMsg built. Item 3 is the message id
                 // it generated, and that id is what gets confirmed below.
-                string messageID = ((ArrayList)mangTKGui.GetByIndex(i))[0] as string;
-                string refs = ((ArrayList)mangTKGui.GetByIndex(i))[3] as string;
+                string msg = ((ArrayList)mangTKGui.GetByIndex(i))[0] as string;
+                string messageID = ((ArrayList)mangTKGui.GetByIndex(i))[3] as string;
                 // ketquaGui starts at 1. If sending succeeds but the confirm call throws, the
                 // entry still counts as failed.
                 int ketquaGui = 1; string valuesResult = "";
@@ -1580,8 +1573,8 @@ namespace ObleRo
                 try
                 {
                     // Item 1, the raw declaration file, is compressed before sending.
-                    valuesResult = TVAN_Service.SendMsgWithType(messageID, serial, DefaultPass, ObveDex.Compression.Compress(((ArrayList)mangTKGui.GetByIndex(i))[1] as Byte[]), 1, 2);
-                    ketquaGui = TVAN_Service.ConfirmMsgWithType(refs, serial, DefaultPass, 2);
+                    valuesResult = TVAN_Service.SendMsgWithType(msg, serial, DefaultPass, ObveDex.Compression.Compress(((ArrayList)mangTKGui.GetByIndex(i))[1] as Byte[]), 1, 2);
+                    ketquaGui = TVAN_Service.ConfirmMsgWithType(messageID, serial, DefaultPass, 2);
                 }
                 catch (Exception ex)
                 {
@@ -1724,9 +1717,8 @@ namespace ObleRo
 
             //SortedList chua cac to khai chua ky
             
-            string xmlDatabase = xmlDatabasePath;
             XmlDocument xmlSendFile = new XmlDocument();
-            xmlSendFile.Load(xmlDatabase);
+            xmlSendFile.Load(xmlDatabasePath);
             if (xmlSendFile == null)
             {
                 return mangTKGui;
@@ -1744,11 +1736,11 @@ namespace ObleRo
                     }
                     else
                     {
-                        ArrayList obj = new ArrayList();
-                        obj.Add("");
-                        obj.Add(new byte[] { });
-                        obj.Add(dtgDeclaration.Rows[i].Cells["name"].Value.ToString());
-                        MangToKhaiChuaKy.Add(dtgDeclaration.Rows[i].Cells["ID"].Value.ToString(), obj);
+                        ArrayList msg = new ArrayList();
+                        msg.Add("");
+                        msg.Add(new byte[] { });
+                        msg.Add(dtgDeclaration.Rows[i].Cells["name"].Value.ToString());
+                        MangToKhaiChuaKy.Add(dtgDeclaration.Rows[i].Cells["ID"].Value.ToString(), msg);
                     }
                 }
             }
@@ -1760,14 +1752,14 @@ namespace ObleRo
         /// </summary>
         private ArrayList TaoMsg(string id, string filePath, bool isLayPhanHoi)
         {
-            string[] xa = new string[2];
+            string[] chiCuc = new string[2];
             try
             {
                 // If the lookup fails, the tax office code and name from the previous call stay in
                 // the fields and go into this envelope.
-                xa = TVANClientXmlDBUtility.GetChiCucFromXML(xmlDatabasePath, id);
-                ChiCucThueCode = xa[0];
-                ChiCucThueName = xa[1];
+                chiCuc = TVANClientXmlDBUtility.GetChiCucFromXML(xmlDatabasePath, id);
+                ChiCucThueCode = chiCuc[0];
+                ChiCucThueName = chiCuc[1];
             }
             catch { }
             StringBuilder sBuild = new StringBuilder();
@@ -1864,13 +1856,12 @@ namespace ObleRo
             string initMessage = sBuild.ToString();
 
 
-            string filePath2 = filePath;
             Byte[] datafilecontent = new byte[] { };
             try
             {
                 // An empty path or an unreadable file leaves the content empty instead of failing.
-                if (filePath2.Length > 0)
-                    datafilecontent = File.ReadAllBytes(filePath2);
+                if (filePath.Length > 0)
+                    datafilecontent = File.ReadAllBytes(filePath);
             }
             catch { }
 
@@ -2692,7 +2683,6 @@ namespace ObleRo
                 // When signing fails, nothing is requested from the service.
                 if (result)
                 {
-                    string s1 = cert1.GetSerialNumberString();
                     GetTrinhKy(byteArray);
                     Declarationdata();
                 }
@@ -2712,29 +2702,29 @@ namespace ObleRo
 
         /// <summary>
         /// Pulls declarations waiting for signature from the TVAN service, one message per request,
-        /// until the service answers with type ";102". serial is the signed byte array made in
+        /// until the service answers with type ";102". signedToken is the signed byte array made in
         /// btnLayTrinhky_Click, and it is passed unchanged to every request.
         /// </summary>
-        public void GetTrinhKy(byte[] serial)
+        public void GetTrinhKy(byte[] signedToken)
         {
             try
             {
                 string messageID = "";
                 byte[] fileContent = new byte[] { };
-                string function = "1";
+                string replyType = "1";
                 string valuesResult = "";
                 string messageGet = "";
                 TVANService TVAN_Service = TVANClientXmlDBUtility.CreateTVANService();
                 MessageBox.Show("t.Url " + TVAN_Service.Url);
                 int soLuongTK = 0;
-                MessageBox.Show("funtion " + function);
+                MessageBox.Show("funtion " + replyType);
                 // Each pass handles one reply. ";102" and ";103" end the loop, and any other type
                 // is stored as a declaration.
-                while (function != ";102")
+                while (replyType != ";102")
                 {
                     Cursor = Cursors.WaitCursor;
                     int kqGui = 0;
-                    valuesResult = TVAN_Service.RequestMsgByTaxCode(serial, 1);
+                    valuesResult = TVAN_Service.RequestMsgByTaxCode(signedToken, 1);
 
                     // The reply arrives compressed and entity-escaped. It is decompressed first,
                     // then the angle brackets are restored so the text parses as XML.
@@ -2746,10 +2736,10 @@ namespace ObleRo
                     // The reply is saved in the current working directory under today's long date.
                     // Each reply therefore overwrites the one before it on the same day.
                     xmlMessageGet.Save(System.DateTime.Today.ToLongDateString() + ".xml");
-                    function = xmlMessageGet.SelectSingleNode("Envelope/Header/Subject/type").InnerText;
+                    replyType = xmlMessageGet.SelectSingleNode("Envelope/Header/Subject/type").InnerText;
                     // ";999" carries an error text from the service. The text is shown and the
                     // whole fetch stops.
-                    if (function == ";999")
+                    if (replyType == ";999")
                     {
                         MsgBox(xmlMessageGet.SelectSingleNode("Envelope/Body/Content").InnerText);
                         return;
@@ -2758,7 +2748,7 @@ namespace ObleRo
                     // For ";102" and ";103" the tax code comes from the To part, and for
                     // declarations from the From part. The subject reference is used when that
                     // value is empty.
-                    if (function == ";102" || function == ";103")
+                    if (replyType == ";102" || replyType == ";103")
                     {
                         MST = xmlMessageGet.SelectSingleNode("Envelope/Header/To/identity").InnerText;
                     }
@@ -2807,7 +2797,7 @@ namespace ObleRo
                         if (!Directory.Exists(Application.StartupPath + filePDFpath)) Directory.CreateDirectory(Application.StartupPath + filePDFpath);
 
                     }
-                    if (function == ";102" || function == ";103")
+                    if (replyType == ";102" || replyType == ";103")
                     {
                         // This content is kept only so it can be shown for ";103" after the loop.
                         messageGet = xmlMessageGet.SelectSingleNode("Envelope/Body/Content/Declaration/AdditionalInformation/content").InnerText;
@@ -2831,25 +2821,25 @@ namespace ObleRo
                         // twice never overwrites the first file. fileType picks the extension: "0"
                         // .pdf, "1" .xlsx, "2" .docx, "3" .xml. Any other value leaves the name
                         // without an extension.
-                        string filePath2 = filePDFpath + System.Guid.NewGuid().ToString();
+                        string filePath = filePDFpath + System.Guid.NewGuid().ToString();
                         if (fileType == "0")
-                            filePath2 += ".pdf";
+                            filePath += ".pdf";
                         else
                             if (fileType == "1")
-                                filePath2 += ".xlsx";
+                                filePath += ".xlsx";
                         else
                                 if (fileType == "2")
-                                    filePath2 += ".docx";
+                                    filePath += ".docx";
                         else if (fileType == "3")
-                            filePath2 += ".xml";
+                            filePath += ".xml";
                         // The file is written before the receipt is confirmed. When the confirm
                         // result is non-zero, the file stays on disk but no record is added.
-                        File.WriteAllBytes(Application.StartupPath + filePath2, dataFile);
+                        File.WriteAllBytes(Application.StartupPath + filePath, dataFile);
                         int kqNhanTVAN = TVAN_Service.ConfirmGotMsgByRefWithType(messageID, "", DefaultPass, 2);
                         if (kqNhanTVAN == 0)
                         {
 
-                            tvanFile.filePath = filePath2;
+                            tvanFile.filePath = filePath;
                             tvanFile.name = xmlMessageGet.SelectSingleNode("Envelope/Body/Content/Declaration/AdditionalInformation/name").InnerText;
                             tvanFile.year = xmlMessageGet.SelectSingleNode("Envelope/Body/Content/Declaration/AdditionalInformation/year").InnerText;
                             tvanFile.period = xmlMessageGet.SelectSingleNode("Envelope/Body/Content/Declaration/AdditionalInformation/period").InnerText;
@@ -2905,11 +2895,11 @@ namespace ObleRo
                     }
                 }
                 // ";102" with nothing stored means the queue was empty from the start.
-                if (function == ";102" && soLuongTK <= 0)
+                if (replyType == ";102" && soLuongTK <= 0)
                 {
                     TVANClientXmlDBUtility.MsgBox("Không có tờ khai trình ký");
                 }
-                if (function == ";103")
+                if (replyType == ";103")
                 {
                     TVANClientXmlDBUtility.MsgBox(messageGet);
                 }
@@ -2939,7 +2929,6 @@ namespace ObleRo
 
                 Cursor = Cursors.WaitCursor;
 
-                string xmlDatabase = xmlDatabasePath;
                 if (!Directory.Exists(Application.StartupPath + "\\data")) Directory.CreateDirectory(Application.StartupPath + "\\data");
                 SortedList mangToKhaiChuaKy = new SortedList();
                 // Splits the ticked rows into those ready to send and those still to be signed,
@@ -3140,19 +3129,17 @@ namespace ObleRo
                 // count kept in CellBeginEdit.
                 soTKDaChon = 0;
                 SortedList mangToKhaiChuaKy = new SortedList();
-                string xmlDatabase = xmlDatabasePath;
                 XmlDocument xml = new XmlDocument();
-                xml.Load(xmlDatabase);
+                xml.Load(xmlDatabasePath);
                 for (int i = 0; i < dtgDeclaration.Rows.Count; i++)
                 {
                     if (Convert.ToBoolean(dtgDeclaration.Rows[i].Cells[0].Value))
                     {
                         soTKDaChon++;
-                        string obj = "";
                         
                         // Keys are REFs. Two ticked rows with the same REF make Add throw, and the
                         // action then ends with the error shown.
-                        mangToKhaiChuaKy.Add(dtgDeclaration.Rows[i].Cells["REF"].Value.ToString(), obj); 
+                        mangToKhaiChuaKy.Add(dtgDeclaration.Rows[i].Cells["REF"].Value.ToString(), ""); 
                     }
                 }
                 if (soTKDaChon == 0)
