@@ -26,24 +26,24 @@ namespace ImportPDF
 
             var kyLan = string.Empty;
 
-            var kyThue = string.Empty;
+            var phienBan = string.Empty;
 
             var soToKhai = string.Empty;
 
             var maSoThue = string.Empty;
             var maKyToKhai2D = string.Empty;
 
-            var soToKhaiTrong2D = 53;
+            var doDaiHeader2D = 53;
 
             var toKhai2DBarCode = string.Empty;
 
             var exPDFPath = string.Empty;
 
-            string strPayHmPl = "";
+            string strPayload = "";
 
 
             iTextSharp.text.Document pdfDoc = new iTextSharp.text.Document();
-            clsCreatePDF allClass = new clsCreatePDF();
+            clsCreatePDF createPdf = new clsCreatePDF();
             iTextSharp.text.pdf.PdfWriter pdfWriter = null;
             FileStream pdfStream = null;
             try
@@ -57,53 +57,53 @@ namespace ImportPDF
                     return false;
                 }
 
-                string FileToSave;
+                string headerKey;
                 // The first 17 characters form the header key. Removing its spaces pulls later
                 // characters into that window, so the loop re-reads the first 17 until no space
                 // remains after position 0. sBarCode must be at least 17 characters long.
-                FileToSave = sBarCode.Substring(0, 17);
-                var FileToSave_1 = FileToSave;
+                headerKey = sBarCode.Substring(0, 17);
+                var spacedHeaderKey = headerKey;
 
-                while (FileToSave.IndexOf(" ") > 0)
+                while (headerKey.IndexOf(" ") > 0)
                 {
-                    FileToSave_1 = FileToSave;
+                    spacedHeaderKey = headerKey;
 
-                    FileToSave = FileToSave.Replace(" ", "");
+                    headerKey = headerKey.Replace(" ", "");
                     // Each pass replaces every occurrence of the spaced text in the whole string,
                     // not only the leading one.
-                    sBarCode = sBarCode.Replace(FileToSave_1, FileToSave);
+                    sBarCode = sBarCode.Replace(spacedHeaderKey, headerKey);
 
-                    FileToSave = sBarCode.Substring(0, 17);
+                    headerKey = sBarCode.Substring(0, 17);
                 }
                 int posSToken = sBarCode.IndexOf("<s", StringComparison.OrdinalIgnoreCase);
                 // The text from index 20 up to the first "<s" (case-insensitive) is also stripped
                 // of spaces. This happens only when that tag starts at or after index 20.
                 if (posSToken >= 20)
                 {
-                    string FileToSave1 = sBarCode.Substring(20, posSToken - 20);
+                    string middleText = sBarCode.Substring(20, posSToken - 20);
 
-                    var FileToSave1_1 = FileToSave1;
+                    var spacedMiddleText = middleText;
 
-                    while (FileToSave1.IndexOf(" ") > 0)
+                    while (middleText.IndexOf(" ") > 0)
                     {
-                        FileToSave1 = FileToSave1.Replace(" ", "");
+                        middleText = middleText.Replace(" ", "");
                     }
 
                     // Replace acts on every occurrence, so identical text later in the payload is
                     // compacted too.
-                    sBarCode = sBarCode.Replace(FileToSave1_1, FileToSave1);
+                    sBarCode = sBarCode.Replace(spacedMiddleText, middleText);
                 }
 
                 // The fixed-width header must be fully space-free here, because every field below
                 // is read by absolute offset within these 53 characters.
-                toKhai2DBarCode = sBarCode.Substring(0, soToKhaiTrong2D);
+                toKhai2DBarCode = sBarCode.Substring(0, doDaiHeader2D);
 
 
                 // Header layout: 0-1 kyLan, 2-4 software version, 5-6 form code, 7-19 tax number
                 // (13 chars), 20-25 period code.
                 kyLan = toKhai2DBarCode.Substring(0, 2);
 
-                kyThue = toKhai2DBarCode.Substring(2, 3);
+                phienBan = toKhai2DBarCode.Substring(2, 3);
 
                 soToKhai = toKhai2DBarCode.Substring(5, 2);
 
@@ -183,9 +183,9 @@ namespace ImportPDF
 
                 // The payload is everything except the header. Replace removes every occurrence of
                 // the header text, not only the first.
-                strPayHmPl = sBarCode.Replace(toKhai2DBarCode, "");
+                strPayload = sBarCode.Replace(toKhai2DBarCode, "");
 
-                strPayHmPl = strPayHmPl.Replace("\n", "");
+                strPayload = strPayload.Replace("\n", "");
 
                 // A kyLan of "aa" marks the declaration as type "C"; any other value gives "B".
                 // The same rule is repeated for the field string and for dbFile.addition.
@@ -224,9 +224,9 @@ namespace ImportPDF
                     }
                 }
                 int version;
-                // kyThue must be three digits. A non-numeric value makes int.Parse throw, which is
+                // phienBan must be three digits. A non-numeric value makes int.Parse throw, which is
                 // caught and rethrown.
-                version = int.Parse(kyThue);
+                version = int.Parse(phienBan);
                 //Kiểm tra tờ khai có thuộc version hợp lệ không
 
                 if (version != 999 && version != 323 && version != 324 && version != 325 && version != 330)
@@ -234,7 +234,7 @@ namespace ImportPDF
                     // The message prints the three version digits separated by dots. For example,
                     // "323" prints as 3.2.3.
                     errorText = "Tờ khai của bạn được kết xuất từ phiên bản HTKK "
-                                + kyThue[0] + "." + kyThue[1] + "." + kyThue[2]
+                                + phienBan[0] + "." + phienBan[1] + "." + phienBan[2]
                                 + Environment.NewLine
                                 + "Chương trình chỉ hỗ trợ nhập dữ liệu tờ khai từ phiên bản HTKK 3.2.3."
                                 + Environment.NewLine
@@ -623,8 +623,8 @@ namespace ImportPDF
                                  maKyToKhai2D.Substring(2, 4);
                 sPathFolderPDF = StartupPath + DataFolderName + Key_MADN.Trim() + "\\FilePDF\\" +
                                  maKyToKhai2D.Substring(2, 4);
-                allClass.createFolder(sPathFolderXML);
-                allClass.createFolder(sPathFolderPDF);
+                createPdf.createFolder(sPathFolderXML);
+                createPdf.createFolder(sPathFolderPDF);
                 sPDFPath = sPathFolderPDF + sPDFPath;
                 var exFiPdfPath = new FileInfo(sPDFPath);
                 // The extension is replaced with a time stamp of the form dd_MM_yyyy_HH_mm_ss
@@ -687,7 +687,7 @@ namespace ImportPDF
                 barCodes = new List<clsCreatePDF.PDFBarCodeValue>();
                 // CreateToKhaiPDF fills barCodes and may set errorText. The images are placed only
                 // when errorText is empty.
-                CreateToKhaiPDF(pdfDoc, pdfWriter, strPayHmPl, dbFile.id, Key_MADN.Trim(), maKyToKhai2D, soToKhai, kyLan,
+                CreateToKhaiPDF(pdfDoc, pdfWriter, strPayload, dbFile.id, Key_MADN.Trim(), maKyToKhai2D, soToKhai, kyLan,
                                 toKhai2DBarCode);
 
 
