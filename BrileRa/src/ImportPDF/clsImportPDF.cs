@@ -73,7 +73,7 @@ namespace ImportPDF
 
                 // The result of the PDF import is not checked; on failure the caller gets the
                 // fresh empty database contents and errorText tells what went wrong.
-                var kqimportXml = ImportPDFHTKK(sPathPDF);
+                var kqImportPdf = ImportPDFHTKK(sPathPDF);
                                 
                 tokhai = ObleRo.TVANClientXmlDBUtility.GetDataFromXML(sPathXMLData, "", "", "", "", "");
 
@@ -328,11 +328,11 @@ namespace ImportPDF
                 //begin...read barcode in PDF file
                 string barcodeStr = ReadPdfFile(sPathPDF);
 
-                string pdfNeedOCR = ParseBacodeStr(barcodeStr);
+                string parsedBarcode = ParseBacodeStr(barcodeStr);
 
                 // An empty parse result means no usable barcode data was found, so the file is
                 // rejected.
-                if (pdfNeedOCR.Length == 0)
+                if (parsedBarcode.Length == 0)
                 {
                     errorText = "Tờ khai bạn chọn không phải tờ khai được kết xuất từ HTKK 3.2.5" + Environment.NewLine + "Chương trình chỉ hỗ trợ nhập dữ liệu tờ khai từ phiên bản HTKK 3.2.5." + Environment.NewLine + "Ngoài ra, bạn có thể sử dụng ETAX để lập tờ khai này, thao tác tương tự như phần mềm HTKK.";
                     if (!isUseForWeb)
@@ -345,9 +345,9 @@ namespace ImportPDF
                     checkDir.Create();
                 // Saves the barcode text under the startup folder; every "pdf" in the lowercased
                 // name becomes "txt", not only the extension.
-                File.WriteAllText(checkDir.FullName + "\\" + FileName.ToLower().Replace("pdf", "txt"), pdfNeedOCR);
+                File.WriteAllText(checkDir.FullName + "\\" + FileName.ToLower().Replace("pdf", "txt"), parsedBarcode);
 
-                kqParse = parseStrBarcode(pdfNeedOCR);
+                kqParse = parseStrBarcode(parsedBarcode);
 
                 return kqParse;
             }
