@@ -37,8 +37,8 @@ namespace ImportPDF
 			listToKhaiPL.Add("73_1053", "Hạch toán chỉ tiêu [39]+[44] vào tiểu mục 1053");
 			listToKhaiPL.Add("73_", "Không hỗ trợ in ghi chú về tiểu mục");
 
-			string strRegister = "";
-			string strRegisterValueRegister = "";
+			string strFieldNameToKhai = "";
+			string strFieldValueToKhai = "";
 			string strFieldName = string.Empty,
 				strValue = string.Empty,
 				strFileNameHtml = string.Empty,
@@ -890,10 +890,10 @@ namespace ImportPDF
 											}
 										}
 									}
-									DataRowNode strMachHachToanUyNhiemChiVaoTongNh = new DataRowNode();
-									strMachHachToanUyNhiemChiVaoTongNh.FieldName = strFieldName;
-									strMachHachToanUyNhiemChiVaoTongNh.FieldValue = strValue;
-									arrDataRow.Add(strMachHachToanUyNhiemChiVaoTongNh);
+									DataRowNode objDataRow = new DataRowNode();
+									objDataRow.FieldName = strFieldName;
+									objDataRow.FieldValue = strValue;
+									arrDataRow.Add(objDataRow);
 
 									if (iCounter == strColumn || strColumn == 0)
 									{
@@ -1126,18 +1126,18 @@ namespace ImportPDF
 												}
 												else if (j == idRowTotal1)
 												{
-													string strUyNhiemChiLaText = string.Empty;
+													string strGhiChuText = string.Empty;
 													// Code "02" means used. Any other code, empty
 													// included, prints as not used.
 													if (arrTable[j - 1] == "02")
 													{
-														strUyNhiemChiLaText = "Đã sử dụng";
+														strGhiChuText = "Đã sử dụng";
 													}
 													else
 													{
-														strUyNhiemChiLaText = "Chưa sử dụng";
+														strGhiChuText = "Chưa sử dụng";
 													}
-													strTmp = strTmp + "|" + arrTable[j - 1] + "|" + strUyNhiemChiLaText;
+													strTmp = strTmp + "|" + arrTable[j - 1] + "|" + strGhiChuText;
 												}
 												else
 												{
@@ -1820,8 +1820,8 @@ namespace ImportPDF
 								// The signer fields come from the first declaration's names and
 								// values, saved when iDup was 0. This relies on the main form
 								// coming first in arrTokhai.
-								string[] arrValue_Temp = strRegisterValueRegister.Split('|');
-								string[] arrTag_Temp = strRegister.Split('|');
+								string[] arrValue_Temp = strFieldValueToKhai.Split('|');
+								string[] arrTag_Temp = strFieldNameToKhai.Split('|');
 								string NgayKy = "";
 								for (int i = 0; i < arrTag_Temp.Length; i++)
 								{
@@ -1908,8 +1908,8 @@ namespace ImportPDF
 							// Excel appendices.
 							if (iDup == 0)
 							{
-								strRegister = strFieldName;
-								strRegisterValueRegister = strValue;
+								strFieldNameToKhai = strFieldName;
+								strFieldValueToKhai = strValue;
 							}
 
 							objectPDF ojb = new objectPDF();
@@ -1978,11 +1978,11 @@ namespace ImportPDF
 						if (iDup == 0)
 						{
 							string strcontentImg800 = converPDF.getContentFileHTML(img_Header800);
-							string strcontentImg799 = converPDF.getContentFileHTML(img_HeaderDTTCTNDN);
+							string strcontentImgDaiLyTNDN = converPDF.getContentFileHTML(img_HeaderDTTCTNDN);
 							htmlCode = converPDF.joinContentFileHTML(htmlCode,
-								Key_MADaiLy != "" ? strcontentImg799 : "", strHeaderDaiLyTNDNReplace);
-							string strcontentImgQTS = converPDF.getContentFileHTML(img_HeaderNTNN);
-							htmlCode = converPDF.joinContentFileHTML(htmlCode, strcontentImgQTS, strHeaderNTNNReplace);
+								Key_MADaiLy != "" ? strcontentImgDaiLyTNDN : "", strHeaderDaiLyTNDNReplace);
+							string strcontentImgNTNN = converPDF.getContentFileHTML(img_HeaderNTNN);
+							htmlCode = converPDF.joinContentFileHTML(htmlCode, strcontentImgNTNN, strHeaderNTNNReplace);
 							if (objPDF[iDup].typePrint == 0)
 							{
 								string strcontentImg1 = converPDF.getContentFileHTML(img_HeaderDTTC);
