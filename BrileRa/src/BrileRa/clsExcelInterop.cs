@@ -145,7 +145,7 @@ namespace BrileRa
             }
             finally
             {
-                object itruevalue = (object)true;
+                object itruevalue = true;
                 // Closes with save-changes true, so the workbook is written again after the
                 // signature commit.
                 if (!(wb == null)) wb.Close(itruevalue, Type.Missing, Type.Missing);
@@ -201,7 +201,7 @@ namespace BrileRa
 
             // The whole column colIndex (e.g. "B:B"); the style argument is ignored and the
             // column is always text format.
-            Excel.Range tRange = (Excel.Range)sheet.get_Range(colIndex + ":" + colIndex, missing);
+            Excel.Range tRange = sheet.get_Range(colIndex + ":" + colIndex, missing);
             tRange.NumberFormat = "@"; 
 
         }
@@ -214,7 +214,7 @@ namespace BrileRa
         public void SetStyle1(Excel.Worksheet sheet, string colIndex, string rowIndex, string colIndex1, string rowIndex1, int style)
         {
 
-            Excel.Range tRange = (Excel.Range)sheet.get_Range(colIndex + rowIndex, colIndex1 + rowIndex1);
+            Excel.Range tRange = sheet.get_Range(colIndex + rowIndex, colIndex1 + rowIndex1);
             // Styles 0 and 1 get no borders; every other code, including undefined ones, does.
             if (style > 1)
             {
@@ -280,7 +280,7 @@ namespace BrileRa
         public void SetStyle(Excel.Worksheet sheet, string colIndex, string rowIndex,  string colIndex1, string colIndex2, int style)
         {
          
-            Excel.Range tRange = (Excel.Range)sheet.get_Range(colIndex +rowIndex , colIndex + rowIndex);
+            Excel.Range tRange = sheet.get_Range(colIndex +rowIndex , colIndex + rowIndex);
             if (style > 1 & style!=8)
             {
                 tRange.BorderAround(Excel.XlLineStyle.xlContinuous, Excel.XlBorderWeight.xlThin, Excel.XlColorIndex.xlColorIndexAutomatic, 1);
@@ -344,7 +344,7 @@ namespace BrileRa
         {
 
             (sheet.Cells[rowIndex, colIndex] as Range).Value2 = value;
-            Excel.Range tRange = (Excel.Range)sheet.get_Range(colIndex + rowIndex, colIndex + rowIndex);
+            Excel.Range tRange = sheet.get_Range(colIndex + rowIndex, colIndex + rowIndex);
             Excel.Style tStyle = (Excel.Style)tRange.Style;
         }
 
@@ -358,7 +358,7 @@ namespace BrileRa
         {
 
             // Merges across one row only, from column colIndex1 to colIndex2; colIndex is ignored.
-            Excel.Range oRng = (Excel.Range)sheet.get_Range(colIndex1 + rowIndex, colIndex2 + rowIndex);
+            Excel.Range oRng = sheet.get_Range(colIndex1 + rowIndex, colIndex2 + rowIndex);
             oRng.Merge(missing);
         }
 

@@ -111,7 +111,7 @@ namespace CreateExcel
                                 if (index_ChiTieu == 9 && double.TryParse(cellValue, out valueSum)) total_Tong_Cong_HangMuaVaoSuDungNoiBo += valueSum;
                                 if (index_ChiTieu == 10 && double.TryParse(cellValue, out valueSum)) total_Tong_Cong_HangMuaVao += valueSum;
                                 isNumber = false;
-                                UInt32Value styleIndex_ = (UInt32Value)sKeyCellFormat_Boder;
+                                UInt32Value styleIndex_ = sKeyCellFormat_Boder;
                                 // Only the 8th XML cell and later (columns J, K, L) are parsed as
                                 // numbers. AllowDecimalPoint excludes thousands separators and
                                 // signs, so "1 000" or "-5" stay text.
@@ -120,13 +120,13 @@ namespace CreateExcel
                                 int sstID = 0;
                                 if (isNumber)
                                 {
-                                    styleIndex_ = (UInt32Value)sKeyCellFormat_NumberDouble;
+                                    styleIndex_ = sKeyCellFormat_NumberDouble;
                                     // Column L is rounded to a whole number and gets the integer
                                     // format; J and K keep their decimals with the two-decimal
                                     // style.
                                     if (index_ChiTieu == 10)
                                     {
-                                        styleIndex_ = (UInt32Value)sKeyCellFormat_Number;
+                                        styleIndex_ = sKeyCellFormat_Number;
                                         valueNumber = Math.Round(valueNumber, 0);
                                     }
                                     // A shared string is added even for numeric cells but is not
@@ -138,7 +138,7 @@ namespace CreateExcel
                                     sstID = InsertSharedStringItem(cellValue, shareStringPart);
                                 }
 
-                                Cell cell = InsertCellInWorksheet(lstcolmN[index_ChiTieu].ToString(), Convert.ToUInt32(rowCurrent), worksheetPart, (UInt32Value)styleIndex_);
+                                Cell cell = InsertCellInWorksheet(lstcolmN[index_ChiTieu].ToString(), Convert.ToUInt32(rowCurrent), worksheetPart, styleIndex_);
                                 if (!isNumber)
                                 {
                                     cell.CellValue = new CellValue(sstID.ToString());
@@ -189,16 +189,16 @@ namespace CreateExcel
                             {
                                 string cellValue = child.Attributes.GetNamedItem("Value").Value.ToString();
                                 isNumber = false;
-                                UInt32Value styleIndex_ = (UInt32Value)sKeyCellFormat_Boder;
+                                UInt32Value styleIndex_ = sKeyCellFormat_Boder;
                                 if (index_ChiTieu > 7) isNumber = double.TryParse(cellValue, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.CreateSpecificCulture("fr-FR"), out valueNumber);
 
                                 int sstID = 0;
                                 if (isNumber)
                                 {
-                                    styleIndex_ = (UInt32Value)sKeyCellFormat_NumberDouble;
+                                    styleIndex_ = sKeyCellFormat_NumberDouble;
                                     if (index_ChiTieu == 10)
                                     {
-                                        styleIndex_ = (UInt32Value)sKeyCellFormat_Number;
+                                        styleIndex_ = sKeyCellFormat_Number;
                                         valueNumber = Math.Round(valueNumber, 0);
                                     }
                                     sstID = InsertSharedStringItem(Convert.ToString(valueNumber), shareStringPart);
@@ -208,7 +208,7 @@ namespace CreateExcel
                                     sstID = InsertSharedStringItem(cellValue, shareStringPart);
                                 }
 
-                                Cell cell = InsertCellInWorksheet(lstcolmN[index_ChiTieu].ToString(), Convert.ToUInt32(rowCurrent), worksheetPart, (UInt32Value)styleIndex_);
+                                Cell cell = InsertCellInWorksheet(lstcolmN[index_ChiTieu].ToString(), Convert.ToUInt32(rowCurrent), worksheetPart, styleIndex_);
                                 if (!isNumber)
                                 {
                                     cell.CellValue = new CellValue(sstID.ToString());
@@ -369,7 +369,7 @@ namespace CreateExcel
                                     letter = lstcolmNOfText1[rowCell_Index_temp].ToString();
                                     if (letter == "D" || letter == "G" || letter == "I") roundNumber2 = 2;
                                 }
-                                UInt32Value styleIndex_ = (UInt32Value)sKeyCellFormat_Boder;
+                                UInt32Value styleIndex_ = sKeyCellFormat_Boder;
 
                                 // Number parsing starts at the 5th data column (G) in section 1
                                 // and at the 2nd (E) in section 2; columns before that always stay
@@ -380,9 +380,9 @@ namespace CreateExcel
                                     // A comma marks a decimal value under fr-FR rules, so values
                                     // with a comma get the two-decimal format and whole values get
                                     // the integer format, whether or not the parse succeeds.
-                                    if (cellValue.Contains(",")) styleIndex_ = (UInt32Value)sKeyCellFormat_NumberDouble;
+                                    if (cellValue.Contains(",")) styleIndex_ = sKeyCellFormat_NumberDouble;
                                     else
-                                        styleIndex_ = (UInt32Value)sKeyCellFormat_Number;
+                                        styleIndex_ = sKeyCellFormat_Number;
                                 }
 
                                 int sstID = 0;
@@ -407,7 +407,7 @@ namespace CreateExcel
                                     sstID = InsertSharedStringItem(cellValue, shareStringPart);
                                 }
 
-                                Cell cell = InsertCellInWorksheet(letter, Convert.ToUInt32(rowCellIndex), worksheetPart, (UInt32Value)styleIndex_, letterPrev[0], letterCurrent[0]);
+                                Cell cell = InsertCellInWorksheet(letter, Convert.ToUInt32(rowCellIndex), worksheetPart, styleIndex_, letterPrev[0], letterCurrent[0]);
                                 if (!isNumber)
                                 {
                                     cell.CellValue = new CellValue(sstID.ToString());
@@ -445,16 +445,16 @@ namespace CreateExcel
                                 {
                                     string cellValue = child.Attributes.GetNamedItem("Value").Value.ToString();
                                     isNumber = double.TryParse(cellValue, styleNumber, cultureNumber, out valueNumber);
-                                    UInt32Value styleIndex_ = (UInt32Value)sKeyCellFormat_Boder;
+                                    UInt32Value styleIndex_ = sKeyCellFormat_Boder;
 
                                     int sstID = 0;
                                     if (isNumber)
                                     {
                                         bool isComma = cellValue.Contains(",");
                                         if (isComma)
-                                            styleIndex_ = (UInt32Value)sKeyCellFormat_NumberDouble;
+                                            styleIndex_ = sKeyCellFormat_NumberDouble;
                                         else
-                                            styleIndex_ = (UInt32Value)sKeyCellFormat_Number;
+                                            styleIndex_ = sKeyCellFormat_Number;
                                         if (isComma)
                                         {
                                             sstID = InsertSharedStringItem(cellValue, shareStringPart);
@@ -470,7 +470,7 @@ namespace CreateExcel
                                         sstID = InsertSharedStringItem(cellValue, shareStringPart);
                                     }
 
-                                    Cell cell = InsertCellInWorksheet(letterCurrent, Convert.ToUInt32(rowCellIndex), worksheetPart, (UInt32Value)styleIndex_, letterPrev[0], letterCurrent[0]);
+                                    Cell cell = InsertCellInWorksheet(letterCurrent, Convert.ToUInt32(rowCellIndex), worksheetPart, styleIndex_, letterPrev[0], letterCurrent[0]);
                                     if (!isNumber)
                                     {
                                         cell.CellValue = new CellValue(sstID.ToString());

@@ -547,7 +547,7 @@ namespace ImportPDF
             oFile.AppendChild(oStatusText);
             oFile.AppendChild(oIsImport);
             oFile.AppendChild(oLanKeKhai);
-            oFile.AppendChild((XmlNode)verionode);           
+            oFile.AppendChild(verionode);           
 
             xmlNews = null;
             return oFile;
