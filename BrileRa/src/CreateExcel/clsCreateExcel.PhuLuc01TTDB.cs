@@ -50,7 +50,6 @@ namespace CreateExcel
             string[] lstcolmN = colmN.Split(';');
             string[] lstcolmNF = colmNF.Split(';');
 
-            int stt = 0;
             int sttCell = 0;
             double valueNumber = 0, valueSum = 0;
             bool isNumber = false;
@@ -256,7 +255,6 @@ namespace CreateExcel
             string cellID = string.Empty;
             int startRow = 17;
             int rowCurrent = 0;
-            int indexDataRow = 0;
             string textStep1 = "STT;Mặt hàng tiêu thụ;Số lượng;Tên nguyên liệu chịu thuế TTĐB đầu vào;Lượng nguyên liệu trên 1 đơn vị sản phẩm tiêu thụ;Thuế TTĐB trên 1 đơn vị nguyên liệu đầu vào;Tổng thuế TTĐB đầu vào được khấu trừ";
             string colmNOfText1 = "A;B;D;E;G;I;J";
             colmNOfText1 = "B;C;E;F;H;J;K";
@@ -274,10 +272,8 @@ namespace CreateExcel
             string[] textStep1s = textStep1.Split(';');
             string[] lstcolmNOfText1 = colmNOfText1.Split(';');
 
-            char letterSection;
             int stt = 0;
             int row_index_1 = 0;
-            int row_index_2 = 0;
             int rowCellIndex = 0;
             int rowCell_Index_temp = 0;
             double valueNumber = 0;

@@ -29,7 +29,6 @@ namespace CreateExcel
             // node stops filling part-way and the worksheet is then not saved.
             try
             {
-                int iaddRow = 0;
                 XmlNodeList xl_list;
                
                 XmlNodeList nodeSections = oXml.SelectNodes("Envelope/Body/Section");

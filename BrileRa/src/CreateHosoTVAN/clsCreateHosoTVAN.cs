@@ -855,7 +855,6 @@ namespace CreateHosoTVAN
             System.Xml.XmlNode xml_status = null;
             System.Xml.XmlNode xml_statusText = null;
             System.Xml.XmlNode xml_typeIn = null;
-            System.Xml.XmlNode xml_isSendImage = null;
             System.Xml.XmlNode xml_sendType = null;
             System.Xml.XmlNode xml_sendFunction = null;
             System.Xml.XmlNode xml_fileType = null;

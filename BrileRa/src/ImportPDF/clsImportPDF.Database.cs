@@ -385,7 +385,6 @@ namespace ImportPDF
 
             XmlNode oStatusText = null;
             XmlNode oIsImport = null;
-            XmlNode onLANKK = null;
 
             XmlDocument xmlNews = new XmlDocument();
 
