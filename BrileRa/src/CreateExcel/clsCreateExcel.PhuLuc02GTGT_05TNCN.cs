@@ -92,7 +92,7 @@ namespace CreateExcel
                                     // Amounts are rounded to whole units before writing, for
                                     // example 1234.5 becomes 1234 under the default to-even
                                     // rounding and 1235.5 becomes 1236.
-                                    dbValue = Math.Round(dbValue, 0); ;
+                                    dbValue = Math.Round(dbValue, 0);
                                     iTstNumber = InsertSharedStringItem(Convert.ToString(dbValue), shareStringPart);
                                 }
                                 else
@@ -169,7 +169,7 @@ namespace CreateExcel
                                 iTstNumber = 0;
                                 if (bisnumber)
                                 {
-                                    dbValue = Math.Round(dbValue, 0); ;
+                                    dbValue = Math.Round(dbValue, 0);
                                     iTstNumber = InsertSharedStringItem(Convert.ToString(dbValue), shareStringPart);
                                 }
                                 else
@@ -322,7 +322,7 @@ namespace CreateExcel
                                 iTstNumber = 0;
                                 if (bisnumber)
                                 {
-                                    dbValue =Math.Round(dbValue,0);;
+                                    dbValue =Math.Round(dbValue,0);
                                     iTstNumber = InsertSharedStringItem(Convert.ToString(dbValue), shareStringPart);
                                 }
                                 else
@@ -367,7 +367,7 @@ namespace CreateExcel
                                 iTstNumber = 0;
                                 if (bisnumber)
                                 {
-                                    dbValue = Math.Round(dbValue,0);;
+                                    dbValue = Math.Round(dbValue,0);
                                     iTstNumber = InsertSharedStringItem(Convert.ToString(dbValue), shareStringPart);
                                 }
                                 else
@@ -495,7 +495,7 @@ namespace CreateExcel
                                 iTstNumber = 0;
                                 if (bisnumber)
                                 {
-                                    dbValue =Math.Round(dbValue,0);;
+                                    dbValue =Math.Round(dbValue,0);
                                     iTstNumber = InsertSharedStringItem(Convert.ToString(dbValue), shareStringPart);
                                 }
                                 else
@@ -536,7 +536,7 @@ namespace CreateExcel
                                 iTstNumber = 0;
                                 if (bisnumber)
                                 {
-                                    dbValue = Math.Round(dbValue,0);;
+                                    dbValue = Math.Round(dbValue,0);
                                     iTstNumber = InsertSharedStringItem(Convert.ToString(dbValue), shareStringPart);
                                 }
                                 else
