@@ -1047,10 +1047,10 @@ namespace CreateHosoTVAN
             oXmlDatabase.Save(sPathDatabase);
         }
         //------------------------------------------------------------------------------------------
-        private string createNodeCell(string iCellID, string iValue, string iTotal)
+        private string createNodeCell(string cellID, string value, string total)
         {
             StringBuilder sb = new StringBuilder();
-            sb.Append("<Cell CellID='" + iCellID + "' Value='" + System.Security.SecurityElement.Escape(iValue) + "' Total='" + iTotal + "' notRound='0' /> ");
+            sb.Append("<Cell CellID='" + cellID + "' Value='" + System.Security.SecurityElement.Escape(value) + "' Total='" + total + "' notRound='0' /> ");
             return sb.ToString();
         }
         /// <summary>
