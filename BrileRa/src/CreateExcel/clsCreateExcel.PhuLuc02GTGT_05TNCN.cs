@@ -30,8 +30,8 @@ namespace CreateExcel
             // Overrides the previous line, so column 0 of splCellExcel is B and index iSxuatTron
             // maps to the column one step right of it (index 1 is C, index 11 is M).
             sCellIDExcel = "B;C;D;E;F;G;H;I;J;K;L;M"; //Dữ liệu excel đã tạo
-            string sCellColumnEnd = "B";
-            string sCellRowEnd = "M";
+            string sStartCol = "B";
+            string sEndCol = "M";
             string[] splCell;
             int iTypeCel_Value = 0; int iTstNumber = 0; int iNoteIndex = 0; double dbValue = 0d;bool bisnumber=false;
             string[] splCellExcel = sCellIDExcel.Split(';');
@@ -59,7 +59,7 @@ namespace CreateExcel
                             iTstNumber = InsertSharedStringItem(iNoteIndex.ToString(), shareStringPart);
                             if (xmlCellList != null)
                             {
-                                Cell tempCell = InsertCellInWorksheet(sCellColumnEnd, Convert.ToUInt32(iRowIndex), worksheetPart, sKeyCellFormat_Boder_Normal_Center);
+                                Cell tempCell = InsertCellInWorksheet(sStartCol, Convert.ToUInt32(iRowIndex), worksheetPart, sKeyCellFormat_Boder_Normal_Center);
                                 tempCell.CellValue = new CellValue(iTstNumber.ToString());
                                 tempCell.DataType = new EnumValue<CellValues>(CellValues.SharedString);
                             }
@@ -153,12 +153,12 @@ namespace CreateExcel
                                     }
 
                                     int iTstNumber11 = InsertSharedStringItem(sValTemp, shareStringPart);
-                                    Cell tempCell3 = InsertCellInWorksheet(sCellColumnEnd, Convert.ToUInt32(iRowIndex), worksheetPart, sKeyCellFormat_Boder, sCellColumnEnd[0], sCellRowEnd[0]);
+                                    Cell tempCell3 = InsertCellInWorksheet(sStartCol, Convert.ToUInt32(iRowIndex), worksheetPart, sKeyCellFormat_Boder, sStartCol[0], sEndCol[0]);
                                     tempCell3.CellValue = new CellValue(iTstNumber11.ToString());
                                     tempCell3.DataType = new EnumValue<CellValues>(CellValues.SharedString);
                                     // The label spans B to G so the total value can sit in column
                                     // J on the same row.
-                                    MergerCells(worksheetPart, sCellColumnEnd + iRowIndex + ":" + "G" + iRowIndex);
+                                    MergerCells(worksheetPart, sStartCol + iRowIndex + ":" + "G" + iRowIndex);
                                 }
 
                                 //Get Cel ID
@@ -175,7 +175,7 @@ namespace CreateExcel
                                 else
                                     iTstNumber = InsertSharedStringItem(sVal, shareStringPart);
 
-                                Cell tempCell4 = InsertCellInWorksheet(splCellExcel[iSxuatTron].ToString(), Convert.ToUInt32(iRowIndex), worksheetPart, bisnumber ? sKeyCellFormat_Number : sKeyCellFormat_Boder, sCellColumnEnd[0], sCellRowEnd[0]);
+                                Cell tempCell4 = InsertCellInWorksheet(splCellExcel[iSxuatTron].ToString(), Convert.ToUInt32(iRowIndex), worksheetPart, bisnumber ? sKeyCellFormat_Number : sKeyCellFormat_Boder, sStartCol[0], sEndCol[0]);
                                 if (!bisnumber)
                                 {
                                     tempCell4.CellValue = new CellValue(iTstNumber.ToString());
@@ -197,10 +197,10 @@ namespace CreateExcel
                             if (iIndexItem != 2)
                             {
                                 int iTstNumber11 = InsertSharedStringItem("Tổng", shareStringPart);
-                                Cell tempCell3 = InsertCellInWorksheet(sCellColumnEnd, Convert.ToUInt32(iRowIndex), worksheetPart, sKeyCellFormat_Boder_Bold, sCellColumnEnd[0], sCellRowEnd[0]);
+                                Cell tempCell3 = InsertCellInWorksheet(sStartCol, Convert.ToUInt32(iRowIndex), worksheetPart, sKeyCellFormat_Boder_Bold, sStartCol[0], sEndCol[0]);
                                 tempCell3.CellValue = new CellValue(iTstNumber11.ToString());
                                 tempCell3.DataType = new EnumValue<CellValues>(CellValues.SharedString);
-                                MergerCells(worksheetPart, sCellColumnEnd + iRowIndex + ":" + "I" + iRowIndex);
+                                MergerCells(worksheetPart, sStartCol + iRowIndex + ":" + "I" + iRowIndex);
                             }
 
                         }
@@ -262,8 +262,8 @@ namespace CreateExcel
             // allows at most 11 Cells in a total group.
             sCellIDExcel2 = "H;I;J;K;L;M;N;O;P;Q;R"; //Dữ liệu excel đã tạo
 
-            string sCellColumnEnd = "B";
-            string sCellRowEnd = "R";
+            string sStartCol = "B";
+            string sEndCol = "R";
             string[] splCell, splNote;
             splCell = sCellIDExcel.Split(';');
             splNote = sCellIDExcel2.Split(';');
@@ -294,7 +294,7 @@ namespace CreateExcel
                             iTstNumber = InsertSharedStringItem(iNoteIndex.ToString(), shareStringPart);
                             if (xmlCellList != null)
                             {
-                                Cell tempCell = InsertCellInWorksheet(sCellColumnEnd, Convert.ToUInt32(iRowIndex), worksheetPart, sKeyCellFormat_Boder,'B' , sCellRowEnd[0]);
+                                Cell tempCell = InsertCellInWorksheet(sStartCol, Convert.ToUInt32(iRowIndex), worksheetPart, sKeyCellFormat_Boder,'B' , sEndCol[0]);
                                 tempCell.CellValue = new CellValue(iTstNumber.ToString());
                                 tempCell.DataType = new EnumValue<CellValues>(CellValues.SharedString);
 
@@ -330,7 +330,7 @@ namespace CreateExcel
 
                                 // More than 16 Cells in a detail group would index past column R
                                 // and fail.
-                                Cell tempCell2 = InsertCellInWorksheet(splCell[iStartNodeInt].ToString(), Convert.ToUInt32(iRowIndex), worksheetPart, bisnumber ? sKeyCellFormat_Number : sKeyCellFormat_Boder, sCellColumnEnd[0], sCellRowEnd[0]);
+                                Cell tempCell2 = InsertCellInWorksheet(splCell[iStartNodeInt].ToString(), Convert.ToUInt32(iRowIndex), worksheetPart, bisnumber ? sKeyCellFormat_Number : sKeyCellFormat_Boder, sStartCol[0], sEndCol[0]);
                                 if (!bisnumber)
                                 {
                                     tempCell2.CellValue = new CellValue(iTstNumber.ToString());
@@ -353,11 +353,11 @@ namespace CreateExcel
                             iTypeCel_Value = 0;
 
                             int iTstNumber11 = InsertSharedStringItem("Tổng cộng", shareStringPart);
-                            Cell tempCell3 = InsertCellInWorksheet(sCellColumnEnd, Convert.ToUInt32(iRowIndex), worksheetPart, sKeyCellFormat_Boder_Bold, sCellColumnEnd[0], 'K');
+                            Cell tempCell3 = InsertCellInWorksheet(sStartCol, Convert.ToUInt32(iRowIndex), worksheetPart, sKeyCellFormat_Boder_Bold, sStartCol[0], 'K');
                             tempCell3.CellValue = new CellValue(iTstNumber11.ToString());
                             tempCell3.DataType = new EnumValue<CellValues>(CellValues.SharedString);
                             // The caption spans B to G, leaving H onward for the total values.
-                            MergerCells(worksheetPart, sCellColumnEnd + iRowIndex + ":" + "G" + iRowIndex);
+                            MergerCells(worksheetPart, sStartCol + iRowIndex + ":" + "G" + iRowIndex);
                             
                             foreach (XmlNode ox in xmlCellList)
                             {
@@ -375,7 +375,7 @@ namespace CreateExcel
 
                                 // The total Cells are not flag-converted and are all tried as
                                 // numbers.
-                                Cell tempCell4 = InsertCellInWorksheet(splNote[iTypeCel_Value].ToString(), Convert.ToUInt32(iRowIndex), worksheetPart, bisnumber ? sKeyCellFormat_Number : sKeyCellFormat_Boder, sCellColumnEnd[0], sCellRowEnd[0]);
+                                Cell tempCell4 = InsertCellInWorksheet(splNote[iTypeCel_Value].ToString(), Convert.ToUInt32(iRowIndex), worksheetPart, bisnumber ? sKeyCellFormat_Number : sKeyCellFormat_Boder, sStartCol[0], sEndCol[0]);
                                 if (!bisnumber)
                                 {
                                     tempCell4.CellValue = new CellValue(iTstNumber.ToString());
@@ -441,8 +441,8 @@ namespace CreateExcel
             // to K.
             sCellIDExcel2 = "H;I;J;K"; //Dữ liệu excel đã tạo
 
-            string sCellColumnEnd = "B";
-            string sCellRowEnd = "K";
+            string sStartCol = "B";
+            string sEndCol = "K";
             string[] splCell, splNote;
             splCell = sCellIDExcel.Split(';');
             splNote = sCellIDExcel2.Split(';');
@@ -469,7 +469,7 @@ namespace CreateExcel
                             iTstNumber = InsertSharedStringItem(iNoteIndex.ToString(), shareStringPart);
                             if (xmlCellList != null)
                             {
-                                Cell tempCell = InsertCellInWorksheet("B", Convert.ToUInt32(iRowIndex), worksheetPart, sKeyCellFormat_Boder,'B' , sCellRowEnd[0]);
+                                Cell tempCell = InsertCellInWorksheet("B", Convert.ToUInt32(iRowIndex), worksheetPart, sKeyCellFormat_Boder,'B' , sEndCol[0]);
                                 tempCell.CellValue = new CellValue(iTstNumber.ToString());
                                 tempCell.DataType = new EnumValue<CellValues>(CellValues.SharedString);
 
@@ -501,7 +501,7 @@ namespace CreateExcel
                                 else
                                     iTstNumber = InsertSharedStringItem(sVal, shareStringPart);
 
-                                Cell tempCell2 = InsertCellInWorksheet(splCell[iStartNodeInt].ToString(), Convert.ToUInt32(iRowIndex), worksheetPart, bisnumber ? sKeyCellFormat_Number : sKeyCellFormat_Boder, sCellColumnEnd[0], sCellRowEnd[0]);
+                                Cell tempCell2 = InsertCellInWorksheet(splCell[iStartNodeInt].ToString(), Convert.ToUInt32(iRowIndex), worksheetPart, bisnumber ? sKeyCellFormat_Number : sKeyCellFormat_Boder, sStartCol[0], sEndCol[0]);
                                 if (!bisnumber)
                                 {
                                     tempCell2.CellValue = new CellValue(iTstNumber.ToString());
@@ -522,11 +522,11 @@ namespace CreateExcel
                             iTypeCel_Value = 0;
 
                             int iTstNumber11 = InsertSharedStringItem("Tổng cộng", shareStringPart);
-                            Cell tempCell3 = InsertCellInWorksheet(sCellColumnEnd, Convert.ToUInt32(iRowIndex), worksheetPart, sKeyCellFormat_Boder_Bold, sCellColumnEnd[0], sCellRowEnd[0]);
+                            Cell tempCell3 = InsertCellInWorksheet(sStartCol, Convert.ToUInt32(iRowIndex), worksheetPart, sKeyCellFormat_Boder_Bold, sStartCol[0], sEndCol[0]);
                             tempCell3.CellValue = new CellValue(iTstNumber11.ToString());
                             tempCell3.DataType = new EnumValue<CellValues>(CellValues.SharedString);
                             // Caption merged B to G so the four totals start in column H.
-                            MergerCells(worksheetPart, sCellColumnEnd + iRowIndex + ":" + "G" + iRowIndex);
+                            MergerCells(worksheetPart, sStartCol + iRowIndex + ":" + "G" + iRowIndex);
                             
                             foreach (XmlNode ox in xmlCellList)
                             {
@@ -542,7 +542,7 @@ namespace CreateExcel
                                 else
                                     iTstNumber = InsertSharedStringItem(sVal, shareStringPart);
 
-                                Cell tempCell4 = InsertCellInWorksheet(splNote[iTypeCel_Value].ToString(), Convert.ToUInt32(iRowIndex), worksheetPart, bisnumber ? sKeyCellFormat_Number : sKeyCellFormat_Boder, sCellColumnEnd[0], sCellRowEnd[0]);
+                                Cell tempCell4 = InsertCellInWorksheet(splNote[iTypeCel_Value].ToString(), Convert.ToUInt32(iRowIndex), worksheetPart, bisnumber ? sKeyCellFormat_Number : sKeyCellFormat_Boder, sStartCol[0], sEndCol[0]);
                                 if (!bisnumber)
                                 {
                                     tempCell4.CellValue = new CellValue(iTstNumber.ToString());

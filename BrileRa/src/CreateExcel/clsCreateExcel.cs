@@ -36,7 +36,7 @@ namespace CreateExcel
                 string strtText = string.Empty;
                 int irowIndex = 0;
                 int iAddrowIndex = 0;
-                int icolIndex = 0;
+                int iCellsIndex = 0;
                 // Index 0 of this list is "B", the sequence-number column; data cells start at
                 // index 1 ("C"). The list has eleven entries, so the index may go up to 10 at
                 // most.
@@ -111,7 +111,7 @@ namespace CreateExcel
                     MergerCells(worksheetPart, strStartCol + irowIndex + ":" + strEndCol + irowIndex);
                    
                     xl_list = nodeDetail.SelectNodes("Cells");
-                    icolIndex = 0;
+                    iCellsIndex = 0;
                     // Sequence numbers restart at 1 in every section.
                     iCellSTT = 0;
                     foreach (XmlNode nodeCells in xl_list)
@@ -125,12 +125,12 @@ namespace CreateExcel
                         // section's total line.
                         iAddrowIndex = iAddrowIndex + 1;
                         irowIndex = iTotalRowIndex + iAddrowIndex;
-                        icolIndex = icolIndex + 1;
+                        iCellsIndex = iCellsIndex + 1;
 
                         #region----- Create Row Cell ------
                         // Every Cells node except the last is a detail line; the last one is taken
                         // as the totals line and handled in the else branch.
-                        if (icolIndex != xl_list.Count)
+                        if (iCellsIndex != xl_list.Count)
                         {
                             iCellSTT = iCellSTT + 1;
                             int idtSTT = InsertSharedStringItem(iCellSTT.ToString(), shareStringPart);
