@@ -302,7 +302,7 @@ namespace ImportPDF
         }
 
         #endregion
-        #region Import xml from htkk
+        #region Import PDF từ HTKK
 
         /// <summary>
         /// kết xuất 1 hàng import tờ khai 
