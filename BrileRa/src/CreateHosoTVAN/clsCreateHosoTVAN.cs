@@ -345,8 +345,8 @@ namespace CreateHosoTVAN
         private string createXML05_DK_T_VAN(string[] arrPeriod, string[] arrNam, string[] arrMaToKhai, string[] arrTenToKhai)
         {
             StringBuilder sb = new StringBuilder();
-            int tuChanDongTotal01 = 16;
-            int tuChanDongTotal02 = 0;
+            int firstRow = 16;
+            int rowNumber = 0;
 
             string kyBdau = string.Empty;
             string maHSo = string.Empty;
@@ -376,7 +376,7 @@ namespace CreateHosoTVAN
             strAdd01 = "";
             for (int i = 0; i < arrMaToKhai.Length; i++)
             {
-                tuChanDongTotal02 = tuChanDongTotal01 + i;
+                rowNumber = firstRow + i;
 
                 // A value with more than two "/" parts is treated as a full start date and used
                 // unchanged.
@@ -422,9 +422,9 @@ namespace CreateHosoTVAN
                 tenHSo = arrTenToKhai[i];
 
                 sb.Append("<Cells>");
-                sb.Append(createNodeCell("C_" + tuChanDongTotal02.ToString(), maHSo, "0"));
-                sb.Append(createNodeCell("D_" + tuChanDongTotal02.ToString(), tenHSo, "0"));
-                sb.Append(createNodeCell("F_" + tuChanDongTotal02.ToString(), kyBdau, "0"));
+                sb.Append(createNodeCell("C_" + rowNumber.ToString(), maHSo, "0"));
+                sb.Append(createNodeCell("D_" + rowNumber.ToString(), tenHSo, "0"));
+                sb.Append(createNodeCell("F_" + rowNumber.ToString(), kyBdau, "0"));
                 sb.Append("</Cells>");
 
 
