@@ -50,7 +50,6 @@ namespace CreateExcel
             string[] lstcolmN = colmN.Split(';');
             string[] lstcolmNF = colmNF.Split(';');
 
-            int stt = 0;
             int sttCell = 0;
             double valueNumber = 0, valueSum = 0;
             bool isNumber = false;
@@ -111,7 +110,7 @@ namespace CreateExcel
                                 if (index_ChiTieu == 9 && double.TryParse(cellValue, out valueSum)) total_Tong_Cong_HangMuaVaoSuDungNoiBo += valueSum;
                                 if (index_ChiTieu == 10 && double.TryParse(cellValue, out valueSum)) total_Tong_Cong_HangMuaVao += valueSum;
                                 isNumber = false;
-                                UInt32Value styleIndex_ = (UInt32Value)sKeyCellFormat_Boder;
+                                UInt32Value styleIndex_ = sKeyCellFormat_Boder;
                                 // Only the 8th XML cell and later (columns J, K, L) are parsed as
                                 // numbers. AllowDecimalPoint excludes thousands separators and
                                 // signs, so "1 000" or "-5" stay text.
@@ -120,13 +119,13 @@ namespace CreateExcel
                                 int sstID = 0;
                                 if (isNumber)
                                 {
-                                    styleIndex_ = (UInt32Value)sKeyCellFormat_NumberDouble;
+                                    styleIndex_ = sKeyCellFormat_NumberDouble;
                                     // Column L is rounded to a whole number and gets the integer
                                     // format; J and K keep their decimals with the two-decimal
                                     // style.
                                     if (index_ChiTieu == 10)
                                     {
-                                        styleIndex_ = (UInt32Value)sKeyCellFormat_Number;
+                                        styleIndex_ = sKeyCellFormat_Number;
                                         valueNumber = Math.Round(valueNumber, 0);
                                     }
                                     // A shared string is added even for numeric cells but is not
@@ -138,7 +137,7 @@ namespace CreateExcel
                                     sstID = InsertSharedStringItem(cellValue, shareStringPart);
                                 }
 
-                                Cell cell = InsertCellInWorksheet(lstcolmN[index_ChiTieu].ToString(), Convert.ToUInt32(rowCurrent), worksheetPart, (UInt32Value)styleIndex_);
+                                Cell cell = InsertCellInWorksheet(lstcolmN[index_ChiTieu].ToString(), Convert.ToUInt32(rowCurrent), worksheetPart, styleIndex_);
                                 if (!isNumber)
                                 {
                                     cell.CellValue = new CellValue(sstID.ToString());
@@ -189,16 +188,16 @@ namespace CreateExcel
                             {
                                 string cellValue = child.Attributes.GetNamedItem("Value").Value.ToString();
                                 isNumber = false;
-                                UInt32Value styleIndex_ = (UInt32Value)sKeyCellFormat_Boder;
+                                UInt32Value styleIndex_ = sKeyCellFormat_Boder;
                                 if (index_ChiTieu > 7) isNumber = double.TryParse(cellValue, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.CreateSpecificCulture("fr-FR"), out valueNumber);
 
                                 int sstID = 0;
                                 if (isNumber)
                                 {
-                                    styleIndex_ = (UInt32Value)sKeyCellFormat_NumberDouble;
+                                    styleIndex_ = sKeyCellFormat_NumberDouble;
                                     if (index_ChiTieu == 10)
                                     {
-                                        styleIndex_ = (UInt32Value)sKeyCellFormat_Number;
+                                        styleIndex_ = sKeyCellFormat_Number;
                                         valueNumber = Math.Round(valueNumber, 0);
                                     }
                                     sstID = InsertSharedStringItem(Convert.ToString(valueNumber), shareStringPart);
@@ -208,7 +207,7 @@ namespace CreateExcel
                                     sstID = InsertSharedStringItem(cellValue, shareStringPart);
                                 }
 
-                                Cell cell = InsertCellInWorksheet(lstcolmN[index_ChiTieu].ToString(), Convert.ToUInt32(rowCurrent), worksheetPart, (UInt32Value)styleIndex_);
+                                Cell cell = InsertCellInWorksheet(lstcolmN[index_ChiTieu].ToString(), Convert.ToUInt32(rowCurrent), worksheetPart, styleIndex_);
                                 if (!isNumber)
                                 {
                                     cell.CellValue = new CellValue(sstID.ToString());
@@ -256,7 +255,6 @@ namespace CreateExcel
             string cellID = string.Empty;
             int startRow = 17;
             int rowCurrent = 0;
-            int indexDataRow = 0;
             string textStep1 = "STT;Mặt hàng tiêu thụ;Số lượng;Tên nguyên liệu chịu thuế TTĐB đầu vào;Lượng nguyên liệu trên 1 đơn vị sản phẩm tiêu thụ;Thuế TTĐB trên 1 đơn vị nguyên liệu đầu vào;Tổng thuế TTĐB đầu vào được khấu trừ";
             string colmNOfText1 = "A;B;D;E;G;I;J";
             colmNOfText1 = "B;C;E;F;H;J;K";
@@ -274,10 +272,8 @@ namespace CreateExcel
             string[] textStep1s = textStep1.Split(';');
             string[] lstcolmNOfText1 = colmNOfText1.Split(';');
 
-            char letterSection;
             int stt = 0;
             int row_index_1 = 0;
-            int row_index_2 = 0;
             int rowCellIndex = 0;
             int rowCell_Index_temp = 0;
             double valueNumber = 0;
@@ -369,7 +365,7 @@ namespace CreateExcel
                                     letter = lstcolmNOfText1[rowCell_Index_temp].ToString();
                                     if (letter == "D" || letter == "G" || letter == "I") roundNumber2 = 2;
                                 }
-                                UInt32Value styleIndex_ = (UInt32Value)sKeyCellFormat_Boder;
+                                UInt32Value styleIndex_ = sKeyCellFormat_Boder;
 
                                 // Number parsing starts at the 5th data column (G) in section 1
                                 // and at the 2nd (E) in section 2; columns before that always stay
@@ -380,9 +376,9 @@ namespace CreateExcel
                                     // A comma marks a decimal value under fr-FR rules, so values
                                     // with a comma get the two-decimal format and whole values get
                                     // the integer format, whether or not the parse succeeds.
-                                    if (cellValue.Contains(",")) styleIndex_ = (UInt32Value)sKeyCellFormat_NumberDouble;
+                                    if (cellValue.Contains(",")) styleIndex_ = sKeyCellFormat_NumberDouble;
                                     else
-                                        styleIndex_ = (UInt32Value)sKeyCellFormat_Number;
+                                        styleIndex_ = sKeyCellFormat_Number;
                                 }
 
                                 int sstID = 0;
@@ -407,7 +403,7 @@ namespace CreateExcel
                                     sstID = InsertSharedStringItem(cellValue, shareStringPart);
                                 }
 
-                                Cell cell = InsertCellInWorksheet(letter, Convert.ToUInt32(rowCellIndex), worksheetPart, (UInt32Value)styleIndex_, letterPrev[0], letterCurrent[0]);
+                                Cell cell = InsertCellInWorksheet(letter, Convert.ToUInt32(rowCellIndex), worksheetPart, styleIndex_, letterPrev[0], letterCurrent[0]);
                                 if (!isNumber)
                                 {
                                     cell.CellValue = new CellValue(sstID.ToString());
@@ -445,16 +441,16 @@ namespace CreateExcel
                                 {
                                     string cellValue = child.Attributes.GetNamedItem("Value").Value.ToString();
                                     isNumber = double.TryParse(cellValue, styleNumber, cultureNumber, out valueNumber);
-                                    UInt32Value styleIndex_ = (UInt32Value)sKeyCellFormat_Boder;
+                                    UInt32Value styleIndex_ = sKeyCellFormat_Boder;
 
                                     int sstID = 0;
                                     if (isNumber)
                                     {
                                         bool isComma = cellValue.Contains(",");
                                         if (isComma)
-                                            styleIndex_ = (UInt32Value)sKeyCellFormat_NumberDouble;
+                                            styleIndex_ = sKeyCellFormat_NumberDouble;
                                         else
-                                            styleIndex_ = (UInt32Value)sKeyCellFormat_Number;
+                                            styleIndex_ = sKeyCellFormat_Number;
                                         if (isComma)
                                         {
                                             sstID = InsertSharedStringItem(cellValue, shareStringPart);
@@ -470,7 +466,7 @@ namespace CreateExcel
                                         sstID = InsertSharedStringItem(cellValue, shareStringPart);
                                     }
 
-                                    Cell cell = InsertCellInWorksheet(letterCurrent, Convert.ToUInt32(rowCellIndex), worksheetPart, (UInt32Value)styleIndex_, letterPrev[0], letterCurrent[0]);
+                                    Cell cell = InsertCellInWorksheet(letterCurrent, Convert.ToUInt32(rowCellIndex), worksheetPart, styleIndex_, letterPrev[0], letterCurrent[0]);
                                     if (!isNumber)
                                     {
                                         cell.CellValue = new CellValue(sstID.ToString());

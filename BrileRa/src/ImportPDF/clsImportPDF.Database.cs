@@ -385,7 +385,6 @@ namespace ImportPDF
 
             XmlNode oStatusText = null;
             XmlNode oIsImport = null;
-            XmlNode onLANKK = null;
 
             XmlDocument xmlNews = new XmlDocument();
 
@@ -547,7 +546,7 @@ namespace ImportPDF
             oFile.AppendChild(oStatusText);
             oFile.AppendChild(oIsImport);
             oFile.AppendChild(oLanKeKhai);
-            oFile.AppendChild((XmlNode)verionode);           
+            oFile.AppendChild(verionode);           
 
             xmlNews = null;
             return oFile;
