@@ -445,7 +445,7 @@ namespace ObleRo
         {
             XmlDocument doc = new XmlDocument();
             doc.Load(filePath);
-            XmlNode docNode = null;;
+            XmlNode docNode = null;
 
             docNode = doc.SelectSingleNode(@"/Envelope/Database");
             XmlNode nodeList = null;
